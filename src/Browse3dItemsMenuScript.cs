@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty placeholder component with no behaviour.
+/// </summary>
+public class Browse3dItemsMenuScript : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {		
+	}
+
+	// Update is called once per frame
+	void Update () {
+	}
+}

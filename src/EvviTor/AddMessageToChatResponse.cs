@@ -1,0 +1,10 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class AddMessageToChatResponse
+    {
+        public long MessageId;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class AddPlayerToTeamRequest
+    {
+        public long PlayerId;
+        public long TeamId;
+    }
+}

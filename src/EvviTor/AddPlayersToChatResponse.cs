@@ -1,0 +1,10 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class AddPlayersToChatResponse
+    {
+        public long[] AddedPlayerIds;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class ChangeTeamManagerRequest
+    {
+        public long TeamId;
+        public long ManagerPlayerId;
+    }
+}

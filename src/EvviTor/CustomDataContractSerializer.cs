@@ -1,0 +1,6 @@
+namespace EvviTor
+{
+	public class CustomDataContractSerializer
+	{
+	}
+}

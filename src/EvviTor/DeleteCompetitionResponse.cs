@@ -1,0 +1,9 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class DeleteCompetitionResponse
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class DeleteCourseDesignRequest
+    {
+        public string Id;
+        public string reason;
+    }
+}

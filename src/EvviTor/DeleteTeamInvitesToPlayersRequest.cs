@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class DeleteTeamInvitesToPlayersRequest
+    {
+        public long TeamId;
+        public long[] PlayerIds;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class GetCompetitionResultsRequest
+    {
+        public long CompetitionId;
+        public ResultSetFilter Filter;
+    }
+}

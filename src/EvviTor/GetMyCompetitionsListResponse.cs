@@ -1,0 +1,25 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class GetMyCompetitionsListResponse
+    {
+        public CompetitionInfoExtended[] CompetitionsInfo;
+
+
+
+        public override string ToString()
+        {
+            string str = "[GetMyCompetitionsListResponse:\n";
+            // Throws if CompetitionsInfo is null.
+            foreach (CompetitionInfoExtended info in CompetitionsInfo)
+            {
+                str += info.ToString() + "\r\n";
+            }
+            str += "]";
+
+            return str;
+        }
+    }
+}

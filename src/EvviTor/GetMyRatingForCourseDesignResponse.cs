@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class GetMyRatingForCourseDesignResponse
+    {
+        public string CourseDesignId;
+        public CourseDesignRating RatingInfo;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace EvviTor
+{
+    [Serializable]
+    public class GetPlayerChatPictureRequest
+    {
+        public string PictureEmbedId;
+        public int PreferredWidth;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty component that adds no behaviour when attached.
+/// </summary>
+public class PedigreeTest : MonoBehaviour {
+
+}
