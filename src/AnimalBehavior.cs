@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class AnimalBehavior : MonoBehaviour {
 	public delegate void AnimalActionFinishedHandler(AnimalActionEventArgs args);

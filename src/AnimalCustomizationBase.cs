@@ -143,7 +143,7 @@ public abstract class AnimalCustomizationBase : MonoBehaviour
             String selectedAnimalName = NavigationController.GameParams.SelectedAnimalTypeForGame != AnimalTypes.Human ? NavigationController.GameParams.SelectedAnimalName : NavigationController.GameParams.SelectedRiderName;
             if (!String.IsNullOrEmpty(selectedAnimalName)) {
                 pedigree = SpritePackages.LoadAnimalPedigree(selectedAnimalName);
-                paintedGameObject = AnimalFactory.LoadAnimal(selectedAnimalName, isTerrainVisible: true, texturedMaterialsOnly: true);
+                paintedGameObject = AnimalFactory.LoadAnimal(selectedAnimalName, true, true);
                 if (pedigree.animalType == AnimalTypes.Human) {
                     paintedGameObject.transform.rotation = Quaternion.Euler(0, 180, 0);
                     lightGameObject.GetComponent<Light>().intensity *= 1.4f; // more light for the knight (who doesn't have fur)

@@ -456,9 +456,9 @@ public class AnimalFactory
                 foreach (Collider collider in colliders)
                 {
                     ArmatureColliderEventScript armatureScript = collider.gameObject.AddComponent<ArmatureColliderEventScript>();
-                    armatureScript.CollisionEnter += new CollisionEnterEventHandler(animalBehavior.OnCollisionEnter);
-                    armatureScript.CollisionStay += new CollisionStayEventHandler(animalBehavior.OnCollisionStay);
-                    armatureScript.CollisionExit += new CollisionExitEventHandler(animalBehavior.OnCollisionExit);
+                    armatureScript.CollisionEnter += new ArmatureColliderEventScript.CollisionEnterEventHandler(animalBehavior.OnCollisionEnter);
+                    armatureScript.CollisionStay += new ArmatureColliderEventScript.CollisionStayEventHandler(animalBehavior.OnCollisionStay);
+                    armatureScript.CollisionExit += new ArmatureColliderEventScript.CollisionExitEventHandler(animalBehavior.OnCollisionExit);
                 }
 
                 animalGameObject.AddComponent<AnimalBrain>();

@@ -208,12 +208,12 @@ public class AnimalPainter : AnimalCustomizationBase
 
 						// The stack is never empty after Start, so Undo stays visible. Each undo
 						// pops one snapshot, and a new snapshot is pushed on every touch start.
-						if (undoStack.Count > 0 && GUI.Button(new Rect(animalControlsBoxRect.x + 2 * margin + buttonWidth, this.animalControlsBoxRect.y, buttonWidth, buttonHeight), TextManager.GetText("Undo"), UIUtils.BreedingButtonStyle))
+						if (undoStack.Count > 0 && GUI.Button(new Rect(animalControlsBoxRect.x + 2 * margin + buttonWidth, animalControlsBoxRect.y, buttonWidth, buttonHeight), TextManager.GetText("Undo"), UIUtils.BreedingButtonStyle))
 						{
 							UndoPaint();
 						}
 
-						if (this.pedigree != null && this.pedigree.animalType == AnimalTypes.Horse && GUI.Button(new Rect(animalControlsBoxRect.x + 2 * margin + buttonWidth, this.animalControlsBoxRect.y + buttonHeight + margin, buttonWidth, buttonHeight), TextManager.GetText("Change coat"), UIUtils.BreedingButtonStyle))
+						if (this.pedigree != null && this.pedigree.animalType == AnimalTypes.Horse && GUI.Button(new Rect(animalControlsBoxRect.x + 2 * margin + buttonWidth, animalControlsBoxRect.y + buttonHeight + margin, buttonWidth, buttonHeight), TextManager.GetText("Change coat"), UIUtils.BreedingButtonStyle))
 						{
 							// Adding the selector only once stops a second click from stacking
 							// duplicate menus and duplicate TextureSelected handlers.

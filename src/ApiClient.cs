@@ -44,6 +44,12 @@ public class ApiClient : MonoBehaviour
 	/// </summary>
 	public static SerializationTypes SerializationType = SerializationTypes.Xml;
 
+	/// <summary>
+	/// Base address of the game service, ending in a slash. The service calls stay plain HTTP only
+	/// for an address starting with http://localhost; any other is called over HTTPS.
+	/// </summary>
+	public static string ServerUrl = "http://www.gameserver.example/";
+
     /// <summary>
     /// Set in OnDestroy so OnGUI stops drawing and WaitForAuthenticationToFinishCoroutine stops
     /// waiting.
@@ -472,7 +478,7 @@ public class ApiClient : MonoBehaviour
 		{
 			// This is a plain reachability probe of the host. Any response without an error counts
 			// as being connected, and its body is ignored.
-			www = new WWW("http://www.gameserver.example/");
+			www = new WWW(ServerUrl);
 		}
 		catch (Exception e)
 		{
@@ -899,7 +905,7 @@ public class ApiClient : MonoBehaviour
 			
 			headers.Add("Key", "Login");
 
-			www = new WWW(GetSSLUrl("http://www.gameserver.example/api/GameAPI/API.ashx"), reqBytes, headers);
+			www = new WWW(GetSSLUrl(ServerUrl + "api/GameAPI/API.ashx"), reqBytes, headers);
 		}
 		catch (Exception e)
 		{
@@ -3208,7 +3214,7 @@ public class ApiClient : MonoBehaviour
 
 		try
 		{
-            string apiHost = GetSSLUrl("http://www.gameserver.example/api/GameAPI/API.ashx");
+            string apiHost = GetSSLUrl(ServerUrl + "api/GameAPI/API.ashx");
 
             // DateTime fields in the request are changed to UTC in place. The caller's request
             // object is modified, not copied.

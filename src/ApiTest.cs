@@ -436,7 +436,7 @@ public class ApiTest : MonoBehaviour {
 						
 						// The platform user id and display name are what the server login
 						// receives, in that order.
-						apiClient.LoginAsync(Social.localUser.id, Social.localUser.userName);
+						apiClient.LoginAsync(Social.localUser.id, Social.localUser.userName, null);
 					}
 					else
 					{
@@ -458,13 +458,13 @@ public class ApiTest : MonoBehaviour {
 			// The response arrives later through GetMyCourseDesignsListEvent, not as the return
 			// value of this call.
 			apiClient.GetMyCourseDesignsListAsync(0, string.Empty, 
-				(int) EvviTor.CourseDesignTypes.ShowJumping, 0, 10, true);
+				(int) CourseDesignTypes.ShowJumping, 0, 10, true);
 		}
 		
 		if (GUI.Button(new Rect(200, 300, 300, 50), "List Public Course Designs"))
 		{
 			apiClient.GetPublicCourseDesignsListAsync(0, true, false, string.Empty, 
-				(int) EvviTor.CourseDesignTypes.ShowJumping, 0, 10, false);
+				(int) CourseDesignTypes.ShowJumping, 0, 10, false);
 		}
 		
 		if (GUI.Button(new Rect(200, 350, 300, 50), "Upload Course Design"))
@@ -550,7 +550,7 @@ public class ApiTest : MonoBehaviour {
 		if (GUI.Button(new Rect(200, 750, 300, 50), "Get Horse Data"))
 		{
 			// The horse id matches the one used by the contest entry and vote buttons.
-			apiClient.GetHorseDataAsync(new Guid("fa889231-072c-41d9-b4a9-07376efa5a74"), true);
+			apiClient.GetHorseDataAsync(new Guid("fa889231-072c-41d9-b4a9-07376efa5a74"), true, null);
 		}
 		
 		if (GUI.Button(new Rect(200, 800, 300, 50), "Submit Horse Data"))
@@ -779,13 +779,13 @@ public class ApiTest : MonoBehaviour {
 		if (GUI.Button(new Rect(1000, 650, 300, 50), "Get Game Messages"))
 		{
 			// The course design type is cast to int because this call takes an int.
-			apiClient.GetGameMessagesAsync((int) EvviTor.CourseDesignTypes.ShowJumping, true);
+			apiClient.GetGameMessagesAsync((int) CourseDesignTypes.ShowJumping, true);
 		}
 		
 		if (GUI.Button(new Rect(1000, 700, 300, 50), "Get Game Messages Count"))
 		{
 			apiClient.GetGameMessagesCountAsync(
-				(int) EvviTor.CourseDesignTypes.ShowJumping, true);
+				(int) CourseDesignTypes.ShowJumping, true);
 		}
 		
 		if (GUI.Button(new Rect(1000, 750, 300, 50), "Get Contest Info"))

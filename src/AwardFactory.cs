@@ -37,7 +37,7 @@ public class AwardFactory {
 	}
 	
 	public static void AttachMedalToRider(GameObject medal, GameObject rider) {
-		var placeholder = rider.SearchHierarchy("MedalPlaceholder").transform;
+		var placeholder = GameObjectUtils.SearchHierarchy(rider, "MedalPlaceholder").transform;
 		Attach(medal, placeholder);
 	}
 	
@@ -46,7 +46,7 @@ public class AwardFactory {
 	}
 	
 	public static void AttachRosetteToBridle(GameObject rosette, GameObject bridle, bool rightSide) {
-		var placeholder = bridle.SearchHierarchy("RosettePlaceholder" + (rightSide ? "Right" : "Left")).transform;
+		var placeholder = GameObjectUtils.SearchHierarchy(bridle, "RosettePlaceholder" + (rightSide ? "Right" : "Left")).transform;
 		Attach(rosette, placeholder);
 	}
 	
@@ -55,7 +55,7 @@ public class AwardFactory {
 	}
 	
 	public static void AttachTrophyToRider(GameObject trophy, GameObject rider) {
-		var placeholder = rider.SearchHierarchy("TrophyPlaceholder").transform;
+		var placeholder = GameObjectUtils.SearchHierarchy(rider, "TrophyPlaceholder").transform;
 		Attach(trophy, placeholder);
 	}
 	
@@ -80,7 +80,7 @@ public class AwardFactory {
 	/// attached awards of that kind are all removed.
 	/// </summary>
 	static void Detach(string tag, GameObject parent) {
-		var placeholders = parent.transform.SearchHierarchyAllTag(tag);
+		var placeholders = GameObjectUtils.SearchHierarchyAllTag(parent.transform, tag);
 		foreach (var placeholder in placeholders) {
 			Object.Destroy(placeholder.gameObject);
 		}

@@ -46,7 +46,7 @@ public class BarColliderScript : MonoBehaviour {
 					gameObject.tag = "Terrain";
 				}
 				
-				var horseGameObject = otherGameObject.transform.gameObjectFromChild();
+				var horseGameObject = GameObjectUtils.gameObjectFromChild(otherGameObject.transform);
 				if (string.Equals(horseGameObject.tag,"Horse")) {
 					gameObject.tag = "Terrain";
 				}
@@ -77,7 +77,7 @@ public class BarColliderScript : MonoBehaviour {
 		var joint = GetComponent<FixedJoint>();
 		if (joint == null) {
 			// Wall pieces touching other pieces of the same wall do not count as knocked down.
-			if (wall && collisionInfo.collider.gameObject.transform.gameObjectFromChild() == transform.gameObjectFromChild())
+			if (wall && GameObjectUtils.gameObjectFromChild(collisionInfo.collider.gameObject.transform) == GameObjectUtils.gameObjectFromChild(transform))
 				return;
 			
 			if (string.Equals(collisionInfo.collider.gameObject.tag,"Terrain"))

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LbAnimation;
 
 /// <summary>
 /// Game mode where the "Jumpy" horse runs the "BarrelRacingRoute" route; play begins and ends on

@@ -129,7 +129,7 @@ public class BehaviorCorrectionDecisionMaker : DecisionMaker {
 					return correctionGoal;
 				}
 
-				var recoveryGoal = new GoToPointGoal(animal.GetPosition() + animal.Forward * (4 + Random.value * 4), animal.IDLE_SPEED_THRESHOLD * 1.2f + animal.smoothedSpeed, forceRun: true);
+				var recoveryGoal = new GoToPointGoal(animal.GetPosition() + animal.Forward * (4 + Random.value * 4), animal.IDLE_SPEED_THRESHOLD * 1.2f + animal.smoothedSpeed, false);
 
 				recoveryGoal.IsCorrectionGoal = true;
 				return recoveryGoal;

@@ -1,4 +1,3 @@
-using Smart.Helper;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

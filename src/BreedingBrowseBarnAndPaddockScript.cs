@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using System.Xml.Serialization;
 using System;
@@ -447,7 +446,7 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 						}
 						// A sliding door opens in 1.2 s and closes in 2 s. Neither factor is
 						// clamped, and the snap within 0.05 of the end ends the animation.
-						float doorOpenFactor = SecondsSinceGameStateChange / 1.2f;
+						float doorOpenFactor = (float)(SecondsSinceGameStateChange / 1.2f);
 						float doorLocalZ = DOOR_OPEN_TRANSLATION * doorOpenFactor;
 						selectedStallDoor.transform.localPosition =  new Vector3 (selectedStallDoor.transform.localPosition.x, selectedStallDoor.transform.localPosition.y, doorLocalZ);
 						if (Mathf.Abs(DOOR_OPEN_TRANSLATION - selectedStallDoor.transform.localPosition.z) < 0.05f) {
@@ -471,7 +470,7 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 							gameState = BreedingGameState.StallDoorClosed;
 						}
 					} else {
-						float doorOpenFactor = SecondsSinceGameStateChange / 2.0f;
+						float doorOpenFactor = (float)(SecondsSinceGameStateChange / 2.0f);
 						float doorCloseFactor = 1.0f - doorOpenFactor;
 						float doorLocalZ = DOOR_OPEN_TRANSLATION * doorCloseFactor;
 						selectedStallDoor.transform.localPosition =  new Vector3 (selectedStallDoor.transform.localPosition.x, selectedStallDoor.transform.localPosition.y, doorLocalZ);

@@ -79,7 +79,7 @@ public class BreedingCustomizeMenuScript : GameMenuScript
       }
       float buttonWidth = PointsForWidth(MenuButtonWidthType.Mini);
       
-      GUI.Label(new Rect(Screen.width * MenuScriptBase.hBase, Screen.height * 0.05f, Screen.width * 0.8f, Screen.height * 0.11f), animalGameObject.name, MenuScriptBase.TitleStyle);
+      GUI.Label(new Rect(Screen.width * MenuScriptBase.hBase, Screen.height * 0.05f, Screen.width * 0.8f, Screen.height * 0.11f), animalGameObject.name, TitleStyle);
 
       if (deleteMode)
       {

@@ -14,7 +14,7 @@ public class BreedingFeedbackScript : MenuScriptBase {
 	public override TextAnchor TitleAlignment { get { return TextAnchor.MiddleCenter; } }
 	
 	// Use this for initialization
-	protected override void Start () {
+	protected void Start () {
 		base.Start();
 		
 		// Reads the background name from the current navigation node; with none set, no background

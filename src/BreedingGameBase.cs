@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Emotion;
 
 public class BreedingGameBase : MonoBehaviour {
 	protected const float SLIDE_SPEED = 3.0f;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using UnityEngine;
-using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 
 
@@ -180,7 +179,7 @@ public class BreedingGameChooseStallionScript : BreedingGameBase
 				        {
 					        if (pedigreeGUI != null)
 					        {
-						        Rect[] r;
+						        List<Rect> r;
 						        command = pedigreeGUI.Draw(out r);
 						        if (command == BreedingMenuCommand.HideDialog)
 						        {
@@ -213,7 +212,7 @@ public class BreedingGameChooseStallionScript : BreedingGameBase
 		        if (command == BreedingMenuCommand.None)
 		        {
 			        TextAlignment textAlignment = TextAlignment.Center;
-			        Rect[] r;
+			        List<Rect> r;
 			        command = gui.DrawSimpleCommonMenu(commands, currentAnimal, out r, textAlignment);
 			        controlsBoxRects.AddRange(r);
 		        }
@@ -333,7 +332,7 @@ public class BreedingGameChooseStallionScript : BreedingGameBase
 				    && currentStallion.routeGoal.currentWaypointIndex > 0)
 		        {
 			        var commands = new List<BreedingMenuCommand> {BreedingMenuCommand.TimeMachine};
-			        Rect[] __;
+			        List<Rect> __;
 			        var command = gui.DrawSimpleCommonMenu(commands, currentStallion, out __);
 			        controlsBoxRects.AddRange(__);
 			        switch (command)

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using LbAnimation;
 
 /// <summary>
 /// Test mode that breeds horses: buttons queue breeding jobs, and each play frame finishes one job
@@ -40,6 +39,11 @@ public class BreedingGameController : GameController
     protected override string PlayStatusMessage
     {
         get { return null; }
+    }
+
+    protected override bool RemembersPlayerCameraPreset
+    {
+        get { return false; }
     }
 
     protected override string GameOverSummary

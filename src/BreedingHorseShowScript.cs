@@ -129,7 +129,7 @@ public class BreedingHorseShowScript : MenuScriptBase
 		filter.NumRowsPerPage = 10000;
 		filter.PageIndex = 0;
 		filter.SearchString = null;
-		filter.SortType = EvviTor.ResultSortType.NumVotesDescending;
+		filter.SortType = (int) EvviTor.ResultSortTypes.NumVotesDescending;
 		
 		EvviTor.ResultSetFilter sf = filter;
 		this.apiClient.GetContestResultsAsync( 
@@ -233,7 +233,7 @@ public class BreedingHorseShowScript : MenuScriptBase
 						NavigationController.GameParams.SelectedContest.EndVotingDateTime;
 			} else if (pedigreeGUI != null) {
 
-				smallStatusMessage = this.NavigationController.GameParams.SelectedContest.Title + " (Horse " + (currentEntryIndex + 1) + " of " + NumEntries + ")";
+				smallStatusMessage = NavigationController.GameParams.SelectedContest.Title + " (Horse " + (currentEntryIndex + 1) + " of " + NumEntries + ")";
 				List<Rect> roots;
 				
 				pedigreeGUI.Draw(out roots);

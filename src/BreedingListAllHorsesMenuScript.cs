@@ -27,7 +27,7 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 		apiClient.GetHorsePreviewPictureEvent += HandleGetHorsePreviewPictureEvent;
 		apiClient.GetHorseDataEvent += ApiClient_GetHorseDataEvent;
 
-		sortType = ListItemsScriptBase.SortTypes.Name;
+		sortType = SortTypes.Name;
 		allItems = new List<ListItemWithPreview>();
 
 		syncHorsesScript = GameObject.Find("SyncHorses").GetComponent<SyncHorsesScript>();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Browse mode: shows one scene animal at a time, stepped with Next and Prev buttons, with no

@@ -94,7 +94,7 @@ public class CourseDesignerArenaDialog : CourseDesignerDialog {
 					// the old arena.
 					courseDesigner.DeleteAutoSave();
 					UIUtils.ClearKeyboardFocus();
-					NavigationController.LoadCurrentScene(justFade : true);
+					NavigationController.LoadCurrentScene(true);
 				}
 
 

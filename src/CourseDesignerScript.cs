@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 // Represents the user interface for show jumping course design
 public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {

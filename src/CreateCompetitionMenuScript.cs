@@ -424,7 +424,7 @@ public class CreateCompetitionMenuScript : MenuScriptBase
 						var type = gameControlsTypes[index + 1];
 						var r = new Rect(
 							Screen.width * (0.2f + i * 0.3f),
-							Screen.height * (this.y0 + 0.24f + j * this.vStep * 1.5f),
+							Screen.height * (this.y0 + 0.24f + j * vStep * 1.5f),
 							Screen.width * 0.3f,
 							UIUtils.dialogButtonHeight * 1.5f);
 						

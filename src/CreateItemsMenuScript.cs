@@ -8,6 +8,8 @@ public abstract class CreateItemsMenuScript : MenuScriptBase
 {
 	protected const float waitSecondsShort = 0.02F;
 	protected const float waitSecondsLong = 0.05F;
+	protected const float hSize = 0.8F;
+	protected const float vSize = vStep;
 
 	Texture2D backgroundTexture;
 	protected string titleString = string.Empty;

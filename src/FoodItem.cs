@@ -31,7 +31,10 @@ public enum FoodItemTypes {
 	StoneObelisk,
 	Tree,
 	TreeStump,
-	TreeSpruce
+	TreeSpruce,
+	Cookie,
+	Grass,
+	Horse
 }
 
 [RequireComponent (typeof (Rigidbody))]

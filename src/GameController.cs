@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using EvviTor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 /// <summary>
 /// Base class for a game scene. Update runs a one-way state machine from Loading to GameIsOver, and

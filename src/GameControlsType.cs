@@ -3,7 +3,8 @@
 /// </summary>
 public enum GameControlsType{
 	NoControls, JumpControls, SpeedAndJumpControls, SpeedAndDirectionControls, SpeedDirectionAndJumpControls, JumpControlsAdvanced, AllControls,
-	SpeedControls
+	SpeedControls,
+	Nothing, Free
 }
 
 public class GameControlsUtils {

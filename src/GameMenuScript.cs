@@ -179,7 +179,7 @@ public abstract class GameMenuScript : MenuScriptBase {
             if (showMenuButtons)
             {
                 // Pause is only offered before the game has been decided.
-                showPauseResumeButton = GameControllerScript != null && GameControllerScript.GameState < GameState.PlayerWon;
+                showPauseResumeButton = GameControllerScript != null && GameControllerScript.GameState < GameStates.EndGame;
 				DrawMenuButtons();
                 DrawGameMenuButtons();
             }

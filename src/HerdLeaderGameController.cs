@@ -1,5 +1,3 @@
-using CalmsLib.Unity.Navigation;
-using CalmsLib.Unity.Routes;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using MenuNavigationPath;
+using static MenuNavigationPath;
 
 public class JumpyHorseMainMenuScript : MenuScriptBase
 {

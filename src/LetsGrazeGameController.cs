@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
-using CalmsLib.Unity.Navigation;
-using CalmsLib.Unity.Routes;
-using CalmsLib.Unity.Extensions;
 
 /// <summary>
 /// Let's Graze Game Controller.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
-using CalmsLib.Unity.Navigation;
-using CalmsLib.Unity.Routes;
 
 /// <summary>
 /// Let's Jump Game Controller.

@@ -12,13 +12,15 @@ public class ListBreedingScenesMenuScript : ListItemsMenuScript
 	public List<string> sceneNamesToShow;
 	public Dictionary<string, string> notSelectableSceneNamesAndReasons;
 	public List<string> lockedSceneNames = new List<string>();
+	// No filming area closes in front of the scene previews, so they may render at once.
+	bool finishedCaptureFilmingAreaClosing = true;
 
 	protected override float TotalWidth
 	{
         get {
             // Uses the full wide button width in portrait and 80% of it in landscape, e.g. 1000
             // points wide becomes 800.
-            return MenuButtonWidthType.Wide.PointsForWidth() * ((Screen.width <= Screen.height) ? 1f : 0.8f);
+            return PointsForWidth(MenuButtonWidthType.Wide) * ((Screen.width <= Screen.height) ? 1f : 0.8f);
         }
 	}
 
@@ -172,7 +174,7 @@ public class ListBreedingScenesMenuScript : ListItemsMenuScript
 		numOlderPedigrees = Mathf.Min(maxOlderPedigrees, pedigreesSortedByAge.Count / 2);
 		numYoungerPedigrees = Mathf.Min(maxYoungerPedigrees, pedigreesSortedByAge.Count - numOlderPedigrees);
 		foreach (var pedigree in pedigreesSortedByAge) {	
-			int age = pedigree.age;
+			int age = (int)pedigree.age;
 			// The age at index Count - numOlderPedigrees is the lowest age among the oldest group,
 			// so this test is true for that group.
 			if (numOlderPedigrees > 0 && age >= pedigreesSortedByAge[pedigreesSortedByAge.Count - numOlderPedigrees].age) {
@@ -181,7 +183,7 @@ public class ListBreedingScenesMenuScript : ListItemsMenuScript
 		}
 		yield return null;
 		foreach (var pedigree in pedigreesSortedByAge) {	
-			int age = pedigree.age;
+			int age = (int)pedigree.age;
 			if (numYoungerPedigrees > 0 && age < pedigreesSortedByAge[numYoungerPedigrees].age) {
 				yield return null;
 			}			
@@ -209,6 +211,10 @@ public class ListBreedingScenesMenuScript : ListItemsMenuScript
 			item.description += author;
 		}
 		OnPreviewTextureRequestedHandleFinished(item);
+	}
+	
+	void OnPreviewTextureRequestedHandleFinished(ListItem item) {
+		item.previewTexture = Resources.Load(Paths.PathToBuiltInScenePreview(item.name)) as Texture2D;
 	}
 	
 	/// <summary>

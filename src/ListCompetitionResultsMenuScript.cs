@@ -172,7 +172,7 @@ var response = resp as GetCompetitionResultsResponse;
 				// Create list item
 				var item = new ListItem();
 				// Web
-				item.AddListItemPropertiesFromCompetitionResult(result);
+				ListItemsMenuUtils.AddListItemPropertiesFromCompetitionResult(item, result);
 				// Add it to the list box
 				ListItemDidLoad(item);
 			}

@@ -356,7 +356,7 @@ public class ListCompetitionsForResultsMenuScript : ListItemsMenuScript {
 				// Create list item
 				var item = new ListItem();
 				// Local & Web
-				item.AddListItemPropertiesFromCompetitionResultExtended(result);
+				ListItemsMenuUtils.AddListItemPropertiesFromCompetitionResultExtended(item, result);
 				// Add it to the list box
 				ListItemDidLoad(item);
 			}
@@ -382,7 +382,7 @@ public class ListCompetitionsForResultsMenuScript : ListItemsMenuScript {
 				// Create list item
 				var item = new ListItem();
 				// Local
-				item.AddListItemPropertiesFromCompetitionInfoExtended(competitionInfo);
+				ListItemsMenuUtils.AddListItemPropertiesFromCompetitionInfoExtended(item, competitionInfo);
 				// Add it to the list box
 				ListItemDidLoad(item);
 			}

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Lists the competitions the selected horse can enter, loaded page by page from the web API and

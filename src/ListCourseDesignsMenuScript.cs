@@ -834,7 +834,7 @@ public class ListCourseDesignsMenuScript : ListItemsMenuScript
 	{
 		yield return null;
 		
-		Texture2D preview = SpritePackages.LoadCourseDesignPreview(courseDesignName);
+		Texture2D preview = SpritePackages.LoadCourseDesignPreview(courseDesignName, false);
 		
 		if (preview == null)
 		{

@@ -1440,7 +1440,7 @@ public abstract class ListItemsMenuScript : MenuScriptBase
                             if (!String.IsNullOrEmpty(MiddleButtonTitle))
                             {
                                 GUIStyle buttonStyle = ButtonStyle;
-                                var middleButtonWidth = !String.IsNullOrEmpty(EditButtonTitle) || !String.IsNullOrEmpty(DeleteButtonTitle) ? PointsForWidth(MenuButtonWidthType.Micro) : PointsForWidth(MenuButtonWidthType.Short);
+                                float middleButtonWidth = !String.IsNullOrEmpty(EditButtonTitle) || !String.IsNullOrEmpty(DeleteButtonTitle) ? PointsForWidth(MenuButtonWidthType.Micro) : PointsForWidth(MenuButtonWidthType.Short);
                                 if (MiddleButtonTitle.Length > 8)
                                 {
                                     middleButtonWidth = PointsForWidth(MenuButtonWidthType.Short) * 0.65f;

@@ -1,6 +1,4 @@
 using System;
-using JumpyHorse;
-using SmartLocalization;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using JumpyHorse;
-using SmartLocalization;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using MenuNavigationPath;
+using static MenuNavigationPath;
 
 /// <summary>
 /// Describes one menu entry: its label, the script type that shows it, its scene and optional

@@ -74,6 +74,11 @@ public class NavigationController
         LoadCurrentScene(MenuNavigationPath.NavigationPath.currentNode.Value.reloadSceneRequired);
     }
 
+    public static void GoNext()
+    {
+        GoNext(0);
+    }
+
     public static void GoBack(Boolean forceSceneReload)
     {
         MenuNavigationPath.NavigationPath.GoBack();

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Settings;
+using static Settings;
 
 /// <summary>
 /// Making the animal neigh. For most animals neigh looks like opening mouth.

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 public class ObstacleFactory
 {
@@ -423,7 +422,7 @@ public class ObstacleFactory
 
 		for (int i = 0; i < colors.Length; i++)
 		{
-			colorStrings[i] = colors[i].StringFromColor();
+			colorStrings[i] = ColorUtils.StringFromColor(colors[i]);
 		}
 
 		fence.colors = colorStrings;
@@ -437,7 +436,7 @@ public class ObstacleFactory
 		{
 			var materialName = NameForColorAtIndex(i);
 			var value = colors[i];
-			var color = value.ColorFromString();
+			var color = ColorUtils.ColorFromString(value);
 
 			if (!materialLibrary.ContainsKey(materialName))
 			{

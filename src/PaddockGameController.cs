@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CalmsLib.Unity.Navigation;
-using CalmsLib.Unity.Routes;
 
 /// <summary>
 /// Paddock Game Controller.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Settings;
+using static Settings;
 using UnityEngine;
 public class RouteGameObjectFactory
 {

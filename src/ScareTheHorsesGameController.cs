@@ -1,6 +1,3 @@
-using CalmsLib.API;
-using CalmsLib.Unity.Navigation;
-using CalmsLib.Unity.Routes;
 using System.Collections.Generic;
 using UnityEngine;
 

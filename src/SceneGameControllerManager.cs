@@ -1,4 +1,3 @@
-using CalmsLib.Unity.Navigation;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using CalmsLib.Util;
 using System;
 
 /// <summary>

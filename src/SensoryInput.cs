@@ -123,7 +123,7 @@ public class SensoryInput {
 	}
 
 	// in radians
-	public float angleToPointAhead(Vector3 point, bool useGrazePosition) {
+	public float angleToPointAhead(Vector3 point, bool useGrazePosition = false) {
 		float distance;
 		return angleToPointAhead (point, out distance, useGrazePosition);
 	}

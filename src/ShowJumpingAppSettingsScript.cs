@@ -1,5 +1,5 @@
 using UnityEngine;
-using Settings;
+using static Settings;
 
 public class ShowJumpingAppSettingsScript : MenuScriptBase
 {

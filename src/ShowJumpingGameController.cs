@@ -37,7 +37,7 @@ public class ShowJumpingGameController : GameController
 		get {
 			if (courseDesign != null &&
 			    courseDesign.training &&
-			    NavigationController.GameParams.SelectedGameControlsType != GameControlsTypes.Nothing) {
+			    NavigationController.GameParams.SelectedGameControlsType != GameControlsType.Nothing) {
 				return courseDesign.name;
 			} else {
 				return string.Empty;
@@ -62,7 +62,7 @@ public class ShowJumpingGameController : GameController
 			if (PlayerIsTakingSnapshot) return string.Empty;
             if (courseDesignTestMode) {
                 return TextManager.GetText("Course design test mode.\nYou can take screenshots for preview.");
-            } else if (NavigationController.GameParams.SelectedGameControlsType == GameControlsTypes.Nothing) {
+            } else if (NavigationController.GameParams.SelectedGameControlsType == GameControlsType.Nothing) {
 				return TextManager.GetText("Course preview mode.\nTap menu and choose controls to play!");
 			} else {
 				return string.Empty;
@@ -94,7 +94,7 @@ public class ShowJumpingGameController : GameController
 				// it's a score, good or bad
 				string summary = string.Empty;
 			
-				if (NavigationController.GameParams.SelectedGameControlsType != GameControlsTypes.Nothing) {
+				if (NavigationController.GameParams.SelectedGameControlsType != GameControlsType.Nothing) {
 					if (!courseDesign.training) {
 						// Under 2 total points picks a random best greeting, under 10 an ordinary
 						// one, and 10 or more gets none. RoundToInt over Count - 1 keeps the index
@@ -157,7 +157,7 @@ public class ShowJumpingGameController : GameController
 			if (courseDesign.timeAllowedSeconds < gameTime.PlaySeconds) {
 				// Each started 4 seconds over the allowed time costs 1 point; for example 9
 				// seconds over gives ceil(2.25) = 3.
-				return Mathf.CeilToInt((gameTime.PlaySeconds - courseDesign.timeAllowedSeconds) / (float)4);
+				return Mathf.CeilToInt((float)(gameTime.PlaySeconds - courseDesign.timeAllowedSeconds) / (float)4);
 			} else {
 				return 0;
 			}
@@ -556,7 +556,7 @@ public class ShowJumpingGameController : GameController
 		}
 
 		if (disqualificationReasons.Count == 0 &&
-		    NavigationController.GameParams.SelectedGameControlsType != GameControlsTypes.Nothing) {
+		    NavigationController.GameParams.SelectedGameControlsType != GameControlsType.Nothing) {
 			// Save score
 			ShowJumpingScore score = new ShowJumpingScore();
 			score.animalName = horse.Name;
@@ -574,7 +574,7 @@ public class ShowJumpingGameController : GameController
 			
 			if (courseDesign.timeAllowedSeconds > score.timeSeconds) {
 				// Bonus: up to 1M - 100k = 900k points for time, 5 minutes of the allowed 8 = 3 min = 180 sec left => 18k bonus
-				score.points += Mathf.RoundToInt(100 * (courseDesign.timeAllowedSeconds - score.timeSeconds));
+				score.points += Mathf.RoundToInt((float)(100 * (courseDesign.timeAllowedSeconds - score.timeSeconds)));
 			}
 
 			string courseDesignGUIDString = courseDesign.GUID.ToString();
@@ -614,7 +614,7 @@ public class ShowJumpingGameController : GameController
 	private void AskToRate() {
 		try {
 			if (asked) return;
-			if (NavigationController.GameParams.SelectedGameControlsType == GameControlsTypes.Nothing) return;
+			if (NavigationController.GameParams.SelectedGameControlsType == GameControlsType.Nothing) return;
 			if (courseDesign != null && courseDesign.training) return;
 
 			// ask after a best score or a clean round, but not more than once per version

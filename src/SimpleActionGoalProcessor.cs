@@ -1,4 +1,3 @@
-using Assets.Scripts.MovementActions;
 using UnityEngine;
 
 public enum ActionTypes {
@@ -21,7 +20,10 @@ public enum ActionTypes {
 	Turn,
 	TurnBack,
 	Fall,
-	BodyPose
+	BodyPose,
+	GoBack,
+	GoToPoint,
+	JumpRefuse
 }
 
 public class SimpleActionGoalProcessor : GoalProcessor {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System;
 using System.Xml.Serialization;
-using UnityEngine.UI;
 
 public class SpritePackages {
 	private const int MAX_WAIT = 5000;

@@ -216,7 +216,7 @@ public class TextureAnalytics
 	/// Merge passes run in array order, and each pass works on the previous pass's result. An empty
 	/// array skips merging and yields plain percentages.
 	/// </summary>
-	public static Dictionary<Color, float> ColorPercentages(Dictionary<Color, int> pixelsPerColor, float[] mergeCoefficientsArray)
+	public static Dictionary<Color, float> ColorPercentages(Dictionary<Color, int> pixelsPerColor, params float[] mergeCoefficientsArray)
 	{
 		Dictionary<Color, int> mergedPixelsPerColor = new Dictionary<Color, int>(pixelsPerColor);
 		foreach (float mergeCoefficient in mergeCoefficientsArray)
@@ -246,7 +246,7 @@ public class TextureAnalytics
 
 
 
-	public static Dictionary<BodyPart, Dictionary<Color, float>> ColorPercentages(Dictionary<BodyPart, Dictionary<Color, int>> pixelsPerColorBodyPart, float[] mergeCoefficientsArray)
+	public static Dictionary<BodyPart, Dictionary<Color, float>> ColorPercentages(Dictionary<BodyPart, Dictionary<Color, int>> pixelsPerColorBodyPart, params float[] mergeCoefficientsArray)
 	{
 		Dictionary<BodyPart, Dictionary<Color, float>> result = new Dictionary<BodyPart, Dictionary<Color, float>>();
 		

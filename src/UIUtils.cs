@@ -19,6 +19,7 @@ public class ListItem
 	public float type2Parameter;
 	public string typeParameter = string.Empty;
 	public Texture2D previewTexture;
+	public GameObject previewRenderedGameObject;
 	public ScaleMode previewTextureScaleMode = ScaleMode.ScaleAndCrop;
 	public Texture2D avatarTexture;
 	public Texture2D [] awardTextures;

@@ -1,0 +1,9 @@
+/// <summary>
+/// The names are sound folder and file names.
+/// </summary>
+public enum AnimalSoundTypes {
+	Neigh,
+	StallionNeigh,
+	FoalNeigh,
+	HoofHit
+}

@@ -1,0 +1,5 @@
+public enum AwardTypes {
+	Trophy,
+	Medal,
+	Rosette
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// Breeding looks for "Father" and "Mother" in the names.
+/// </summary>
+public enum BodyPartInheritanceParameter {
+	DonNotCopyBodyParts,
+	CopyFatherManeTail,
+	CopyMotherManeTail,
+	CopyFatherManeTailAndLowerFeetSpots,
+	CopyMotherManeTailAndLowerFeetSpots
+}

@@ -1,0 +1,5 @@
+public enum CameraModes {
+	Pan,
+	Tilt,
+	Zoom
+}

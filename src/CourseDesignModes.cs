@@ -1,0 +1,22 @@
+public enum CourseDesignModes {
+	None,
+	Exit,
+	Save,
+	LoadOrDeleteAutoSave,
+	ShowHelp,
+	ShowErrors,
+	SetCourseType,
+	SetCourseArena,
+	SetCourseScene,
+	SetCourseWidthHeight,
+	SetCourseImagePositionAndScale,
+	SetTerrainMaterial,
+	AddWaypoint,
+	MoveWaypoint,
+	AddDecoration,
+	EditObstacle,
+	EditDecoration,
+	EditWaypointCamera,
+	RulerStart,
+	RulerMeasure
+}

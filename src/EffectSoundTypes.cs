@@ -1,0 +1,11 @@
+/// <summary>
+/// The names are sound file names.
+/// </summary>
+public enum EffectSoundTypes {
+	StartBell,
+	BarHit,
+	BarHitTerrain,
+	Applause,
+	FinishApplause,
+	Disappointment
+}

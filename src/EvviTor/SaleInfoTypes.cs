@@ -1,0 +1,8 @@
+namespace EvviTor
+{
+	public enum SaleInfoTypes
+	{
+		MySales = 0,
+		MyPurchases = 1
+	}
+}

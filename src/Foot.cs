@@ -1,0 +1,6 @@
+public enum Foot {
+	FrontLeft,
+	FrontRight,
+	RearLeft,
+	RearRight
+}

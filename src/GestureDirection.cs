@@ -1,0 +1,12 @@
+/// <summary>
+/// The names make up the pressed control textures' names.
+/// </summary>
+public enum GestureDirection {
+	SpeedAndDirection,
+	Up,
+	UpLeft,
+	UpRight,
+	Down,
+	DownLeft,
+	DownRight
+}

@@ -1,0 +1,6 @@
+public enum GoalStatus {
+	InProgress,
+	Success,
+	Failed,
+	Skipped
+}

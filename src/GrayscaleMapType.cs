@@ -1,0 +1,4 @@
+public enum GrayscaleMapType {
+	Light,
+	Dark
+}

@@ -1,0 +1,7 @@
+public enum HorseColorModifier {
+	None,
+	Bay,
+	Grey,
+	SilverDappleOrFlaxen,
+	Sooty
+}

@@ -1,0 +1,5 @@
+public enum HorseColorType {
+	Chestnut,
+	Black,
+	White
+}

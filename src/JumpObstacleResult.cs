@@ -1,0 +1,6 @@
+public enum JumpObstacleResult {
+	Success,
+	Hit,
+	FrontLegsHit,
+	RearLegsHit
+}

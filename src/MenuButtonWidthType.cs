@@ -1,0 +1,8 @@
+public enum MenuButtonWidthType {
+	Micro,
+	Mini,
+	Short,
+	Normal,
+	Wide,
+	ScreenWide
+}

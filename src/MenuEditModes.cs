@@ -1,0 +1,5 @@
+public enum MenuEditModes {
+	NoEdit,
+	EditButtonVisible,
+	EditOnly
+}

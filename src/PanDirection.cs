@@ -1,0 +1,5 @@
+public enum PanDirection {
+	None,
+	Left,
+	Right
+}

@@ -1,0 +1,6 @@
+public enum RouteEventTypes {
+	Start,
+	Started,
+	Checkpoint,
+	Finished
+}

@@ -1,0 +1,6 @@
+public enum RouteTypes {
+	Mandatory,
+	Auto,
+	Free,
+	FreeForward
+}

@@ -1,0 +1,7 @@
+public enum TouchEvents {
+	None,
+	Began,
+	Moved,
+	Ended,
+	Canceled
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Android native plug-in's gallery picker (no device here): it picks the image that
+// DeviceGallery hands in, and fails when there is none.
+using System;
+using UnityEngine;
+
+public class AndroidCamera : SA_Singleton<AndroidCamera> {
+
+	public event Action<AndroidImagePickResult> OnImagePicked;
+
+	public void GetImageFromGallery() {
+		Texture2D image = DeviceGallery.LoadPickedImage();
+		AndroidImagePickResult result = new AndroidImagePickResult(image, image != null ? DeviceGallery.PickedImagePath : null);
+		if (OnImagePicked != null) {
+			OnImagePicked(result);
+		}
+	}
+}

@@ -1,0 +1,24 @@
+// Stand-in for the Google Play Games sign-in plug-in (a sign-in service, not available here): Activate
+// signs in the local player of this machine, under the account name the system gives.
+using System;
+using UnityEngine;
+using UnityEngine.SocialPlatforms.Impl;
+
+namespace GooglePlayGames {
+
+	public class PlayGamesPlatform {
+
+		public static bool DebugLogEnabled;
+
+		public static void Activate() {
+			LocalUser user = new LocalUser();
+			user.id = "local-" + Environment.UserName;
+			user.userName = Environment.UserName;
+			user.authenticated = true;
+			Social.localUser = user;
+			if (DebugLogEnabled) {
+				Debug.Log("Signed in as " + user.userName);
+			}
+		}
+	}
+}

@@ -1,0 +1,45 @@
+// Stand-in for Unity's KeyCode (engine not available here): the keys the game reads, with Unity's values.
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		Space = 32,
+		Alpha0 = 48,
+		Alpha1 = 49,
+		Alpha2 = 50,
+		Alpha3 = 51,
+		Alpha4 = 52,
+		Alpha5 = 53,
+		Alpha6 = 54,
+		Alpha7 = 55,
+		A = 97,
+		B = 98,
+		C = 99,
+		D = 100,
+		E = 101,
+		G = 103,
+		H = 104,
+		I = 105,
+		J = 106,
+		K = 107,
+		L = 108,
+		O = 111,
+		P = 112,
+		R = 114,
+		S = 115,
+		T = 116,
+		W = 119,
+		X = 120,
+		Z = 122,
+		UpArrow = 273,
+		DownArrow = 274,
+		RightArrow = 275,
+		LeftArrow = 276,
+		RightShift = 303,
+		LeftShift = 304,
+		RightControl = 305,
+		LeftControl = 306,
+		RightAlt = 307,
+		LeftAlt = 308
+	}
+}

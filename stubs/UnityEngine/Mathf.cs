@@ -1,0 +1,96 @@
+// Stand-in for Unity's Mathf (engine not available here): the float helpers the game calls, with Unity's rounding and clamping.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static readonly float Epsilon = float.Epsilon;
+
+		public static float Sin(float f) { return (float)Math.Sin(f); }
+		public static float Cos(float f) { return (float)Math.Cos(f); }
+		public static float Tan(float f) { return (float)Math.Tan(f); }
+		public static float Asin(float f) { return (float)Math.Asin(f); }
+		public static float Acos(float f) { return (float)Math.Acos(f); }
+		public static float Atan(float f) { return (float)Math.Atan(f); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
+		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Abs(float f) { return Math.Abs(f); }
+		public static int Abs(int value) { return Math.Abs(value); }
+		public static float Min(float a, float b) { return a < b ? a : b; }
+		public static int Min(int a, int b) { return a < b ? a : b; }
+		public static float Max(float a, float b) { return a > b ? a : b; }
+		public static int Max(int a, int b) { return a > b ? a : b; }
+
+		public static float Min(params float[] values)
+		{
+			if (values.Length == 0)
+				return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++)
+				if (values[i] < m)
+					m = values[i];
+			return m;
+		}
+
+		public static float Max(params float[] values)
+		{
+			if (values.Length == 0)
+				return 0f;
+			float m = values[0];
+			for (int i = 1; i < values.Length; i++)
+				if (values[i] > m)
+					m = values[i];
+			return m;
+		}
+
+		public static float Floor(float f) { return (float)Math.Floor(f); }
+		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		// Math.Round rounds halves to even, as Unity's does.
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
+		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
+
+		public static float Clamp(float value, float min, float max)
+		{
+			if (value < min)
+				value = min;
+			else if (value > max)
+				value = max;
+			return value;
+		}
+
+		public static int Clamp(int value, int min, int max)
+		{
+			if (value < min)
+				value = min;
+			else if (value > max)
+				value = max;
+			return value;
+		}
+
+		public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
+		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
+
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = Repeat(b - a, 360f);
+			if (delta > 180f)
+				delta -= 360f;
+			return a + delta * Clamp01(t);
+		}
+
+		// Formats as Unity's ToString does: invariant, and no sign on a value that rounds to zero.
+		internal static string Format(float f, string format)
+		{
+			string s = f.ToString(format, CultureInfo.InvariantCulture);
+			return s[0] == '-' && s.Trim('-', '0', '.') == "" ? s.Substring(1) : s;
+		}
+	}
+}

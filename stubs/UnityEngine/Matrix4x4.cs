@@ -1,0 +1,130 @@
+// Stand-in for Unity's Matrix4x4 (engine not available here): column-vector 4x4 matrix (m<row><column>), TRS, products and inverse.
+namespace UnityEngine
+{
+	public struct Matrix4x4
+	{
+		public float m00, m01, m02, m03;
+		public float m10, m11, m12, m13;
+		public float m20, m21, m22, m23;
+		public float m30, m31, m32, m33;
+
+		public static Matrix4x4 identity
+		{
+			get
+			{
+				Matrix4x4 m = new Matrix4x4();
+				m.m00 = m.m11 = m.m22 = m.m33 = 1f;
+				return m;
+			}
+		}
+
+		public float this[int row, int column]
+		{
+			get { return this[row + column * 4]; }
+			set { this[row + column * 4] = value; }
+		}
+
+		/// <summary>Column-major index, as Unity's.</summary>
+		public float this[int index]
+		{
+			get
+			{
+				switch (index)
+				{
+					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
+					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
+					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
+					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
+					default: throw new System.IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+			set
+			{
+				switch (index)
+				{
+					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
+					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
+					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
+					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
+					default: throw new System.IndexOutOfRangeException("Invalid matrix index!");
+				}
+			}
+		}
+
+		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			Vector3 c0 = q * new Vector3(s.x, 0f, 0f), c1 = q * new Vector3(0f, s.y, 0f), c2 = q * new Vector3(0f, 0f, s.z);
+			m.m00 = c0.x; m.m10 = c0.y; m.m20 = c0.z;
+			m.m01 = c1.x; m.m11 = c1.y; m.m21 = c1.z;
+			m.m02 = c2.x; m.m12 = c2.y; m.m22 = c2.z;
+			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
+			m.m33 = 1f;
+			return m;
+		}
+
+		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
+
+		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
+		{
+			Matrix4x4 m = new Matrix4x4();
+			for (int r = 0; r < 4; r++)
+				for (int c = 0; c < 4; c++)
+					m[r, c] = lhs[r, 0] * rhs[0, c] + lhs[r, 1] * rhs[1, c] + lhs[r, 2] * rhs[2, c] + lhs[r, 3] * rhs[3, c];
+			return m;
+		}
+
+		public Vector3 MultiplyPoint(Vector3 v)
+		{
+			Vector3 p = MultiplyPoint3x4(v);
+			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
+			return p / w;
+		}
+
+		public Vector3 MultiplyPoint3x4(Vector3 v)
+		{
+			return MultiplyVector(v) + new Vector3(m03, m13, m23);
+		}
+
+		public Vector3 MultiplyVector(Vector3 v)
+		{
+			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
+		}
+
+		/// <summary>General inverse by cofactors; a singular matrix gives zero, as Unity's.</summary>
+		public Matrix4x4 inverse
+		{
+			get
+			{
+				float[] a = new float[16], inv = new float[16];
+				for (int i = 0; i < 16; i++)
+					a[i] = this[i / 4, i % 4];
+				for (int i = 0; i < 16; i++)
+				{
+					int r = i / 4, c = i % 4;
+					// inv[r][c] = cofactor(c, r) / det
+					inv[i] = Cofactor(a, c, r);
+				}
+				float det = a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
+				Matrix4x4 m = new Matrix4x4();
+				if (det == 0f)
+					return m;
+				for (int i = 0; i < 16; i++)
+					m[i / 4, i % 4] = inv[i] / det;
+				return m;
+			}
+		}
+
+		static float Cofactor(float[] a, int row, int col)
+		{
+			float[] s = new float[9];
+			int k = 0;
+			for (int r = 0; r < 4; r++)
+				for (int c = 0; c < 4; c++)
+					if (r != row && c != col)
+						s[k++] = a[r * 4 + c];
+			float minor = s[0] * (s[4] * s[8] - s[5] * s[7]) - s[1] * (s[3] * s[8] - s[5] * s[6]) + s[2] * (s[3] * s[7] - s[4] * s[6]);
+			return ((row + col) & 1) == 0 ? minor : -minor;
+		}
+	}
+}

@@ -1,0 +1,85 @@
+// Stand-in for Unity's Rect (engine not available here): x/y/width/height with Unity's min/max setters and half-open Contains.
+namespace UnityEngine
+{
+	public struct Rect
+	{
+		float m_XMin;
+		float m_YMin;
+		float m_Width;
+		float m_Height;
+
+		public Rect(float x, float y, float width, float height)
+		{
+			m_XMin = x;
+			m_YMin = y;
+			m_Width = width;
+			m_Height = height;
+		}
+
+		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y)
+		{
+		}
+
+		public float x { get { return m_XMin; } set { m_XMin = value; } }
+		public float y { get { return m_YMin; } set { m_YMin = value; } }
+		public float width { get { return m_Width; } set { m_Width = value; } }
+		public float height { get { return m_Height; } set { m_Height = value; } }
+
+		public Vector2 position
+		{
+			get { return new Vector2(m_XMin, m_YMin); }
+			set { m_XMin = value.x; m_YMin = value.y; }
+		}
+
+		public Vector2 size
+		{
+			get { return new Vector2(m_Width, m_Height); }
+			set { m_Width = value.x; m_Height = value.y; }
+		}
+
+		public Vector2 center
+		{
+			get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); }
+			set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
+		}
+
+		public float xMin
+		{
+			get { return m_XMin; }
+			set { float max = xMax; m_XMin = value; m_Width = max - m_XMin; }
+		}
+
+		public float yMin
+		{
+			get { return m_YMin; }
+			set { float max = yMax; m_YMin = value; m_Height = max - m_YMin; }
+		}
+
+		public float xMax { get { return m_XMin + m_Width; } set { m_Width = value - m_XMin; } }
+		public float yMax { get { return m_YMin + m_Height; } set { m_Height = value - m_YMin; } }
+
+		public bool Contains(Vector2 point)
+		{
+			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+		}
+
+		public static bool operator ==(Rect lhs, Rect rhs)
+		{
+			return lhs.m_XMin == rhs.m_XMin && lhs.m_YMin == rhs.m_YMin && lhs.m_Width == rhs.m_Width && lhs.m_Height == rhs.m_Height;
+		}
+
+		public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
+
+		public override bool Equals(object other)
+		{
+			return other is Rect r && m_XMin.Equals(r.m_XMin) && m_YMin.Equals(r.m_YMin) && m_Width.Equals(r.m_Width) && m_Height.Equals(r.m_Height);
+		}
+
+		public override int GetHashCode() { return m_XMin.GetHashCode() ^ (m_Width.GetHashCode() << 2) ^ (m_YMin.GetHashCode() >> 2) ^ (m_Height.GetHashCode() >> 1); }
+
+		public override string ToString()
+		{
+			return "(x:" + Mathf.Format(x, "F2") + ", y:" + Mathf.Format(y, "F2") + ", width:" + Mathf.Format(width, "F2") + ", height:" + Mathf.Format(height, "F2") + ")";
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's RigidbodyInterpolation (engine not available here).
+namespace UnityEngine
+{
+	public enum RigidbodyInterpolation
+	{
+		None = 0,
+		Interpolate = 1,
+		Extrapolate = 2
+	}
+}

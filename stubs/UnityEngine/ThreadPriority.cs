@@ -1,0 +1,11 @@
+// Stand-in for Unity's ThreadPriority (engine not available here): the priority a WWW request is given; it changes nothing here.
+namespace UnityEngine
+{
+	public enum ThreadPriority
+	{
+		Low = 0,
+		BelowNormal = 1,
+		Normal = 2,
+		High = 4
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's UnityException (engine not available here).
+using System;
+
+namespace UnityEngine
+{
+	public class UnityException : SystemException
+	{
+		public UnityException(string message) : base(message) { }
+	}
+}
