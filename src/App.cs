@@ -11,10 +11,10 @@ public class App {
 
 	
 	/// <summary>
-	/// Never assigned in the shown code, so it stays false and the app reports itself as Show
-	/// Jumping unless breeding is set.
+	/// Set by the start for the 3D app; while false the app reports itself as Show Jumping unless
+	/// breeding is set.
 	/// </summary>
-	private static bool jumpyhorse;
+	public static bool jumpyhorse;
 	public static bool breeding;
 	
 	public static bool IsShowJumping {

@@ -406,7 +406,7 @@ public class CreateCompetitionMenuScript : MenuScriptBase
 				
 				// The first enum value gets no button, since index + 1 is used. For example, 5
 				// values give 4 buttons in 2 rows of 2. Rows are drawn from the last one upward.
-				GameControlsType[] gameControlsTypes = (GameControlsType[])Enum.GetValues(typeof(GameControlsType));
+				GameControlsType[] gameControlsTypes = Array.FindAll((GameControlsType[])Enum.GetValues(typeof(GameControlsType)), t => t < GameControlsType.Nothing);
 				int buttonsPerRow = 2;
 				int numRows = Mathf.CeilToInt((gameControlsTypes.Length - 1) / (1.0f * buttonsPerRow));
 				for (var j = numRows - 1; j >= 0; j--)

@@ -32,7 +32,7 @@ public class GameControlsMenuScript : MenuScriptBase {
 			float y = 0.774f;
 			
 			foreach(GameControlsType gameControlsType in Enum.GetValues(typeof(GameControlsType))) {
-				if(gameControlsType == GameControlsType.SpeedControls) {
+				if(gameControlsType >= GameControlsType.SpeedControls) {
 					continue;
 				}
 				if(ShowMenuButton(x, y, MenuButtonWidthType.Short, TextManager.GetText(GameControlsUtils.GetTitleString(gameControlsType)), NavigationController.GameParams.SelectedGameControlsType == gameControlsType)) {

@@ -57,6 +57,7 @@ public static class SerializationUtils
 	public static bool Serialize(object obj, string path)
 	{
 		try {
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
 			File.WriteAllBytes(path, Serialize(obj));
 			return true;
 		} catch (Exception e) {

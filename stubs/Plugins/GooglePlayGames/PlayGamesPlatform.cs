@@ -1,5 +1,6 @@
 // Stand-in for the Google Play Games sign-in plug-in (a sign-in service, not available here): Activate
-// signs in the local player of this machine, under the account name the system gives.
+// makes the local player of this machine, under the account name the system gives, the social local
+// user; its Authenticate signs it in.
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms.Impl;
@@ -14,10 +15,9 @@ namespace GooglePlayGames {
 			LocalUser user = new LocalUser();
 			user.id = "local-" + Environment.UserName;
 			user.userName = Environment.UserName;
-			user.authenticated = true;
 			Social.localUser = user;
 			if (DebugLogEnabled) {
-				Debug.Log("Signed in as " + user.userName);
+				Debug.Log("Activated for " + user.userName);
 			}
 		}
 	}

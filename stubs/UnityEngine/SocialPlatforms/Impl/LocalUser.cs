@@ -1,5 +1,5 @@
-// Stand-in for Unity's local user (engine not available here): a plain signed-out user; the sign-in plug-in stand-in
-// sets it signed in. Authenticate answers with the current state.
+// Stand-in for Unity's local user (engine not available here): a plain signed-out user without an id; the sign-in
+// plug-in stand-in gives one. Authenticate signs in a user that has an id.
 using System;
 
 namespace UnityEngine.SocialPlatforms.Impl
@@ -18,6 +18,7 @@ namespace UnityEngine.SocialPlatforms.Impl
 
 		public void Authenticate(Action<bool> callback)
 		{
+			authenticated = !string.IsNullOrEmpty(id);
 			if (callback != null)
 				callback(authenticated);
 		}

@@ -1,0 +1,108 @@
+// The start's console: play <show-jumping|breeding|3d> [--data DIR] [--server URL] [--platform NAME], then
+// commands from standard input, one a line, with frames run between them (see the README's "Start").
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	// Frames run after the start and after each input: the input lands on the next frame, and the menus
+	// need a few more to add and draw the next screen.
+	const int Step = 5;
+
+	public static int Main(string[] args)
+	{
+		var options = new Dictionary<string, string> { ["--data"] = "data", ["--server"] = null, ["--platform"] = "WindowsPlayer" };
+		string app = null;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (options.ContainsKey(args[i]) && i + 1 < args.Length)
+				options[args[i]] = args[++i];
+			else if (app == null)
+				app = args[i];
+			else
+				app = "?";
+		}
+		try
+		{
+			Play.Start(app, options["--data"], options["--server"], options["--platform"]);
+		}
+		catch (ArgumentException e)
+		{
+			Console.Error.WriteLine(e.Message);
+			Console.Error.WriteLine("usage: play <show-jumping|breeding|3d> [--data DIR] [--server URL] [--platform NAME]");
+			return 2;
+		}
+		PlayerLoop.RunFrames(Step);
+		string line;
+		while ((line = Console.ReadLine()) != null && Command(line.Trim()))
+		{
+		}
+		PlayerLoop.Quit();
+		return 0;
+	}
+
+	// Runs one command; false for quit.
+	static bool Command(string line)
+	{
+		string[] words = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return true;
+		string rest = line.Substring(words[0].Length).Trim();
+		int n;
+		float x, y;
+		KeyCode key;
+		switch (words[0])
+		{
+			case "quit":
+				return false;
+			case "screen":
+				IList<GUIRecorder.Control> controls = GUIRecorder.Controls;
+				for (int i = 0; i < controls.Count; i++)
+					Console.WriteLine(i + ": " + controls[i]);
+				return true;
+			case "frames":
+				if (!int.TryParse(rest, out n))
+					break;
+				PlayerLoop.RunFrames(n);
+				return true;
+			case "click":
+				if (rest.Length == 0)
+					break;
+				if (!(int.TryParse(rest, out n) ? GUIRecorder.ClickNext(n) : GUIRecorder.ClickNext(rest)))
+					return NoSuchControl(rest);
+				PlayerLoop.RunFrames(Step);
+				return true;
+			case "type":
+				if (words.Length < 2 || !int.TryParse(words[1], out n))
+					break;
+				if (!GUIRecorder.TypeNext(n, words.Length > 2 ? words[2] : string.Empty))
+					return NoSuchControl(words[1]);
+				PlayerLoop.RunFrames(Step);
+				return true;
+			case "tap":
+				if (words.Length < 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ||
+					!float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
+					break;
+				Input.SimulateTouch(new Vector2(x, y));
+				PlayerLoop.RunFrames(Step);
+				return true;
+			case "key":
+				if (!Enum.TryParse(rest, true, out key))
+					break;
+				Input.SimulateKey(key);
+				GUIRecorder.KeyNext(key);
+				PlayerLoop.RunFrames(Step);
+				return true;
+		}
+		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, key NAME, frames N, quit)");
+		return true;
+	}
+
+	static bool NoSuchControl(string which)
+	{
+		Console.WriteLine("no such control: " + which);
+		return true;
+	}
+}
