@@ -34,7 +34,7 @@ public static class Program
 			Console.Error.WriteLine("usage: play <show-jumping|breeding|3d> [--data DIR] [--server URL] [--platform NAME]");
 			return 2;
 		}
-		PlayerLoop.RunFrames(Step);
+		Run(Step);
 		string line;
 		while ((line = Console.ReadLine()) != null && Command(line.Trim()))
 		{
@@ -65,39 +65,49 @@ public static class Program
 			case "frames":
 				if (!int.TryParse(rest, out n))
 					break;
-				PlayerLoop.RunFrames(n);
+				Run(n);
 				return true;
 			case "click":
 				if (rest.Length == 0)
 					break;
 				if (!(int.TryParse(rest, out n) ? GUIRecorder.ClickNext(n) : GUIRecorder.ClickNext(rest)))
 					return NoSuchControl(rest);
-				PlayerLoop.RunFrames(Step);
+				Run(Step);
 				return true;
 			case "type":
 				if (words.Length < 2 || !int.TryParse(words[1], out n))
 					break;
-				if (!GUIRecorder.TypeNext(n, words.Length > 2 ? words[2] : string.Empty))
+				if (!GUIRecorder.TypeNext(n, rest.Substring(words[1].Length).Trim()))
 					return NoSuchControl(words[1]);
-				PlayerLoop.RunFrames(Step);
+				Run(Step);
 				return true;
 			case "tap":
 				if (words.Length < 3 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out x) ||
 					!float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out y))
 					break;
 				Input.SimulateTouch(new Vector2(x, y));
-				PlayerLoop.RunFrames(Step);
+				Run(Step);
 				return true;
 			case "key":
 				if (!Enum.TryParse(rest, true, out key))
 					break;
 				Input.SimulateKey(key);
 				GUIRecorder.KeyNext(key);
-				PlayerLoop.RunFrames(Step);
+				Run(Step);
 				return true;
 		}
 		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, key NAME, frames N, quit)");
 		return true;
+	}
+
+	// Frames take real time, as on a device, so that web requests can answer while they run.
+	static void Run(int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			PlayerLoop.RunFrame();
+			System.Threading.Thread.Sleep(10);
+		}
 	}
 
 	static bool NoSuchControl(string which)

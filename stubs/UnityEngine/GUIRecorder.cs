@@ -99,7 +99,7 @@ namespace UnityEngine
 			foreach (StringComparison comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
 			{
 				for (int i = 0; i < last.Count; i++)
-					if (IsButton(last[i]) && string.Equals(last[i].Text, text, comparison))
+					if (IsButton(last[i]) && string.Equals(last[i].Text?.Trim(), text, comparison))
 						return ClickNext(i);
 				for (int i = 0; i < last.Count; i++)
 					if (IsButton(last[i]) && NameMatches(last[i].TextureName, text, comparison))
