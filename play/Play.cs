@@ -18,7 +18,7 @@ public static class Play
 	{
 		(EveryScene, "Main Camera", new[] { typeof(Camera), typeof(ZoomAndPanScene), typeof(TakeSnapshotScript) }),
 		(EveryScene, "Lights/Directional light", new[] { typeof(Light) }),
-		(EveryScene, "Terrain", new[] { typeof(Terrain) }),
+		(EveryScene, "Terrain", new[] { typeof(Terrain), typeof(TerrainCollider) }),
 		(EveryScene, "Terrain/PaintCenter", None),
 		(EveryScene, "Terrain/BigPaddockCenter", None),
 		(EveryScene, "Terrain/AerialViewCenter", None),

@@ -1,9 +1,9 @@
 // Stand-in for Unity's Resources (engine not available here): loads files under Root (the Resources folder next
 // to the program). A file's resource path is its path minus its last extension ("X.csv" is "X", "X.png.bytes"
 // is "X.png"), and a path given with its extension is found too. Images (.png, .jpg) load as Texture2D,
-// everything else as TextAsset. Missing art is a blank placeholder named after its path (an animal or tack model
-// is an empty model with an Animator); a missing prefab, text or anything else is null, as in Unity. An untyped
-// Load takes the type its caller casts the result to.
+// everything else as TextAsset. Missing art is a blank placeholder named after its path (an animal, tack, arena,
+// fence or waypoint model is an empty model with an Animator, the last three also with a MeshRenderer); a missing
+// prefab, text or anything else is null, as in Unity. An untyped Load takes the type its caller casts the result to.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -113,11 +113,15 @@ namespace UnityEngine
 
 		static Object Placeholder(string path, Type type)
 		{
-			// A missing animal or tack model is an empty model with an Animator, kept out of the scene as a prefab is.
-			if ((type == null || type == typeof(Object) || type == typeof(GameObject)) && (path.StartsWith("Animals/") || path.StartsWith("Ammunition/")))
+			// A missing animal, tack, arena, fence or waypoint model is an empty model with an Animator, kept out of the
+			// scene as a prefab is.
+			if ((type == null || type == typeof(Object) || type == typeof(GameObject)) && (path.StartsWith("Animals/") || path.StartsWith("Ammunition/")
+				|| path.StartsWith("Arena/") || path.StartsWith("Obstacles/") || path.StartsWith("Routes/")))
 			{
 				var model = new GameObject(path);
 				model.AddComponent<Animator>();
+				if (!path.StartsWith("Animals/") && !path.StartsWith("Ammunition/"))
+					model.AddComponent<MeshRenderer>();
 				PlayerLoop.objects.Remove(model);
 				return model;
 			}

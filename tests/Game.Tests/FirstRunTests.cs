@@ -1,32 +1,20 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 [Collection("Engine")]
 public class FirstRunTests : IDisposable
 {
-	// A first run: the game's once-a-process statics (the startup flag, the cached settings) are cleared, the app
-	// starts in a new data folder, and frames run until the main menu's buttons show.
 	static void FirstRun(string app, string shows)
 	{
-		typeof(ShowJumpingMainMenuScript).GetField("runOnceAtGameStartup", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
-		foreach (FieldInfo field in typeof(Settings).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
-			field.SetValue(null, null);
-		Play.Start(app, Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
-		MenuNavigationPath.NavigationPath = App.IsBreeding ? MenuNavigationPath.CreateBreedingNavigationPath()
-			: (MenuNavigationPath)typeof(MenuNavigationPath).GetMethod("CreateShowJumpingNavigationPath", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-		for (int i = 0; i < 400 && !GUIRecorder.Controls.Any(c => c.Text == shows); i++)
-			PlayerLoop.RunFrame();
-		Assert.Contains(GUIRecorder.Controls, c => c.Text == shows);
+		Engine.StartApp(app);
+		Assert.True(Engine.RunUntilShown(shows, 400));
 	}
 
 	public void Dispose()
 	{
-		App.breeding = false;
-		MenuNavigationPath.NavigationPath = (MenuNavigationPath)typeof(MenuNavigationPath).GetMethod("CreateShowJumpingNavigationPath", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		Engine.StopApp();
 	}
 
 	[Fact]
