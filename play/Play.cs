@@ -2,27 +2,46 @@
 // stand-in, and on every scene load creates the objects that the game's own code finds in that scene by name
 // (GameObject.Find) or by type (FindObjectOfType, GetComponent on Camera.main or on Game).
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class Play
 {
-	const string EveryScene = "", FarmScene = "farm";
+	const string EveryScene = "", FarmScene = "farm", BarnScene = "barn", PaddockScene = "paddock";
 	static readonly Type[] None = new Type[0];
 
-	// Scene (EveryScene = all but BlankScene, FarmScene = the Breeding farm scenes, or a name) → object path →
-	// components.
+	// Scene (EveryScene = all but BlankScene, FarmScene = the Breeding farm scenes, BarnScene = those with barns,
+	// PaddockScene = the Show Jumping breed paddocks, or a name) → object path → components. A path may stand for
+	// several (Paths).
 	// Created in this order: the camera first, since the farm script reads Camera.main when it is added.
 	static readonly (string scene, string path, Type[] components)[] SceneObjects =
 	{
 		(EveryScene, "Main Camera", new[] { typeof(Camera), typeof(ZoomAndPanScene), typeof(TakeSnapshotScript) }),
+		(FarmScene, "Main Camera", new[] { typeof(SkyboxManagerScript) }),
+		(PaddockScene, "Main Camera", new[] { typeof(PickAnimal) }),
 		(EveryScene, "Lights/Directional light", new[] { typeof(Light) }),
+		("BreedingMainMenuScene", "Lights/DL1", new[] { typeof(Light) }),
+		("BreedingMainMenuScene", "Lights/DL2", new[] { typeof(Light) }),
+		("BreedingMainMenuScene", "Lights/DL3", new[] { typeof(Light) }),
+		("BreedingMainMenuScene", "Lights/Point light", new[] { typeof(Light) }),
+		("MainMenu", "Lights/DL1", new[] { typeof(Light) }),
+		("MainMenu", "Lights/DL2", new[] { typeof(Light) }),
+		("MainMenu", "Lights/DL3", new[] { typeof(Light) }),
+		("MainMenu", "Lights/Point light", new[] { typeof(Light) }),
 		(EveryScene, "Terrain", new[] { typeof(Terrain), typeof(TerrainCollider) }),
 		(EveryScene, "Terrain/PaintCenter", None),
 		(EveryScene, "Terrain/BigPaddockCenter", None),
 		(EveryScene, "Terrain/AerialViewCenter", None),
 		(FarmScene, "Terrain/BigPaddockCenter/Center", None),
+		(FarmScene, "{paddock}", None),
+		(BarnScene, "Barn/Stall#Center", None),
+		(BarnScene, "Barn/Stall#Door", None),
+		(BarnScene, "Barn/Stall#DoorExt", None),
+		(BarnScene, "Barn/SmallPaddock#Center", None),
 		(EveryScene, "Animal Herds", new[] { typeof(HerdFactory) }),
 		(EveryScene, "Animal Herds/Horses", None),
 		(EveryScene, "Animal Herds/Wolves", None),
@@ -34,9 +53,26 @@ public static class Play
 		("Jumping", "CourseDesignImagePlane", new[] { typeof(MeshRenderer) }),
 		("Jumping", "SelectionLight", new[] { typeof(Light) }),
 		("Jumping", "SelectionLight/SelectionMarker", None),
+		("MaresAndStallionsBarnPaddock", "BreedingPaddock", None),
+		("LungingPaddock", "Routes/LungingRoute", new[] { typeof(Route) }),
+		("LungingPaddock", "Routes/LungingRoute/Waypoint#", new[] { typeof(WaypointScript) }),
 		(EveryScene, "Game", None),
 		(FarmScene, "Game", new[] { typeof(GrowthManagerScript), typeof(ParticleSystem), typeof(BreedingBrowseBarnAndPaddockScript) }),
 		(EveryScene, "Menu", new[] { typeof(NavigationControllerScript) }),
+	};
+
+	// The farm script's settings that each farm scene made in the editor: scene → field → value (a bool, or the path
+	// of an object above for a GameObject or Transform; "{paddock}" gives each paddock for a Transform[]).
+	static readonly (string scene, string field, object value)[] FarmSettings =
+	{
+		("MaresAndStallionsBarnPaddock", "breedingPaddock", "BreedingPaddock"),
+		("LungingPaddock", "lungingEnabledOnPaddock", true),
+		("LungingPaddock", "lungingRoute", "Routes/LungingRoute"),
+		("RoundPenPaddock", "roundPenEnabledOnPaddock", true),
+		("HydrotherapyPaddock", "hydrotherapyEnabledOnPaddock", true),
+		("LungingPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
+		("RoundPenPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
+		("HydrotherapyPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
 	};
 
 	static bool hooked;
@@ -50,7 +86,11 @@ public static class Play
 		if (!App.breeding && !App.jumpyhorse && app != "show-jumping")
 			throw new ArgumentException("unknown app: " + app);
 		Application.persistentDataPath = Directory.CreateDirectory(data).FullName;
+		// The user's folders are the data folder's: the desktop game saves its photos to the user's Pictures.
+		Environment.SetEnvironmentVariable("HOME", Application.persistentDataPath);
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Pictures"));
 		Application.platform = (RuntimePlatform)Enum.Parse(typeof(RuntimePlatform), platform, true);
+		SystemInfo.deviceType = Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer ? DeviceType.Handheld : DeviceType.Desktop;
 		if (server != null)
 			ApiClient.ServerUrl = server;
 		if (!hooked)
@@ -70,16 +110,47 @@ public static class Play
 		if (sceneName == "BlankScene")
 			return;
 		bool farm = BreedingSceneNames.SceneIndex(sceneName) >= 0;
+		bool barn = BreedingSceneNames.BarnNamesInScene(sceneName).Count > 0;
+		bool paddock = BuiltInSpritePackages.ShowJumpingPaddockSceneNames.Contains(sceneName);
 		foreach (var row in SceneObjects)
 		{
-			if (row.scene != EveryScene && row.scene != sceneName && !(row.scene == FarmScene && farm))
+			if (row.scene != EveryScene && row.scene != sceneName && !(row.scene == FarmScene && farm) && !(row.scene == BarnScene && barn)
+				&& !(row.scene == PaddockScene && paddock))
 				continue;
-			GameObject go = GameObject.Find(row.path) ?? MakePath(row.path);
-			foreach (Type type in row.components)
-				go.AddComponent(type);
-			if (go.GetComponent<Camera>() != null)
-				go.tag = "MainCamera";
+			foreach (string path in Paths(row.path, sceneName))
+			{
+				GameObject go = GameObject.Find(path) ?? MakePath(path);
+				foreach (Type type in row.components)
+					go.AddComponent(type);
+				if (go.GetComponent<Camera>() != null)
+					go.tag = "MainCamera";
+				if (path.Contains("Door"))
+					go.tag = "Door";
+			}
 		}
+		BreedingBrowseBarnAndPaddockScript farmScript = farm ? GameObject.Find("Game").GetComponent<BreedingBrowseBarnAndPaddockScript>() : null;
+		foreach (var setting in FarmSettings.Where(s => s.scene == sceneName))
+		{
+			FieldInfo field = farmScript.GetType().GetField(setting.field);
+			object value = setting.value;
+			if (value is string path)
+			{
+				Transform[] objects = Paths(path, sceneName).Select(p => GameObject.Find(p).transform).ToArray();
+				value = field.FieldType == typeof(Transform[]) ? objects : field.FieldType == typeof(Transform) ? objects[0] : objects[0].gameObject;
+			}
+			field.SetValue(farmScript, value);
+		}
+	}
+
+	// {paddock}: each paddock of the farm scene (BreedingSceneNames); #: each stall of the barn the farm script
+	// looks up when the scene names none ("Barn", numStallsPerBarn = 9), or 9 waypoints of a route.
+	static IEnumerable<string> Paths(string path, string sceneName)
+	{
+		if (path == "{paddock}")
+			return BreedingSceneNames.PaddockNamesInScene(sceneName);
+		if (path.Contains("#"))
+			return Enumerable.Range(1, 9).Select(n => path.Replace("#", n.ToString()));
+		return new[] { path };
 	}
 
 	static GameObject MakePath(string path)

@@ -1,5 +1,6 @@
 // Stand-in for the Android native plug-in's billing client (the store is not available here).
 using System.Collections.Generic;
+using UnityEngine;
 
 public class AndroidBillingClient {
 
@@ -43,11 +44,8 @@ public class AndroidBillingClient {
 	}
 
 	public void Purchase(string sku) {
-		if (!approvePurchases) {
-			AndroidInAppPurchaseManager.RaiseProductPurchased(new BillingResult(RESULT_BILLING_UNAVAILABLE, "Billing is not available: the purchase was not paid.", null));
-			return;
-		}
-		BillingPurchase purchase = new BillingPurchase(sku);
-		AndroidInAppPurchaseManager.RaiseProductPurchased(new BillingResult(RESULT_OK, "Purchase successful.", purchase));
+		StoreDialog dialog = new GameObject("StoreDialog").AddComponent<StoreDialog>();
+		dialog.result = approvePurchases ? new BillingResult(RESULT_OK, "Purchase successful.", new BillingPurchase(sku))
+			: new BillingResult(RESULT_BILLING_UNAVAILABLE, "Billing is not available: the purchase was not paid.", null);
 	}
 }

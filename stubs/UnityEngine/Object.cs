@@ -74,11 +74,17 @@ namespace UnityEngine
 			obj.dying = true;
 			if (go != null)
 			{
-				foreach (Component comp in go.components.ToArray())
-					if (!(comp is Transform))
-						DestroyImmediate(comp);
+				// Every script hears OnDestroy while its siblings are still there, as in Unity.
+				Component[] comps = go.components.FindAll(comp => !(comp is Transform)).ToArray();
+				foreach (Component comp in comps)
+					SendDestroyMessages(comp);
 				foreach (Transform child in go.transform.children.ToArray())
 					DestroyImmediate(child.gameObject);
+				foreach (Component comp in comps)
+				{
+					go.components.Remove(comp);
+					comp.destroyed = true;
+				}
 				Transform parent = go.transform.parentTransform;
 				if (parent != null)
 					parent.children.Remove(go.transform);
@@ -87,16 +93,22 @@ namespace UnityEngine
 			}
 			else if (c != null)
 			{
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null && mb.awoken)
-				{
-					if (mb.enabled)
-						PlayerLoop.Send(mb, "OnDisable");
-					PlayerLoop.Send(mb, "OnDestroy");
-				}
+				SendDestroyMessages(c);
 				c.go.components.Remove(c);
 			}
 			obj.destroyed = true;
+		}
+
+		static void SendDestroyMessages(Component c)
+		{
+			c.dying = true;
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb != null && mb.awoken)
+			{
+				if (mb.enabled)
+					PlayerLoop.Send(mb, "OnDisable");
+				PlayerLoop.Send(mb, "OnDestroy");
+			}
 		}
 
 		public static void DontDestroyOnLoad(Object target)

@@ -2,7 +2,9 @@
 // to the program). A file's resource path is its path minus its last extension ("X.csv" is "X", "X.png.bytes"
 // is "X.png"), and a path given with its extension is found too. Images (.png, .jpg) load as Texture2D,
 // everything else as TextAsset. Missing art is a blank placeholder named after its path (an animal, tack, arena,
-// fence or waypoint model is an empty model with an Animator, the last three also with a MeshRenderer); a missing
+// fence or waypoint model is an empty model with an Animator, an animal's with a box collider to pick it by and, for a
+// horse or rider, the bones the game reaches for by name, the last three and a halter with a MeshRenderer, a fence part
+// with a unit-box mesh, the waypoint label with a TextMesh); a missing
 // prefab, text or anything else is null, as in Unity. An untyped Load takes the type its caller casts the result to.
 using System;
 using System.Collections.Generic;
@@ -120,8 +122,35 @@ namespace UnityEngine
 			{
 				var model = new GameObject(path);
 				model.AddComponent<Animator>();
-				if (!path.StartsWith("Animals/") && !path.StartsWith("Ammunition/"))
+				if (path.StartsWith("Animals/"))
+					model.AddComponent<BoxCollider>().center = Vector3.up;
+				if (!path.StartsWith("Animals/") && (!path.StartsWith("Ammunition/") || path.Contains("/Halter")))
 					model.AddComponent<MeshRenderer>();
+				// A fence part has a size (a unit box), which a wall's rows of bricks are counted by; a label has its text.
+				if (path.StartsWith("Obstacles/"))
+					model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
+				if (path == "Routes/WaypointLabel")
+					model.AddComponent<TextMesh>();
+				// The parts of the rig the game reaches for by name: a horse's Base, which the rider is mounted on beside the
+				// rider marker, its head and mouth, its neck-to-jaw chain and chest, which photos aim at, and a rider's head and thighs.
+				string[] rig = path.StartsWith("Animals/Horses/") ? new[] { "Armature/Root/Base/RiderPlaceholder", "G_Chelust/G_Chelust_1",
+					"Armature/Root/Base/Grab1/Vrat7/Vrat6/Vrat5/Vrat4/Vrat3/Vrat2/Vrat1/Glava/G_Chelust", "Armature/Root/Base/Grab1/Holka" }
+					: path.StartsWith("Animals/Humans/") ? new[] { "head", "lThigh", "rThigh" } : new string[0];
+				foreach (string bones in rig)
+				{
+					Transform parent = model.transform;
+					foreach (string bone in bones.Split('/'))
+					{
+						Transform child = parent.Find(bone);
+						if (child == null)
+						{
+							child = new GameObject(bone).transform;
+							PlayerLoop.objects.Remove(child.gameObject);
+							child.parent = parent;
+						}
+						parent = child;
+					}
+				}
 				PlayerLoop.objects.Remove(model);
 				return model;
 			}

@@ -83,8 +83,9 @@ namespace UnityEngine
 
 		public Transform Find(string name)
 		{
+			// As in Unity, a trailing slash ("Armature/Root/Base/") names the same transform.
 			Transform at = this;
-			foreach (string part in name.Split('/'))
+			foreach (string part in name.Split('/', System.StringSplitOptions.RemoveEmptyEntries))
 			{
 				Transform next = null;
 				foreach (Transform child in at.children)
