@@ -4,8 +4,6 @@ namespace UnityEngine
 {
 	public sealed class Camera : Behaviour
 	{
-		float m_Aspect = -1f;
-
 		public static Camera main
 		{
 			get
@@ -21,12 +19,8 @@ namespace UnityEngine
 		public RenderTexture targetTexture { get; set; }
 		public RenderingPath actualRenderingPath { get { return RenderingPath.Forward; } }
 
-		// The screen's width over height unless set.
-		public float aspect
-		{
-			get { return m_Aspect > 0f ? m_Aspect : Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; }
-			set { m_Aspect = value; }
-		}
+		// The screen's width over height.
+		public float aspect { get { return Screen.height > 0 ? (float)Screen.width / Screen.height : 1f; } }
 
 		// The ray from the camera through the screen point (pixels, origin bottom left), starting on the
 		// near plane.

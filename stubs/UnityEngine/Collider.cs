@@ -34,7 +34,6 @@ namespace UnityEngine
 			hit = new RaycastHit();
 			hit.m_Collider = this;
 			hit.m_Distance = distance;
-			hit.m_Normal = normal;
 			hit.m_Point = origin + direction * distance - normal * radius;
 			hit.m_FaceID = -1;
 			return true;

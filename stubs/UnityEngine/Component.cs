@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		public Component GetComponent(string type) { return go.GetComponent(type); }
 
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 
 		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }

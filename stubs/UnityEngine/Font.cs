@@ -16,7 +16,6 @@ namespace UnityEngine
 				}
 				return m_Material;
 			}
-			set { m_Material = value; }
 		}
 
 		public bool GetCharacterInfo(char ch, out CharacterInfo info)

@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		Normal,
 		Bold,
-		Italic,
-		BoldAndItalic
+		Italic
 	}
 }

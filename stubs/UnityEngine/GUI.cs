@@ -24,7 +24,6 @@ namespace UnityEngine
 					s_Skin = s_DefaultSkin ?? (s_DefaultSkin = ScriptableObject.CreateInstance<GUISkin>());
 				return s_Skin;
 			}
-			set { s_Skin = value; }
 		}
 
 		internal static void ResetState()
@@ -95,11 +94,6 @@ namespace UnityEngine
 		public static bool RepeatButton(Rect position, string text, GUIStyle style)
 		{
 			return GUIRecorder.Record("RepeatButton", position, text, null) != null;
-		}
-
-		public static string TextField(Rect position, string text, int maxLength)
-		{
-			return TextField(position, text, maxLength, skin.textField);
 		}
 
 		public static string TextField(Rect position, string text, GUIStyle style)

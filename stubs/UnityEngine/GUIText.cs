@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Material material
 		{
 			get { return m_Material ?? (m_Material = new Material()); }
-			set { m_Material = value; }
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Matrix4x4 (engine not available here): column-vector 4x4 matrix (m<row><column>), TRS, products and inverse.
+// Stand-in for Unity's Matrix4x4 (engine not available here): column-vector 4x4 matrix (m<row><column>), TRS and products.
 namespace UnityEngine
 {
 	public struct Matrix4x4
@@ -74,57 +74,9 @@ namespace UnityEngine
 			return m;
 		}
 
-		public Vector3 MultiplyPoint(Vector3 v)
-		{
-			Vector3 p = MultiplyPoint3x4(v);
-			float w = m30 * v.x + m31 * v.y + m32 * v.z + m33;
-			return p / w;
-		}
-
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			return MultiplyVector(v) + new Vector3(m03, m13, m23);
-		}
-
 		public Vector3 MultiplyVector(Vector3 v)
 		{
 			return new Vector3(m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		/// <summary>General inverse by cofactors; a singular matrix gives zero, as Unity's.</summary>
-		public Matrix4x4 inverse
-		{
-			get
-			{
-				float[] a = new float[16], inv = new float[16];
-				for (int i = 0; i < 16; i++)
-					a[i] = this[i / 4, i % 4];
-				for (int i = 0; i < 16; i++)
-				{
-					int r = i / 4, c = i % 4;
-					// inv[r][c] = cofactor(c, r) / det
-					inv[i] = Cofactor(a, c, r);
-				}
-				float det = a[0] * inv[0] + a[1] * inv[4] + a[2] * inv[8] + a[3] * inv[12];
-				Matrix4x4 m = new Matrix4x4();
-				if (det == 0f)
-					return m;
-				for (int i = 0; i < 16; i++)
-					m[i / 4, i % 4] = inv[i] / det;
-				return m;
-			}
-		}
-
-		static float Cofactor(float[] a, int row, int col)
-		{
-			float[] s = new float[9];
-			int k = 0;
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					if (r != row && c != col)
-						s[k++] = a[r * 4 + c];
-			float minor = s[0] * (s[4] * s[8] - s[5] * s[7]) - s[1] * (s[3] * s[8] - s[5] * s[6]) + s[2] * (s[3] * s[7] - s[4] * s[6]);
-			return ((row + col) & 1) == 0 ? minor : -minor;
 		}
 	}
 }

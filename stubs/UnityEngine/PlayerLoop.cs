@@ -35,12 +35,6 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadPending();
 		}
 
-		public static void RunFrames(int n)
-		{
-			for (int i = 0; i < n; i++)
-				RunFrame();
-		}
-
 		public static void RunFrame()
 		{
 			FrameCount++;

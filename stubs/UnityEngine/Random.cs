@@ -22,8 +22,5 @@ namespace UnityEngine
 				return min;
 			return min < max ? s_Random.Next(min, max) : s_Random.Next(max + 1, min + 1);
 		}
-
-		/// <summary>min..max, both inclusive.</summary>
-		public static float Range(float min, float max) { return min + (max - min) * value; }
 	}
 }

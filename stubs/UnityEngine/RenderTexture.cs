@@ -3,10 +3,6 @@ namespace UnityEngine
 {
 	public class RenderTexture : Texture
 	{
-		public RenderTexture()
-		{
-		}
-
 		public RenderTexture(int width, int height, int depth)
 		{
 			this.width = width;

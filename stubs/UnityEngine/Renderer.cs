@@ -45,7 +45,6 @@ namespace UnityEngine
 				}
 				return Own(0);
 			}
-			set { sharedMaterial = value; }
 		}
 
 		public Material[] materials

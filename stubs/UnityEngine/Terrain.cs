@@ -1,25 +1,20 @@
 // Stand-in for Unity's Terrain (engine not available here): its TerrainData and height sampling;
-// nothing is drawn. The active terrain is the first enabled one of an active object unless set.
+// nothing is drawn. The active terrain is the first enabled one of an active object.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class Terrain : Behaviour
 	{
-		static Terrain s_Active;
-
 		public TerrainData terrainData { get; set; } = new TerrainData();
 
 		public static Terrain activeTerrain
 		{
 			get
 			{
-				if (s_Active != null)
-					return s_Active;
 				Terrain[] terrains = activeTerrains;
 				return terrains.Length > 0 ? terrains[0] : null;
 			}
-			set { s_Active = value; }
 		}
 
 		public static Terrain[] activeTerrains

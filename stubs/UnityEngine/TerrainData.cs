@@ -8,11 +8,7 @@ namespace UnityEngine
 
 		public Vector3 size { get; set; } = new Vector3(1000f, 600f, 1000f);
 
-		public int heightmapResolution
-		{
-			get { return m_Heights.GetLength(0); }
-			set { m_Heights = new float[Mathf.Max(value, 2), Mathf.Max(value, 2)]; }
-		}
+		public int heightmapResolution { get { return m_Heights.GetLength(0); } }
 
 		public void SetHeights(int xBase, int yBase, float[,] heights)
 		{

@@ -5,12 +5,9 @@ namespace UnityEngine
 	{
 		UpperLeft,
 		UpperCenter,
-		UpperRight,
 		MiddleLeft,
 		MiddleCenter,
 		MiddleRight,
-		LowerLeft,
-		LowerCenter,
-		LowerRight
+		LowerCenter
 	}
 }

@@ -8,10 +8,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes = new byte[0];
 
-		public TextAsset()
-		{
-		}
-
 		internal TextAsset(byte[] bytes)
 		{
 			m_Bytes = bytes;

@@ -1,8 +1,0 @@
-// Part of the engine stand-in (engine not available here): the game imports UnityEngine.UI but uses none of its
-// types; a namespace exists only with a type in it.
-namespace UnityEngine.UI
-{
-	internal class UIPlaceholder
-	{
-	}
-}
