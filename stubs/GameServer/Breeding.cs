@@ -195,11 +195,7 @@ namespace GameServer
 
 		HorseData Horse(string id)
 		{
-			HorseData horse;
-			if (id == null || !horses.TryGetValue(id, out horse)) {
-				throw Fail("No such horse.");
-			}
-			return horse;
+			return Stored(horses, id, "horse");
 		}
 
 		HorseData MyHorse(string id)
@@ -270,10 +266,7 @@ namespace GameServer
 
 		ContestInfoExtended Contest(long id)
 		{
-			ContestInfoExtended c;
-			if (!contests.TryGetValue(id, out c)) {
-				throw Fail("No such contest.");
-			}
+			ContestInfoExtended c = Stored(contests, id, "contest");
 			if (!c.Finished && c.EndVotingDateTime != DateTime.MinValue && c.EndVotingDateTime <= Now) {
 				c.Finished = true;
 				c.FinishedDateTime = Now;

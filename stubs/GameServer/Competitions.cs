@@ -118,10 +118,7 @@ namespace GameServer
 
 		CompetitionInfo Competition(long id)
 		{
-			CompetitionInfo c;
-			if (!competitions.TryGetValue(id, out c)) {
-				throw Fail("No such competition.");
-			}
+			CompetitionInfo c = Stored(competitions, id, "competition");
 			if (!c.Finished && c.CloseDateTime != DateTime.MinValue && c.CloseDateTime <= Now) {
 				Finish(c);
 			}

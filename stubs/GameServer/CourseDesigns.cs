@@ -84,11 +84,7 @@ namespace GameServer
 
 		CourseDesignExtendedInfo2 Design(string id)
 		{
-			CourseDesignExtendedInfo2 design;
-			if (id == null || !designs.TryGetValue(id, out design)) {
-				throw Fail("No such course design.");
-			}
-			return design;
+			return Stored(designs, id, "course design");
 		}
 
 		CourseDesignExtendedInfo2 MyDesign(string id)

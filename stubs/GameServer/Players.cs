@@ -154,10 +154,7 @@ namespace GameServer
 
 		ChatInfo Chat(long id, bool membersOnly)
 		{
-			ChatInfo chat;
-			if (!chats.TryGetValue(id, out chat)) {
-				throw Fail("No such chat.");
-			}
+			ChatInfo chat = Stored(chats, id, "chat");
 			if (membersOnly && !chatMembers[id].Contains(me.Id)) {
 				throw Fail("You are not in this chat.");
 			}

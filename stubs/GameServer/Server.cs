@@ -140,6 +140,15 @@ namespace GameServer
 			return new InvalidOperationException(message);
 		}
 
+		static TValue Stored<TKey, TValue>(Dictionary<TKey, TValue> map, TKey key, string what)
+		{
+			TValue value;
+			if (key == null || !map.TryGetValue(key, out value)) {
+				throw Fail("No such " + what + ".");
+			}
+			return value;
+		}
+
 		long NewId()
 		{
 			return nextId++;

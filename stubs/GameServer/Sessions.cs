@@ -88,11 +88,7 @@ namespace GameServer
 
 		Player PlayerById(long id)
 		{
-			Player player;
-			if (!players.TryGetValue(id, out player)) {
-				throw Fail("No such player.");
-			}
-			return player;
+			return Stored(players, id, "player");
 		}
 	}
 }

@@ -79,10 +79,7 @@ namespace GameServer
 
 		TeamInfo Team(long id, bool ownerOnly)
 		{
-			TeamInfo team;
-			if (!teams.TryGetValue(id, out team)) {
-				throw Fail("No such team.");
-			}
+			TeamInfo team = Stored(teams, id, "team");
 			if (ownerOnly && team.OwnerPlayerId != me.Id) {
 				throw Fail("Only the owner can do this.");
 			}
