@@ -64,16 +64,16 @@ public class BreedingTests : IDisposable
 			{
 				Assert.True(Engine.RunUntilShown("GUI/ArrowRight", 200));
 				Assert.True(GUIRecorder.ClickNext("GUI/ArrowRight"));
-				Engine.RunUntil(() => false, 2);
-				// The camera moves to the next stall for 1.2 s of real time.
-				Assert.True(Engine.RunUntilShown("GUI/ArrowRight", 20000));
+				Engine.Run(2);
+				// The camera moves to the next stall for 1.2 s on the clock.
+				Assert.True(Engine.RunUntilInRealTime(() => Engine.Shows("GUI/ArrowRight"), 10000));
 			}
 		}
 		Assert.True(Engine.RunUntil(() => GameObject.Find("Game").GetComponent<BreedingGameStallionAndMarePlayTogether>() != null, 20));
 		Assert.True(Engine.RunUntilShown("Time machine", 400));
 		Assert.True(GUIRecorder.ClickNext("Time machine"));
-		// The pair mate once their current goals end, in real seconds.
-		Assert.True(Engine.RunUntil(() => SpritePackages.LoadAnimalPedigree(mare).pregnancy != null, 100000));
+		// The pair mate once their current goals end, which the horses time on the clock.
+		Assert.True(Engine.RunUntilInRealTime(() => SpritePackages.LoadAnimalPedigree(mare).pregnancy != null, 60000));
 		Assert.Equal(stallion, SpritePackages.LoadAnimalBreedingFatherPedigree(mare).name);
 	}
 }

@@ -1,10 +1,5 @@
-extern alias server;
-
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,48 +9,26 @@ using Xunit;
 [Collection("Engine")]
 public class CompetitionTests : IDisposable
 {
-	readonly server::GameServer.Server gameServer;
-
-	public CompetitionTests()
-	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		gameServer = server::GameServer.Server.Start(port);
-	}
+	readonly Online online = new Online();
 
 	public void Dispose()
 	{
 		Engine.StopApp();
-		gameServer.Stop();
+		online.Dispose();
 	}
 
 	/// <summary>Starts Show Jumping in a new data folder with the player's account, as Settings → Create Account leaves it.</summary>
 	void StartAs(string name)
 	{
 		Engine.StartApp("show-jumping");
-		ApiClient.ServerUrl = gameServer.Url;
-		ApiClient.Token = null;
-		Settings.AppSettings.Win8PlayerDisplayName = name;
-		Settings.AppSettings.Win8PlayerEmail = name.ToLowerInvariant() + "@example.com";
-		Settings.AppSettings.Win8PlayerPinCode = "1234";
-		Assert.True(RunUntil(() => Find("Button", "Show Jumping") >= 0));
-	}
-
-	/// <summary>Frames take a little real time, so that the server's answers arrive in between.</summary>
-	static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
-	{
-		for (int i = 0; i < maxFrames && !condition(); i++) {
-			PlayerLoop.RunFrame();
-			Thread.Sleep(1);
-		}
-		return condition();
+		online.Connect();
+		Online.SetAccount(name);
+		Assert.True(Online.Wait(() => Find("Button", "Show Jumping") >= 0));
 	}
 
 	static void Run(int frames)
 	{
-		RunUntil(() => false, frames);
+		Online.Wait(() => false, frames);
 	}
 
 	static int Find(string kind, string text)
@@ -65,7 +38,7 @@ public class CompetitionTests : IDisposable
 
 	static void Click(string text)
 	{
-		Assert.True(RunUntil(() => Find("Button", text) >= 0 || Find("Texture", text) >= 0), text + string.Join("\n", GUIRecorder.Controls));
+		Assert.True(Online.Wait(() => Find("Button", text) >= 0 || Find("Texture", text) >= 0), text + string.Join("\n", GUIRecorder.Controls));
 		Assert.True(GUIRecorder.ClickNext(text));
 		Run(5);
 	}
@@ -73,7 +46,7 @@ public class CompetitionTests : IDisposable
 	/// <summary>Clicks the list row (the invisible button under it) whose label has the text.</summary>
 	static void ClickRow(string text)
 	{
-		Assert.True(RunUntil(() => Find("Label", text) >= 0), text);
+		Assert.True(Online.Wait(() => Find("Label", text) >= 0), text);
 		Run(30);
 		var controls = GUIRecorder.Controls.ToList();
 		Rect label = controls[Find("Label", text)].Rect;
@@ -84,14 +57,9 @@ public class CompetitionTests : IDisposable
 	/// <summary>Types into the last empty text field, the one a dialog draws over the list's search field.</summary>
 	static void Type(string text)
 	{
-		Assert.True(RunUntil(() => Find("TextField", "") >= 0));
+		Assert.True(Online.Wait(() => Find("TextField", "") >= 0));
 		Assert.True(GUIRecorder.TypeNext(GUIRecorder.Controls.ToList().FindLastIndex(c => c.Kind == "TextField" && c.Text == ""), text));
 		Run(5);
-	}
-
-	static bool Shown(string text)
-	{
-		return RunUntil(() => GUIRecorder.Controls.Any(c => c.Text == text));
 	}
 
 	[Fact]
@@ -100,7 +68,7 @@ public class CompetitionTests : IDisposable
 		StartAs("Bert");
 		Click("CompetitionsButton");
 		Click("News");
-		Assert.True(Shown("Bert"));
+		Assert.True(Online.Shown("Bert"));
 
 		// Anna publishes her design: the publish screen follows a clean test round, which horses that do not
 		// walk never ride, so the test goes to its node.
@@ -117,7 +85,7 @@ public class CompetitionTests : IDisposable
 		Click("Everyone can Play, Save and Edit my Course Design");
 		Click("Everyone can post comments about my Course Design");
 		Click("Publish!");
-		Assert.True(Shown("Success"));
+		Assert.True(Online.Shown("Success"));
 
 		Click("HomeButton");
 		Click("CompetitionsButton");
@@ -134,11 +102,11 @@ public class CompetitionTests : IDisposable
 			Click("Skip");
 		Click("Comments are not allowed");
 		Click("Create!");
-		Assert.True(Shown("Success"));
+		Assert.True(Online.Shown("Success"));
 		Click("Invite Players");
 		ClickRow("Bert");
 		Click("Invite");
-		Assert.True(Shown("Invited"));
+		Assert.True(Online.Shown("Invited"));
 
 		// Bert finds the design on the Web tab, flags it and rides it.
 		StartAs("Bert");
@@ -148,10 +116,10 @@ public class CompetitionTests : IDisposable
 		Click("Web");
 		ClickRow("Anna's Course");
 		Click(Find("Button", "!") >= 0 ? "!" : "FlagAsInappropriate");
-		Assert.True(Shown("Flagged as Inappropriate"));
+		Assert.True(Online.Shown("Flagged as Inappropriate"));
 		Click("Play");
 		Click("Menu");
-		Assert.True(Shown("Anna's Course") && Find("Button", "Rate") >= 0);
+		Assert.True(Online.Shown("Anna's Course") && Find("Button", "Rate") >= 0);
 
 		StartAs("Bert");
 		Click("CompetitionsButton");
@@ -160,23 +128,23 @@ public class CompetitionTests : IDisposable
 		Click("Enter Competition");
 		Click("Play");
 		Click("Select");
-		Assert.True(RunUntil(() => GameObject.Find("Game").GetComponent<ShowJumpingCompetitionGameMenuScript>() != null));
+		Assert.True(Online.Wait(() => GameObject.Find("Game").GetComponent<ShowJumpingCompetitionGameMenuScript>() != null));
 		Assert.Equal("Anna's Course", NavigationController.GameParams.SelectedCourseDesign.name);
 		// The round waits for the horse to pass the start (ShowJumpingGameController.ProcessRouteEvent), which it
 		// does not here.
-		Assert.True(RunUntil(() => GameController.mainGameController != null && GameController.mainGameController.GameState == GameStates.BeforePlay));
+		Assert.True(Online.Wait(() => GameController.mainGameController != null && GameController.mainGameController.GameState == GameStates.BeforePlay));
 
 		// The round ends when the horse passes the finish, which it cannot reach here: the test gives the
 		// game-over call its score, as the game controller does.
 		NavigationController.GameParams.GameScore = new ShowJumpingScore { timeSeconds = 42f, penaltyPointsForHitObstacles = 4 };
 		GameObject.Find("Game").GetComponent<ShowJumpingCompetitionGameMenuScript>().DoGameOverActions();
 		Click("Menu");
-		Assert.True(Shown("Your current rank is 1 of 1. "));
+		Assert.True(Online.Shown("Your current rank is 1 of 1. "));
 
 		StartAs("Bert");
 		Click("CompetitionsButton");
 		Click("Results");
-		Assert.True(RunUntil(() => GUIRecorder.Controls.Any(c => c.Text != null && c.Text.StartsWith("Rank 1/1  42s  4sp"))));
+		Assert.True(Online.Wait(() => GUIRecorder.Controls.Any(c => c.Text != null && c.Text.StartsWith("Rank 1/1  42s  4sp"))));
 	}
 
 	[Fact]
@@ -189,16 +157,16 @@ public class CompetitionTests : IDisposable
 		Click("I ACCEPT");
 		Type("Best fences?");
 		Click("Create Public Discussion");
-		Assert.True(Shown("Best fences?"));
+		Assert.True(Online.Shown("Best fences?"));
 		Type("Oxers, of course.");
 		Click("Send");
-		Assert.True(Shown("Bert: Oxers, of course."));
+		Assert.True(Online.Shown("Bert: Oxers, of course."));
 
 		StartAs("Anna");
 		Click("CompetitionsButton");
 		Click("BreedingGUISkin/PublicDiscussions2");
 		ClickRow("Best fences?");
 		Click("I ACCEPT");
-		Assert.True(Shown("Bert: Oxers, of course."));
+		Assert.True(Online.Shown("Bert: Oxers, of course."));
 	}
 }

@@ -66,8 +66,63 @@ public static class Engine
 		return condition();
 	}
 
+	/// <summary>Runs frames a millisecond apart until the condition holds, at most maxFrames: for what waits on
+	/// the clock (a web answer, the game's timers on DateTime.Now).</summary>
+	public static bool RunUntilInRealTime(Func<bool> condition, int maxFrames)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			PlayerLoop.RunFrame();
+			System.Threading.Thread.Sleep(1);
+		}
+		return condition();
+	}
+
 	public static bool RunUntilShown(string text, int maxFrames)
 	{
 		return RunUntil(() => Shows(text), maxFrames);
+	}
+
+	public static void Run(int frames)
+	{
+		RunUntil(() => false, frames);
+	}
+
+	/// <summary>The index of the first control of the kind whose trimmed text is the given one, or -1.</summary>
+	public static int Find(string kind, string text)
+	{
+		return GUIRecorder.Controls.ToList().FindIndex(c => c.Kind == kind && c.Text.Trim() == text);
+	}
+
+	/// <summary>Runs frames until such a control shows, at most maxFrames, and gives its index.</summary>
+	public static int RunUntilShown(string kind, string text, int maxFrames)
+	{
+		RunUntil(() => Find(kind, text) >= 0, maxFrames);
+		return Find(kind, text);
+	}
+
+	public static void ClickButton(string text, int maxFrames = 50)
+	{
+		Assert.True(GUIRecorder.ClickNext(RunUntilShown("Button", text, maxFrames)));
+		Run(5);
+	}
+
+	/// <summary>Clicks the list row whose title label has the text (the row's button is drawn just before it).</summary>
+	public static void ClickRow(string label, int maxFrames = 50)
+	{
+		Assert.True(GUIRecorder.ClickNext(RunUntilShown("Label", label, maxFrames) - 1));
+		Run(5);
+	}
+
+	public static void Tap(float x, float y)
+	{
+		Input.SimulateTouch(new Vector2(x, y));
+		Run(5);
+	}
+
+	public static void Type(int index, string text)
+	{
+		Assert.True(GUIRecorder.TypeNext(index, text));
+		Run(5);
 	}
 }

@@ -1,10 +1,5 @@
-extern alias server;
-
 using System;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -14,22 +9,17 @@ using Xunit;
 [Collection("Engine")]
 public class HorseShowTests : IDisposable
 {
-	readonly server::GameServer.Server gameServer;
+	readonly Online online = new Online();
 
 	public HorseShowTests()
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		gameServer = server::GameServer.Server.Start(port);
 		NavigationController.GameParams.SelectedAnimalName = null;
 	}
 
 	public void Dispose()
 	{
 		Engine.StopApp();
-		gameServer.Stop();
+		online.Dispose();
 	}
 
 	[Fact]
@@ -39,7 +29,7 @@ public class HorseShowTests : IDisposable
 		OpenMainMenu();
 		CreateAccount("Bert");
 		Assert.True(GUIRecorder.ClickNext("Message"));
-		Assert.True(Wait(() => Engine.Shows("Bert")));
+		Assert.True(Online.Shown("Bert"));
 
 		StartOnDevice("breeding", RuntimePlatform.WindowsPlayer);
 		OpenMainMenu();
@@ -52,21 +42,21 @@ public class HorseShowTests : IDisposable
 		PlayerLoop.RunFrame();
 		foreach (string step in new[] { "Next", "Next", "Next", "Next", "Skip", "Skip", "Skip", "Comments are not allowed", "Create!", "Invite Players" })
 		{
-			Assert.True(Engine.RunUntilShown(step == "Next" ? "GUI/BreedingGUISkin/Next" : step, 20) || Wait(() => Engine.Shows(step)), step);
+			Assert.True(Engine.RunUntilShown(step == "Next" ? "GUI/BreedingGUISkin/Next" : step, 20) || Online.Shown(step), step);
 			Assert.True(GUIRecorder.ClickNext(step));
 			PlayerLoop.RunFrame();
 		}
-		Assert.True(Wait(() => Engine.Shows("Bert")));
+		Assert.True(Online.Shown("Bert"));
 		Assert.True(ClickOn("Bert"));
 		Assert.True(Engine.RunUntilShown("Invite", 20));
 		GUIRecorder.ClickNext("Invite");
-		Assert.True(Wait(() => Engine.Shows("Invited")));
+		Assert.True(Online.Shown("Invited"));
 
 		StartOnDevice("breeding", RuntimePlatform.WindowsPlayer);
 		OpenMainMenu();
 		CreateAccount("Bert");
 		Assert.True(GUIRecorder.ClickNext("Message"));
-		Assert.True(Wait(() => Engine.Shows("Anna invites you to the contest Spring Show.")));
+		Assert.True(Online.Shown("Anna invites you to the contest Spring Show."));
 	}
 
 	[Fact]
@@ -76,15 +66,15 @@ public class HorseShowTests : IDisposable
 		OpenMainMenu();
 		CreateAccount("Anna");
 		Assert.True(GUIRecorder.ClickNext("ResultsIcon"));
-		Assert.True(Wait(() => Engine.Shows("Get More Coins...")));
+		Assert.True(Online.Shown("Get More Coins..."));
 		Assert.True(Engine.Shows("0"));
 		Assert.True(ClickOn("Get More Coins..."));
-		Assert.True(Wait(() => Engine.Shows("10,000 Coins")));
+		Assert.True(Online.Shown("10,000 Coins"));
 		GUIRecorder.ClickNext("10,000 Coins");
 
 		Assert.True(Engine.RunUntilShown("Error Billing is not available: the purchase was not paid.", 20));
 		GUIRecorder.ClickNext("Back");
-		Assert.True(Wait(() => Engine.Shows("Get More Coins...")));
+		Assert.True(Online.Shown("Get More Coins..."));
 		Assert.True(Engine.Shows("0"));
 	}
 
@@ -101,26 +91,26 @@ public class HorseShowTests : IDisposable
 		GUIRecorder.ClickNext(horse + "\npedigree");
 		Assert.True(Engine.RunUntilShown("Make Sport Horse", 20));
 		GUIRecorder.ClickNext("Make Sport Horse");
-		Assert.True(Wait(() => Engine.Shows("Success")));
+		Assert.True(Online.Shown("Success"));
 		Pedigree sportHorse = SpritePackages.LoadAnimalPedigree(horse);
 		Assert.True(sportHorse.sportHorse);
 
 		StartOnDevice("show-jumping", RuntimePlatform.Android);
 		foreach (string step in new[] { "BreedsButton", "Sport Horses", "Get Sport Horses", horse, "Add " + horse + " to paddock" })
 		{
-			Assert.True(Wait(() => Engine.Shows(step) || Engine.Shows("GUI/" + step)), step);
+			Assert.True(Online.Wait(() => Engine.Shows(step) || Engine.Shows("GUI/" + step)), step);
 			Assert.True(step == horse ? ClickOn(horse) : GUIRecorder.ClickNext(step), step);
 			PlayerLoop.RunFrame();
 		}
-		Assert.True(Wait(() => SpritePackages.LoadAnimalPedigree(horse)?.guid == sportHorse.guid));
+		// A name that the first run's own horses already use gets a suffix, so the horse is found by its id.
+		Assert.True(Online.Wait(() => SpritePackages.AnimalNames.Any(n => SpritePackages.LoadAnimalPedigree(n)?.guid == sportHorse.guid)));
 	}
 
 	/// <summary>Starts the app on a new device, signed out, pointed at the server.</summary>
 	void StartOnDevice(string app, RuntimePlatform platform)
 	{
 		Engine.StartApp(app);
-		ApiClient.ServerUrl = gameServer.Url;
-		ApiClient.Token = null;
+		online.Connect();
 		Application.platform = platform;
 		Social.localUser = new UnityEngine.SocialPlatforms.Impl.LocalUser();
 		PlayerLoop.RunFrame();
@@ -157,16 +147,5 @@ public class HorseShowTests : IDisposable
 		int button = Enumerable.Range(0, controls.Count).Where(i => text != null && controls[i].Kind == "Button" && controls[i].Rect.Contains(text.Rect.center))
 			.OrderBy(i => controls[i].Rect.width * controls[i].Rect.height).DefaultIfEmpty(-1).First();
 		return button >= 0 && GUIRecorder.ClickNext(button);
-	}
-
-	/// <summary>Runs frames until the condition holds, giving the server a moment each frame.</summary>
-	static bool Wait(Func<bool> condition)
-	{
-		for (int frame = 0; frame < 3000 && !condition(); frame++)
-		{
-			PlayerLoop.RunFrame();
-			Thread.Sleep(1);
-		}
-		return condition();
 	}
 }

@@ -1,11 +1,6 @@
-extern alias server;
-
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -15,20 +10,14 @@ using Xunit;
 [Collection("Engine")]
 public class OnlineTests : IDisposable
 {
-	readonly server::GameServer.Server gameServer;
+	readonly Online online = new Online();
 	readonly ApiClient api;
 	object response;
 	string error;
 
 	public OnlineTests()
 	{
-		var listener = new TcpListener(IPAddress.Loopback, 0);
-		listener.Start();
-		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-		listener.Stop();
-		gameServer = server::GameServer.Server.Start(port);
-		ApiClient.ServerUrl = gameServer.Url;
-		ApiClient.Token = null;
+		online.Connect();
 		Engine.StartScene("MainMenu");
 		Application.platform = RuntimePlatform.WindowsPlayer;
 		Social.localUser = new UnityEngine.SocialPlatforms.Impl.LocalUser();
@@ -39,7 +28,7 @@ public class OnlineTests : IDisposable
 	public void Dispose()
 	{
 		UnityEngine.Object.DestroyImmediate(api.gameObject);
-		gameServer.Stop();
+		online.Dispose();
 	}
 
 	/// <summary>On Windows the account saved in Settings signs in; elsewhere the Google Play Games user.</summary>
@@ -99,9 +88,7 @@ public class OnlineTests : IDisposable
 	/// <summary>Signs in as CreateAccountScript leaves the account in Settings, and as a web screen asks.</summary>
 	void SignIn(string name)
 	{
-		Settings.AppSettings.Win8PlayerDisplayName = name;
-		Settings.AppSettings.Win8PlayerEmail = name.ToLowerInvariant() + "@example.com";
-		Settings.AppSettings.Win8PlayerPinCode = "1234";
+		Online.SetAccount(name);
 		api.LoginEvent += Answer;
 		Call(() => api.AuthenticateLocalUser(GetType().ToString()));
 		api.LoginEvent -= Answer;
@@ -120,9 +107,6 @@ public class OnlineTests : IDisposable
 		response = null;
 		error = null;
 		call();
-		for (int frame = 0; frame < 5000 && response == null && error == null; frame++) {
-			PlayerLoop.RunFrame();
-			Thread.Sleep(1);
-		}
+		Online.Wait(() => response != null || error != null, 5000);
 	}
 }

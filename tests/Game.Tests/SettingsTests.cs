@@ -28,21 +28,15 @@ public class SettingsTests : IDisposable
 		Engine.StopApp();
 	}
 
-	static int Find(string kind, string text)
-	{
-		return GUIRecorder.Controls.ToList().FindIndex(c => c.Kind == kind && c.Text.Trim() == text);
-	}
-
 	static void Click(string text, int maxFrames = 50)
 	{
 		Assert.True(Engine.RunUntil(() => GUIRecorder.ClickNext(text), maxFrames));
-		Engine.RunUntil(() => false, 5);
+		Engine.Run(5);
 	}
 
 	static void Type(string kind, int after, string text)
 	{
-		Assert.True(GUIRecorder.TypeNext(GUIRecorder.Controls.ToList().FindIndex(after + 1, c => c.Kind == kind), text));
-		Engine.RunUntil(() => false, 5);
+		Engine.Type(GUIRecorder.Controls.ToList().FindIndex(after + 1, c => c.Kind == kind), text);
 	}
 
 	static void OpenShowJumpingSettings(string screen)
@@ -72,7 +66,7 @@ public class SettingsTests : IDisposable
 		Assert.True(Engine.RunUntilShown("Parental Control", 10));
 		Match sum = Regex.Match(GUIRecorder.Controls.Single(c => c.Text.StartsWith("Please solve")).Text, @"([\d.]+) \+ ([\d.]+)");
 		Thread.Sleep(600);
-		Engine.RunUntil(() => false, 1);
+		Engine.Run(1);
 		Type("TextField", GUIRecorder.Controls.ToList().FindIndex(c => c.Text.StartsWith("Please solve")),
 			(float.Parse(sum.Groups[1].Value) + float.Parse(sum.Groups[2].Value)).ToString("0.0"));
 		return Regex.Match(log.ToString(), "OpenURL (.*)").Groups[1].Value.Trim();
@@ -95,8 +89,8 @@ public class SettingsTests : IDisposable
 	{
 		OpenShowJumpingSettings("Preferences");
 		Type("Slider", -1, "0.8");
-		Assert.True(GUIRecorder.ClickNext(Find("Label", "Show Waypoints:") + 2));
-		Engine.RunUntil(() => false, 5);
+		Assert.True(GUIRecorder.ClickNext(Engine.Find("Label", "Show Waypoints:") + 2));
+		Engine.Run(5);
 		Click("Back");
 
 		Assert.Contains("<MasterSoundVolume>0.8</MasterSoundVolume>", Setting(Settings.AppSettings.GetType()));
@@ -137,9 +131,9 @@ public class SettingsTests : IDisposable
 	public void CreateAccountStoresTheLocalAccount()
 	{
 		OpenShowJumpingSettings("Create Account");
-		Type("TextField", Find("Label", "PIN (any 4 digits)"), "Anna");
-		Type("TextField", Find("TextField", "Anna"), "anna@example.com");
-		Type("TextField", Find("TextField", "anna@example.com"), "1234");
+		Type("TextField", Engine.Find("Label", "PIN (any 4 digits)"), "Anna");
+		Type("TextField", Engine.Find("TextField", "Anna"), "anna@example.com");
+		Type("TextField", Engine.Find("TextField", "anna@example.com"), "1234");
 		Click("Create!");
 
 		Assert.True(Engine.Shows("Account created."));
@@ -172,7 +166,7 @@ public class SettingsTests : IDisposable
 	{
 		OpenBreedingMenu("Sound");
 		Assert.Contains(GUIRecorder.Controls, c => c.Text == Resources.Load<TextAsset>("Terrain/Sounds/Music/License").text.Trim().Split('\n').Last());
-		Type("Slider", Find("Label", "Music Volume:"), "0.25");
+		Type("Slider", Engine.Find("Label", "Music Volume:"), "0.25");
 		Click("Back");
 
 		Assert.Contains("<MusicSoundVolume>0.25</MusicSoundVolume>", Setting(Settings.AppSettings.GetType()));

@@ -20,15 +20,7 @@ public class ShowJumpingTests : IDisposable
 	{
 		Assert.True(Engine.RunUntilShown(text, maxFrames));
 		Assert.True(GUIRecorder.ClickNext(text));
-		Engine.RunUntil(() => false, 5);
-	}
-
-	// Clicks the list row whose label is the given text (the row's button is drawn just before it).
-	static void ClickRow(string label)
-	{
-		Assert.True(Engine.RunUntilShown(label, 100));
-		Assert.True(GUIRecorder.ClickNext(GUIRecorder.Controls.ToList().FindIndex(c => c.Kind == "Label" && c.Text == label) - 1));
-		Engine.RunUntil(() => false, 5);
+		Engine.Run(5);
 	}
 
 	static bool RoundReady()
@@ -73,7 +65,7 @@ public class ShowJumpingTests : IDisposable
 		StartRound("Show Jumping");
 		Click("GUI/Menu");
 		Click("GUI/HorsesButton");
-		ClickRow("Arabian 1");
+		Engine.ClickRow("Arabian 1", 100);
 		Click("Select");
 
 		Assert.True(Engine.RunUntil(RoundReady, 1000));
@@ -99,11 +91,11 @@ public class ShowJumpingTests : IDisposable
 	{
 		Engine.StartApp("show-jumping");
 		Click("GUI/RidersButton", 400);
-		ClickRow("ShowJumpingRider 2");
+		Engine.ClickRow("ShowJumpingRider 2", 100);
 		Click("GUI/BreedingGUISkin/Back");
 		Click("GUI/AmmunitionButton");
-		ClickRow("Saddle");
-		ClickRow("None");
+		Engine.ClickRow("Saddle", 100);
+		Engine.ClickRow("None", 100);
 
 		Assert.Equal("ShowJumpingRider 2", Settings.ShowJumpingSettings.SelectedRiderName);
 		Assert.Null(Settings.ShowJumpingSettings.SelectedSaddleName);
