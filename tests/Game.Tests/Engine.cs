@@ -12,6 +12,14 @@ using Xunit;
 /// </summary>
 public static class Engine
 {
+	/// <summary>No test calls the game's own host: until a test starts the server stand-in, the game's server is a
+	/// closed port of this machine.</summary>
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void PointTheGameAtThisMachine()
+	{
+		ApiClient.ServerUrl = "http://localhost:1/";
+	}
+
 	static string NewDataFolder()
 	{
 		return Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
