@@ -1,6 +1,8 @@
 public enum RouteTypes {
 	Mandatory,
-	Auto,
+	// An Auto route is ridden as a mandatory one: the brain follows it and the player sets only the speed
+	// (RouteDecisionMaker, RouteGoalProcessor, AnimalBehavior.SetSpeedAndRotation check Mandatory alone).
+	Auto = Mandatory,
 	Free,
 	FreeForward
 }

@@ -1,5 +1,8 @@
-// Stand-in for Unity's Animator (engine not available here): no state machine runs; it stores the
-// parameters, layer weights and the state each layer was put in with Play, and reads them back.
+// Stand-in for Unity's Animator (engine not available here): it stores the parameters, layer weights and the state
+// each layer was put in with Play, and reads them back. Only the placeholder controller runs, each frame (or fixed
+// step, by updateMode): each layer's state as PlaceholderAnimatorController says, and root motion, forward by Speed
+// (km/h) × speed and turning by -Direction (degrees a second); an object under another Animator (a mounted rider)
+// moves with it instead.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -107,6 +110,45 @@ namespace UnityEngine
 		public bool IsInTransition(int layerIndex)
 		{
 			return false;
+		}
+
+		// Plays the placeholder controller of each Animator in the scenes that updates in this mode.
+		internal static void PlayAll(AnimatorUpdateMode mode, float deltaTime)
+		{
+			foreach (GameObject go in PlayerLoop.objects.ToArray())
+			{
+				Animator animator = go.GetComponent<Animator>();
+				if (animator != null && animator.enabled && animator.updateMode == mode && animator.runtimeAnimatorController is PlaceholderAnimatorController)
+					animator.Advance(deltaTime);
+			}
+		}
+
+		void Advance(float deltaTime)
+		{
+			Own(PlaceholderAnimatorController.layers.Length);
+			float time = deltaTime * speed, kmh = GetFloat("Speed");
+			int command;
+			m_Ints.TryGetValue("Command", out command);
+			for (int layer = 0; layer < PlaceholderAnimatorController.layers.Length; layer++)
+			{
+				int state = m_States[layer].fullPathHash;
+				bool action = PlaceholderAnimatorController.IsAction(layer, state);
+				float normalizedTime = m_States[layer].normalizedTime + time / (action ? PlaceholderAnimatorController.ActionSeconds : PlaceholderAnimatorController.CycleSeconds);
+				if (action && normalizedTime >= 1f)
+				{
+					action = false;
+					state = 0;
+				}
+				int next = action ? state : PlaceholderAnimatorController.Action(layer, command, GetBool("Tail"));
+				if (next == 0)
+					next = layer == 0 ? PlaceholderAnimatorController.Gait(kmh) : 0;
+				m_States[layer] = new AnimatorStateInfo(next, next == state ? normalizedTime : 0f);
+			}
+			for (Transform parent = transform.parent; parent != null; parent = parent.parent)
+				if (parent.GetComponent<Animator>() != null)
+					return;
+			transform.rotation = Quaternion.Euler(0f, -GetFloat("Direction") * deltaTime, 0f) * transform.rotation;
+			transform.position += transform.forward * (kmh / 3.6f * time);
 		}
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)

@@ -1,8 +1,9 @@
 // Part of the engine stand-in (engine not available here): the player loop that Unity runs. One frame: pending scene
-// loads, Start of new behaviours, FixedUpdate (as many fixed steps as the frame's time covers), Update, delayed
-// Invoke calls, coroutines, LateUpdate, OnGUI between GUIRecorder.BeginFrame/EndFrame, WaitForEndOfFrame
-// coroutines, the due Destroy calls, then the scenes loaded during the frame. Messages are found by name on the
-// script's class (private ones too, through its base classes) and kept per class.
+// loads, Start of new behaviours, FixedUpdate and the animators that animate physics (as many fixed steps as the
+// frame's time covers), Update, delayed Invoke calls, coroutines, the other animators, LateUpdate, OnGUI between
+// GUIRecorder.BeginFrame/EndFrame, WaitForEndOfFrame coroutines, the due Destroy calls, then the scenes loaded during
+// the frame. Messages are found by name on the script's class (private ones too, through its base classes) and kept
+// per class.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -53,6 +54,7 @@ namespace UnityEngine
 				fixedTime += Time.fixedDeltaTime;
 				Time.inFixedUpdate = true;
 				SendAll("FixedUpdate");
+				Animator.PlayAll(AnimatorUpdateMode.AnimatePhysics, Time.deltaTime);
 				Resume("FixedUpdate");
 				Time.inFixedUpdate = false;
 			}
@@ -67,6 +69,7 @@ namespace UnityEngine
 						Send(call.target, call.method);
 				}
 			Resume("Update");
+			Animator.PlayAll(AnimatorUpdateMode.Normal, Time.deltaTime);
 			SendAll("LateUpdate");
 			GUIRecorder.BeginFrame();
 			try

@@ -2,9 +2,10 @@
 // to the program). A file's resource path is its path minus its last extension ("X.csv" is "X", "X.png.bytes"
 // is "X.png"), and a path given with its extension is found too. Images (.png, .jpg) load as Texture2D,
 // everything else as TextAsset. Missing art is a blank placeholder named after its path (an animal, tack, arena,
-// fence or waypoint model is an empty model with an Animator, an animal's with a box collider to pick it by and, for a
+// fence or waypoint model is an empty model with an Animator, an animal's with the placeholder controller (missing art,
+// see PlaceholderAnimatorController) and a box collider to pick it by and, for a
 // horse or rider, the bones the game reaches for by name, the last three and a halter with a MeshRenderer, a fence part
-// with a unit-box mesh, the waypoint label with a TextMesh); a missing
+// with a unit-box mesh and collider, the waypoint label with a TextMesh); a missing
 // prefab, text or anything else is null, as in Unity. An untyped Load takes the type its caller casts the result to.
 using System;
 using System.Collections.Generic;
@@ -121,7 +122,7 @@ namespace UnityEngine
 				|| path.StartsWith("Arena/") || path.StartsWith("Obstacles/") || path.StartsWith("Routes/")))
 			{
 				var model = new GameObject(path);
-				model.AddComponent<Animator>();
+				model.AddComponent<Animator>().runtimeAnimatorController = path.StartsWith("Animals/") ? new PlaceholderAnimatorController() : null;
 				if (path.StartsWith("Animals/"))
 					model.AddComponent<BoxCollider>().center = Vector3.up;
 				if (!path.StartsWith("Animals/") && (!path.StartsWith("Ammunition/") || path.Contains("/Halter")))
@@ -129,6 +130,8 @@ namespace UnityEngine
 				// A fence part has a size (a unit box), which a wall's rows of bricks are counted by; a label has its text.
 				if (path.StartsWith("Obstacles/"))
 					model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
+				if (path.StartsWith("Obstacles/"))
+					model.AddComponent<BoxCollider>(); // which a horse sees the fence by
 				if (path == "Routes/WaypointLabel")
 					model.AddComponent<TextMesh>();
 				// The parts of the rig the game reaches for by name: a horse's Base, which the rider is mounted on beside the

@@ -65,7 +65,7 @@ public class ArtAndDesignTests
 
 		Assert.True(Engine.RunUntilShown("Button", "Test Again", 50) >= 0);
 		Assert.True(GameObject.Find("Game").GetComponent<ShowJumpingGameController>().courseDesignTestMode);
-		// Publish waits for a clean round, which needs the horse to move (animation root motion).
+		// Publish waits for a clean round (MotionTests rides one).
 		Assert.Equal(-1, Engine.Find("Button", "Publish Course Design"));
 	}
 

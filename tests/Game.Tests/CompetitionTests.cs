@@ -70,8 +70,8 @@ public class CompetitionTests : IDisposable
 		Click("News");
 		Assert.True(Online.Shown("Bert"));
 
-		// Anna publishes her design: the publish screen follows a clean test round, which horses that do not
-		// walk never ride, so the test goes to its node.
+		// Anna publishes her design: the publish screen follows a clean test round (MotionTests rides one), so the
+		// test goes to its node.
 		StartAs("Anna");
 		CourseDesign design = SpritePackages.LoadCourseDesign(Resources.Load<TextAsset>("Games/Jumping/CourseDesign/CourseDesigns/Course 1/CourseDesign"));
 		design.GUID = Guid.NewGuid();
@@ -130,21 +130,15 @@ public class CompetitionTests : IDisposable
 		Click("Select");
 		Assert.True(Online.Wait(() => GameObject.Find("Game").GetComponent<ShowJumpingCompetitionGameMenuScript>() != null));
 		Assert.Equal("Anna's Course", NavigationController.GameParams.SelectedCourseDesign.name);
-		// The round waits for the horse to pass the start (ShowJumpingGameController.ProcessRouteEvent), which it
-		// does not here.
-		Assert.True(Online.Wait(() => GameController.mainGameController != null && GameController.mainGameController.GameState == GameStates.BeforePlay));
-
-		// The round ends when the horse passes the finish, which it cannot reach here: the test gives the
-		// game-over call its score, as the game controller does.
-		NavigationController.GameParams.GameScore = new ShowJumpingScore { timeSeconds = 42f, penaltyPointsForHitObstacles = 4 };
-		GameObject.Find("Game").GetComponent<ShowJumpingCompetitionGameMenuScript>().DoGameOverActions();
+		// Bert rides the round, jumping at each fence, to its end; the game submits the result.
+		Assert.True(Online.Wait(() => { Input.SimulateKey(KeyCode.Space); return GameController.mainGameController != null && GameController.mainGameController.GameState == GameStates.GameIsOver; }));
 		Click("Menu");
 		Assert.True(Online.Shown("Your current rank is 1 of 1. "));
 
 		StartAs("Bert");
 		Click("CompetitionsButton");
 		Click("Results");
-		Assert.True(Online.Wait(() => GUIRecorder.Controls.Any(c => c.Text != null && c.Text.StartsWith("Rank 1/1  42s  4sp"))));
+		Assert.True(Online.Wait(() => GUIRecorder.Controls.Any(c => c.Text != null && c.Text.StartsWith("Rank 1/1 ") && c.Text.Contains("s  0sp  "))));
 	}
 
 	[Fact]

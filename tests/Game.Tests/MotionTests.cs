@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Rides and walks that the animals' placeholder controller carries to their end.
+/// </summary>
+[Collection("Engine")]
+public class MotionTests : IDisposable
+{
+	public void Dispose()
+	{
+		NavigationController.GameParams = new GameParameters();
+		GameMenuScript.showMenuButtons = false;
+		Time.timeScale = 1;
+		Engine.StopApp();
+	}
+
+	// Runs the round to its end, the player pressing the jump key all along, at most maxFrames.
+	static bool RideToTheEnd(int maxFrames)
+	{
+		return Engine.RunUntil(() => {
+			Input.SimulateKey(KeyCode.Space);
+			return GameController.mainGameController != null && GameController.mainGameController.GameState == GameStates.GameIsOver;
+		}, maxFrames);
+	}
+
+	[Fact]
+	public void ARoundOfCourse1IsRiddenToItsResult()
+	{
+		Engine.StartApp("show-jumping");
+		Engine.ClickButton("Show Jumping", 400);
+		Assert.True(RideToTheEnd(2000));
+		// A clean round: no penalty points, then the time.
+		Assert.True(Engine.RunUntil(() => GUIRecorder.Controls.Any(c => c.Kind == "Label" && c.Text.StartsWith("0 SP /")), 50));
+		Assert.True(GUIRecorder.ClickNext("Menu"));
+		Engine.Run(5);
+
+		Assert.True(Engine.Shows("Course 1") && Engine.Shows("Play Again"));
+	}
+
+	[Fact]
+	public void ACleanTestRideOffersToPublishTheDesign()
+	{
+		ArtAndDesignTests.DesignAndOpenSaveDialog(50);
+		Engine.ClickButton("Test | Publish");
+		Assert.True(RideToTheEnd(2000));
+		Assert.True(GUIRecorder.ClickNext("Menu"));
+
+		Assert.True(Engine.RunUntilShown("Button", "Publish Course Design", 50) >= 0);
+	}
+}
