@@ -88,6 +88,9 @@ public static class Program
 				Input.SimulateTouch(new Vector2(x, y));
 				Run(Step);
 				return true;
+			case "pick":
+				DeviceGallery.PickedImagePath = rest.Length == 0 ? null : System.IO.Path.GetFullPath(rest);
+				return true;
 			case "key":
 				if (!Enum.TryParse(rest, true, out key))
 					break;
@@ -96,7 +99,7 @@ public static class Program
 				Run(Step);
 				return true;
 		}
-		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, key NAME, frames N, quit)");
+		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, key NAME, pick [FILE], frames N, quit)");
 		return true;
 	}
 

@@ -656,8 +656,8 @@ public class ListCourseDesignsMenuScript : ListItemsMenuScript
 	
 	protected override void OnEditButtonPressed()
 	{
-		// The "<New Design>" placeholder opens the course editor without a design instead of
-		// loading one.
+		// The "<New Design>" placeholder opens the course plans, where a design starts blank or
+		// from a plan, instead of loading one.
 		if (selectedListItem.name == NEW_COURSE_DESIGN_STRING)
 		{
 			NavigationController.GameParams.SelectedCourseDesign = null;

@@ -1,5 +1,5 @@
 // Stand-in for the Android native plug-in's gallery picker (no device here): it picks the image that
-// DeviceGallery hands in, and fails when there is none.
+// DeviceGallery hands in, under its name in the gallery (the file's name), and fails when there is none.
 using System;
 using UnityEngine;
 
@@ -9,7 +9,7 @@ public class AndroidCamera : SA_Singleton<AndroidCamera> {
 
 	public void GetImageFromGallery() {
 		Texture2D image = DeviceGallery.LoadPickedImage();
-		AndroidImagePickResult result = new AndroidImagePickResult(image, image != null ? DeviceGallery.PickedImagePath : null);
+		AndroidImagePickResult result = new AndroidImagePickResult(image, image != null ? image.name : null);
 		if (OnImagePicked != null) {
 			OnImagePicked(result);
 		}

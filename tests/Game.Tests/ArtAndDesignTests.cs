@@ -15,7 +15,16 @@ public class ArtAndDesignTests
 		Engine.ClickButton("Course Design", 400);
 		Engine.ClickRow("<New Design>");
 		Engine.ClickButton("Create");
+		Engine.RunUntilShown("Course Plans", 20);
+		Engine.ClickRow("<New Design>");
+		Engine.ClickButton("Create");
 		Engine.ClickButton("Done", 100);
+		DrawCourseAndOpenSaveDialog(spacing, obstacleType);
+	}
+
+	// The designer's part of the above, from its main screen.
+	internal static void DrawCourseAndOpenSaveDialog(int spacing, string obstacleType)
+	{
 		Engine.ClickButton("Add Waypoints");
 		for (int i = 0; i < 3; i++)
 			Engine.Tap(300 + i * spacing, 300);

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -12,5 +13,35 @@ public class DesignerTests
 		Engine.ClickButton("Save");
 
 		Assert.Contains("My Test Course", SpritePackages.CourseDesignNames);
+	}
+
+	[Fact]
+	public void CoursePlansKeepAPickedImageAndADesignOverItSaves()
+	{
+		Engine.StartApp("show-jumping");
+		Engine.Run(1);
+		Engine.ClickButton("Course Design", 400);
+		Engine.ClickRow("<New Design>");
+		Engine.ClickButton("Create");
+		Assert.True(Engine.RunUntilShown("Label", "Plan 1", 20) >= 0);
+		// Nothing picked: the list stays as it was.
+		DeviceGallery.PickedImagePath = null;
+		Engine.ClickRow("<Load course design image from photos>");
+		Engine.ClickButton("Design");
+		Assert.Empty(SpritePackages.CourseDesignCustomImageNames);
+
+		DeviceGallery.PickedImagePath = Path.Combine(Application.persistentDataPath, "Paddock Plan.png");
+		File.WriteAllBytes(DeviceGallery.PickedImagePath, new Texture2D(8, 8).EncodeToPNG());
+		Engine.ClickButton("Design");
+		DeviceGallery.PickedImagePath = null;
+		Assert.True(Engine.RunUntilShown("Label", "Paddock Plan", 20) >= 0);
+		Engine.ClickButton("Design");
+		Engine.ClickButton("Done", 100);
+		Engine.ClickButton("Done");
+		Assert.Equal(8, GameObject.Find("CourseDesignImagePlane").GetComponent<Renderer>().material.mainTexture.width);
+		ArtAndDesignTests.DrawCourseAndOpenSaveDialog(50, null);
+		Engine.ClickButton("Save");
+
+		Assert.Contains("My Paddock Plan", SpritePackages.CourseDesignNames);
 	}
 }
