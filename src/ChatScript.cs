@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Chat controller on the "Chat" object: opens public chat windows and new discussions (after the
-/// chat terms are accepted), minimizes the chat window, keeps the unread chat counts, and tells the
-/// scene scripts when a touch falls on the chat instead of the scene.
+/// Chat controller on the "Chat" object: while the player is signed in, a chat button opens the
+/// player's private conversations and closes the chat again; opens public chat windows and new
+/// discussions (after the chat terms are accepted), minimizes the chat, shows the unread chat
+/// count, and tells the scene scripts when a touch falls on the chat instead of the scene.
 /// </summary>
 public class ChatScript : MonoBehaviour {
 
@@ -21,13 +23,16 @@ public class ChatScript : MonoBehaviour {
 	Dictionary<EvviTor.ChatTypes, int> unreadChatsCount = new Dictionary<EvviTor.ChatTypes, int>();
 
 	/// <summary>
-	/// Hides or shows the chat window.
+	/// Hides or shows the chat window and the chat lists.
 	/// </summary>
 	public bool Minimized {
 		set {
 			minimized = value;
 			foreach (ChatWindowScript chatWindow in gameObject.GetComponents<ChatWindowScript>()) {
 				chatWindow.hidden = value;
+			}
+			foreach (ListItemsMenuScript list in gameObject.GetComponents<ListItemsMenuScript>()) {
+				list.hidden = value;
 			}
 		}
 	}
@@ -57,6 +62,32 @@ public class ChatScript : MonoBehaviour {
 		Minimized = false;
 	}
 
+	/// <summary>
+	/// Opens the list of the player's private conversations in place of the chat shown. Until the
+	/// chat terms are accepted, the list stays minimized under the terms and shows on accept.
+	/// </summary>
+	public void OpenPrivateChats() {
+		CloseChat();
+		gameObject.AddComponent<ListChatsMenuScript>();
+		Minimized = !Settings.UISettings.ChatEulaAccepted;
+		if (!Settings.UISettings.ChatEulaAccepted) {
+			ShowEula();
+		}
+	}
+
+	void CloseChat() {
+		foreach (MonoBehaviour script in ChatScripts) {
+			Destroy(script);
+		}
+	}
+
+	// Every other script on this object is a chat window, list or dialog, drawn in the chat area.
+	IEnumerable<MonoBehaviour> ChatScripts {
+		get {
+			return gameObject.GetComponents<MonoBehaviour>().Where(script => script != this && !(script is ApiClient));
+		}
+	}
+
 	public void CreateNewPublicDiscussion() {
 		if (!Settings.UISettings.ChatEulaAccepted) {
 			ShowEula().createPublicDiscussionOnAccept = true;
@@ -82,17 +113,47 @@ public class ChatScript : MonoBehaviour {
 			controlsBoxRect = new Rect(0, 0, Screen.width, Screen.height);
 			return;
 		}
-		// Every other script on this object is a chat window or dialog, drawn in the chat area.
-		bool chatShown = false;
-		foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>()) {
-			if (script != this && !(script is ApiClient) && script.enabled) {
-				chatShown = true;
+		float width = Screen.width * HorizontalSizeCoeff;
+		controlsBoxRect = ChatShown
+			? new Rect(Screen.width - width, 0, width, Screen.height * VerticalSizeCoeff + 3 * UIUtils.dialogButtonHeight)
+			: SignedIn ? ChatButtonRect : new Rect();
+	}
+
+	bool ChatShown {
+		get {
+			return !minimized && ChatScripts.Any(script => script.enabled);
+		}
+	}
+
+	static bool SignedIn {
+		get {
+			return !string.IsNullOrEmpty(ApiClient.Token);
+		}
+	}
+
+	// Above the chat window, at its right edge.
+	static Rect ChatButtonRect {
+		get {
+			return new Rect(Screen.width - 4 * UIUtils.dialogMargin - UIUtils.dialogButtonWidth, 0, UIUtils.dialogButtonWidth, UIUtils.dialogButtonHeight);
+		}
+	}
+
+	void OnGUI() {
+		if (!SignedIn) {
+			return;
+		}
+		GUI.depth = 0;
+		GUIStyle buttonStyle = new GUIStyle(UIUtils.ButtonStyleWhite);
+		UIUtils.MakeTextBlue(buttonStyle);
+		int unreadCount = unreadChatsCount.Values.Sum();
+		if (GUI.Button(ChatButtonRect, unreadCount > 0 ? "Chats (" + unreadCount + ")" : "Chats", buttonStyle)) {
+			if (ChatShown) {
+				CloseChat();
+			}
+			else {
+				OpenPrivateChats();
 			}
 		}
-		float width = Screen.width * HorizontalSizeCoeff;
-		controlsBoxRect = chatShown && !minimized
-			? new Rect(Screen.width - width, 0, width, Screen.height * VerticalSizeCoeff + 3 * UIUtils.dialogButtonHeight)
-			: new Rect();
 	}
 
 	void OnDestroy() {

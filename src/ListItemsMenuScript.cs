@@ -916,6 +916,13 @@ public abstract class ListItemsMenuScript : MenuScriptBase
                         GUI.DrawTexture(new Rect(0, (Screen.height - backgroundImageWidth) / 2, Screen.width, backgroundImageWidth), backgroundTexture, ScaleMode.ScaleToFit);
                     }
 
+                    // The player's name at the top left opens the player's info, from the menu's
+                    // screens; not from a dialog or the chat's lists, which sit over a screen.
+                    if (!Modal && gameObject.GetComponent<ChatScript>() == null)
+                    {
+                        ShowLoggedInPlayerInfoButton();
+                    }
+
                     // The first load runs from the first GUI pass rather than Start, so derived
                     // Start setup, such as webSelected, is already done.
                     if (!loaded)

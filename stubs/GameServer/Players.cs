@@ -1,6 +1,7 @@
 // Stand-in for the game's server (not available here): players, chats, pictures and game
-// messages. A chat keeps its members and messages; comment chats are attached to a competition,
-// contest, course design or horse; pictures are kept under "playerId:guid".
+// messages. Another player is a friend or blocked, not both. A chat keeps its members and
+// messages; comment chats are attached to a competition, contest, course design or horse;
+// pictures are kept under "playerId:guid".
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,7 +33,9 @@ namespace GameServer
 				}), r.Filter, p => p.DisplayName)
 			});
 			On<FriendPlayersRequest>("FriendPlayers", r => {
-				me.Friends.UnionWith((r.PlayerIdsToMakeFriends ?? new long[0]).Where(players.ContainsKey));
+				var friends = (r.PlayerIdsToMakeFriends ?? new long[0]).Where(players.ContainsKey).ToArray();
+				me.Friends.UnionWith(friends);
+				me.Blocked.ExceptWith(friends);
 				return new FriendPlayersResponse();
 			});
 			On<UnfriendPlayersRequest>("UnfriendPlayers", r => {
@@ -41,6 +44,7 @@ namespace GameServer
 			});
 			On<BlockPlayerRequest>("BlockPlayer", r => {
 				me.Blocked.Add(PlayerById(r.PlayerIdToBlock).Id);
+				me.Friends.Remove(r.PlayerIdToBlock);
 				return new BlockPlayerResponse();
 			});
 			On<UnblockPlayerRequest>("UnblockPlayer", r => {
