@@ -69,12 +69,14 @@ public class JumpyHorseAboutScript : MenuScriptBase {
 		// underline.
 		GUI.Label (new Rect (x + 7f * buffer, y, section/2f, ySlider), "__________________", st);
 		if(GUI.Button(new Rect (x + 7f * buffer, y, section/2f, ySlider), site, st)) {
+			OpenURLwithParentalControls("http://" + site);
 		}
 		
 		x+=section/2f+buffer;
 		string mail = "support@game.example";
 		GUI.Label (new Rect (x - 7f * buffer, y, section/2f, ySlider), "______________________", st);
 		if(GUI.Button(new Rect (x - 7f * buffer, y, section/2f, ySlider), mail, st)) {
+			OpenURLwithParentalControls("mailto:" + mail);
 		}
 
 		if (ShowBackIconButton ()) {

@@ -73,6 +73,13 @@ public class JumpyHorseMainMenuScript : MenuScriptBase
             return;
         }
 
-        node = NavigationPath.currentNode.ChildNodes [1];
+        // The other screens follow, one button each below the one before.
+        for (int i = 1; i < NavigationPath.currentNode.ChildNodes.Count; i++) {
+            node = NavigationPath.currentNode.ChildNodes [i];
+            if (ShowMenuButton (0.05f, 0.069f + i * vStep, 0.5f, node.Value.label, UIUtils.ButtonStyle)) {
+                LoadMenu (node);
+                return;
+            }
+        }
     }
 }

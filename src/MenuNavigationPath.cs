@@ -497,6 +497,12 @@ public class MenuNavigationPath
         Node<MenuNavigationItem> feedbackMenuScriptNode = AddNode(mainMenuNode, "Feedback", typeof(JumpyHorseFeedbackScript), null, "JumpyHorseMainScreen1");
 
         Node<MenuNavigationItem> paddocksMenuScriptNode = AddNode(mainMenuNode, "Horse Breeds", typeof(ShowJumpingPaddocksMenuScript), "JumpyHorseMainMenu", null);
+        // As in Show Jumping, each paddock leads into the game and fades when its scene loads.
+        foreach (Node<MenuNavigationItem> node in AddPaddockNodes(paddocksMenuScriptNode, null))
+        {
+            node.AddChildNode(jumpingGameMenuScriptNode);
+            node.Value.fadeSceneRequired = true;
+        }
 
         MenuNavigationPath path = new MenuNavigationPath(items);
         return path;
