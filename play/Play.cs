@@ -23,6 +23,7 @@ public static class Play
 		(EveryScene, "Main Camera", new[] { typeof(Camera), typeof(ZoomAndPanScene), typeof(TakeSnapshotScript) }),
 		(FarmScene, "Main Camera", new[] { typeof(SkyboxManagerScript) }),
 		(PaddockScene, "Main Camera", new[] { typeof(PickAnimal) }),
+		("Jumping", "Main Camera", new[] { typeof(PickAnimal) }),
 		(EveryScene, "Lights/Directional light", new[] { typeof(Light) }),
 		("BreedingMainMenuScene", "Lights/DL1", new[] { typeof(Light) }),
 		("BreedingMainMenuScene", "Lights/DL2", new[] { typeof(Light) }),

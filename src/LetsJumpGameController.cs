@@ -106,7 +106,13 @@ public class LetsJumpGameController : GameController {
 		}
 	}
 
+	/// <summary>
+	/// No screen of the 3D app seeds riders, so the rider named above is made here once.
+	/// </summary>
 	protected override void LoadingGame() {
+		if (!SpritePackages.AnimalNames.Contains("ShowJumpingRider")) {
+			AnimalFactory.CreateAnimal(AnimalTypes.Human, AnimalBreeds.ShowJumpingRider, Gender.Female, new byte[]{}, 1, "ShowJumpingRider", 1.0f);
+		}
 	}
 	
 	protected override void PrepareGame() {
