@@ -46,5 +46,18 @@ public class StartTests : IDisposable
 		Assert.True(GUIRecorder.ClickNext(button));
 		Assert.True(Engine.RunUntilShown("GUI/Menu", 100));
 		Assert.Equal(typeof(LetsJumpGameMenuScript), MenuNavigationPath.NavigationPath.currentNode.Value.menuScriptType);
+
+		// The herd is the chosen horse with its rider mounted; a tap on the horse starts the game.
+		Assert.True(Engine.RunUntil(() => GameController.mainGameController.GameState == GameStates.BeforePlay, 100));
+		Transform horse = GameObject.Find(NavigationController.GameParams.SelectedAnimalName).transform;
+		Assert.True(GameObject.Find("ShowJumpingRider").transform.IsChildOf(horse));
+		// The camera glides from where it stands to the horse on the clock; the tap aims at the horse's collider once
+		// the camera has arrived and stands still.
+		Vector3 start = Camera.main.transform.position, last = start;
+		Assert.True(Engine.RunUntilInRealTime(() => last == (last = Camera.main.transform.position) && last != start, 5000));
+		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (horse.position + Vector3.up - Camera.main.transform.position);
+		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+		Engine.Tap((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2);
+		Assert.Equal(GameStates.Play, GameController.mainGameController.GameState);
 	}
 }

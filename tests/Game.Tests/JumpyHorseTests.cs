@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The 3D app's main menu screens besides Let's Jump (which StartTests rides), as a user opens them.
+/// </summary>
+[Collection("Engine")]
+public class JumpyHorseTests : IDisposable
+{
+	public JumpyHorseTests()
+	{
+		Engine.StartApp("3d");
+	}
+
+	public void Dispose()
+	{
+		Engine.StopApp();
+	}
+
+	[Fact]
+	public void ControlsOpensTheControlsSettings()
+	{
+		Engine.ClickButton("Controls");
+
+		Assert.True(Engine.RunUntilShown("Controls Settings", 20));
+	}
+
+	[Fact]
+	public void SettingsKeepAChangedVolume()
+	{
+		Engine.ClickButton("Settings");
+		Engine.Type(Engine.RunUntilShown("Slider", "0.5", 20), "0.8");
+		Assert.True(GUIRecorder.ClickNext("Back"));
+		Engine.ClickButton("Settings");
+
+		Assert.True(Engine.RunUntilShown("Sound Volume: 80%", 20));
+	}
+
+	[Fact]
+	public void AboutKeepsItsLinkClosedOnAWrongAnswer()
+	{
+		Engine.ClickButton("About");
+		Engine.ClickButton("support@game.example");
+		Assert.True(Engine.RunUntilShown("Parental Control", 10));
+		// The question takes typed answers half a second after it opens.
+		Thread.Sleep(600);
+		Engine.Run(1);
+		Engine.Type(GUIRecorder.Controls.ToList().FindIndex(c => c.Kind == "TextField"), "1000");
+
+		// A right answer would close the question and open the link together.
+		Assert.True(Engine.Shows("Parental Control") && Engine.Shows("1000"));
+	}
+
+	[Fact]
+	public void FeedbackAsksTheParentalQuestion()
+	{
+		Engine.ClickButton("Feedback");
+		Engine.ClickButton("I have a suggestion!");
+
+		Assert.True(Engine.RunUntilShown("Parental Control", 10));
+	}
+
+	[Fact]
+	public void HorseBreedsOpensABreedPaddockWithItsHorses()
+	{
+		Engine.ClickButton("Horse Breeds");
+		Assert.True(Engine.Shows("Appaloosa") && Engine.Shows("Zebra"));
+		Engine.ClickButton("Arabian");
+
+		Assert.True(Engine.RunUntilShown("Choose your horse and touch it!", 200));
+		Assert.NotNull(GameObject.Find("Arabian 1"));
+	}
+}
