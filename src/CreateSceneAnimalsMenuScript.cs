@@ -54,6 +54,11 @@ public class CreateSceneAnimalsMenuScript : CreateItemsMenuScript
 		if (sceneConfig.animalsCreated && animalsToCreateList.Count <= sceneConfig.sceneAnimalNames.Length)
 		{
 			titleString = MenuNavigationPath.NavigationPath.currentNode.ChildNodes[0].Value.label;
+			// As after creation, the first animal becomes the selected one when none is chosen yet.
+			if (string.IsNullOrEmpty(NavigationController.GameParams.SelectedAnimalName))
+			{
+				NavigationController.GameParams.SelectedAnimalName = sceneConfig.sceneAnimalNames[0];
+			}
 			GoNext();
 			return;
 		}

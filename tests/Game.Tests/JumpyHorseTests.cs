@@ -63,6 +63,27 @@ public class JumpyHorseTests : IDisposable
 		Assert.True(Engine.RunUntilShown("Parental Control", 10));
 	}
 
+	// The main menu's first button, Let's Jump, until the herd stands ready.
+	static void RideLetsJump()
+	{
+		Assert.True(Engine.RunUntilShown("GUI/JumpyHorseMainScreen", 20));
+		Assert.True(GUIRecorder.ClickNext(GUIRecorder.Controls.ToList().FindIndex(c => c.Kind == "Button" && c.TextureName == null)));
+		Assert.True(Engine.RunUntil(() => GameController.mainGameController?.GameState == GameStates.BeforePlay, 300));
+	}
+
+	[Fact]
+	public void LetsJumpOnALaterStartRidesTheHorseTheFirstStartMade()
+	{
+		RideLetsJump();
+		// A new start on the same data: the menu at its root, the horses made, and no horse chosen yet.
+		NavigationController.GameParams.SelectedAnimalName = null;
+		MenuNavigationPath.NavigationPath.Reset();
+		Play.Start("3d", Application.persistentDataPath);
+		RideLetsJump();
+
+		Assert.Equal("Hanoverian 1", NavigationController.GameParams.SelectedAnimalName);
+	}
+
 	[Fact]
 	public void HorseBreedsOpensABreedPaddockWithItsHorses()
 	{
