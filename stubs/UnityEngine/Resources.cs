@@ -1,10 +1,12 @@
 // Stand-in for Unity's Resources (engine not available here): loads files under Root (the Resources folder next
 // to the program). A file's resource path is its path minus its last extension ("X.csv" is "X", "X.png.bytes"
 // is "X.png"), and a path given with its extension is found too. Images (.png, .jpg) load as Texture2D,
-// everything else as TextAsset. Missing art is a blank placeholder named after its path (an animal, tack, arena,
-// fence or waypoint model is an empty model with an Animator, an animal's with a box collider to pick it by and, for a
-// horse or rider, the bones the game reaches for by name, the last three and a halter with a MeshRenderer, a fence part
-// with a unit-box mesh, the waypoint label with a TextMesh); a missing
+// everything else as TextAsset. Missing art is a blank placeholder named after its path (a texture is blank; an animal,
+// tack, arena, fence, waypoint, food, grooming tool, award or palette model is an empty model with an Animator: an
+// animal's "WithColliders" model with a box collider to pick it by, a horse or rider with the bones the game reaches for
+// by name, an animal or tack item with a painted skin (a renderer with the material the game finds its coat by, a blank
+// texture and a grid mesh with texture coordinates), the others with a MeshRenderer, a fence part with a unit-box mesh,
+// the waypoint label with a TextMesh, a brush with its dust); a missing
 // prefab, text or anything else is null, as in Unity. An untyped Load takes the type its caller casts the result to.
 using System;
 using System.Collections.Generic;
@@ -115,27 +117,40 @@ namespace UnityEngine
 
 		static Object Placeholder(string path, Type type)
 		{
-			// A missing animal, tack, arena, fence or waypoint model is an empty model with an Animator, kept out of the
-			// scene as a prefab is.
+			// A missing image named with its extension (a readable texture, whose bytes the game reads) is a blank texture.
+			if ((type == null || type == typeof(Object)) && (path.EndsWith(".png") || path.EndsWith(".jpg")))
+				type = typeof(Texture2D);
+			// A missing animal, tack, arena, fence, waypoint, food, grooming tool, award or palette model is an empty model
+			// with an Animator, kept out of the scene as a prefab is.
 			if ((type == null || type == typeof(Object) || type == typeof(GameObject)) && (path.StartsWith("Animals/") || path.StartsWith("Ammunition/")
-				|| path.StartsWith("Arena/") || path.StartsWith("Obstacles/") || path.StartsWith("Routes/")))
+				|| path.StartsWith("Arena/") || path.StartsWith("Obstacles/") || path.StartsWith("Routes/") || path.StartsWith("Food/")
+				|| path.StartsWith("GroomingTools/") || path.StartsWith("Awards/") || path.StartsWith("Palette/")))
 			{
 				var model = new GameObject(path);
 				model.AddComponent<Animator>();
-				if (path.StartsWith("Animals/"))
+				if (path.EndsWith("WithColliders"))
 					model.AddComponent<BoxCollider>().center = Vector3.up;
-				if (!path.StartsWith("Animals/") && (!path.StartsWith("Ammunition/") || path.Contains("/Halter")))
+				if (!path.StartsWith("Animals/") && !path.StartsWith("Ammunition/"))
 					model.AddComponent<MeshRenderer>();
-				// A fence part has a size (a unit box), which a wall's rows of bricks are counted by; a label has its text.
+				// A fence part has a size (a unit box), which a wall's rows of bricks are counted by; a label has its text;
+				// a brush gives off dust.
 				if (path.StartsWith("Obstacles/"))
 					model.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, Vector3.one) };
 				if (path == "Routes/WaypointLabel")
 					model.AddComponent<TextMesh>();
+				if (path.StartsWith("GroomingTools/"))
+					model.AddComponent<ParticleSystem>();
+				// A tack item is tagged as such, which the paint screen knows a touched item by.
+				if (path.StartsWith("Ammunition/"))
+					model.tag = "Ammunition";
 				// The parts of the rig the game reaches for by name: a horse's Base, which the rider is mounted on beside the
-				// rider marker, its head and mouth, its neck-to-jaw chain and chest, which photos aim at, and a rider's head and thighs.
-				string[] rig = path.StartsWith("Animals/Horses/") ? new[] { "Armature/Root/Base/RiderPlaceholder", "G_Chelust/G_Chelust_1",
-					"Armature/Root/Base/Grab1/Vrat7/Vrat6/Vrat5/Vrat4/Vrat3/Vrat2/Vrat1/Glava/G_Chelust", "Armature/Root/Base/Grab1/Holka" }
-					: path.StartsWith("Animals/Humans/") ? new[] { "head", "lThigh", "rThigh" } : new string[0];
+				// rider marker, its chest, hind quarters and the neck-to-jaw chain with mouth and ears, which photos, grooming
+				// and courtship aim at, and a rider's hip, head and eye, and thighs.
+				string head = "Armature/Root/Base/Grab1/Vrat7/Vrat6/Vrat5/Vrat4/Vrat3/Vrat2/Vrat1/Glava/";
+				string[] rig = path.StartsWith("Animals/Horses/") ? new[] { "Armature/Root/Base/RiderPlaceholder", "Armature/Root/Base/Grab1/Holka",
+					"Armature/Root/Base/Grab2/Grab3", head + "G_Chelust/G_Chelust_1", head + "Uho_L", head + "Uho_R" }
+					: path.StartsWith("Animals/Humans/") ? new[] { "Genesis/hip/abdomen/abdomen2/chest/neck/head/rEye", "Genesis/hip/lThigh", "Genesis/hip/rThigh" }
+					: new string[0];
 				foreach (string bones in rig)
 				{
 					Transform parent = model.transform;
@@ -150,6 +165,31 @@ namespace UnityEngine
 						}
 						parent = child;
 					}
+				}
+				// An animal or tack model wears its skin on a part named as its mesh: a skinned (animal) or plain renderer whose
+				// material has the name the game finds the coat by (a horse's "MaterialKon", a wolf's "Wolf", a rider's
+				// "Torso", a tack item's "<item>Material") and a blank texture, over a grid mesh with texture coordinates.
+				if (path.StartsWith("Animals/") || path.StartsWith("Ammunition/"))
+				{
+					var skin = new GameObject("Body");
+					PlayerLoop.objects.Remove(skin);
+					skin.transform.parent = model.transform;
+					Mesh mesh = Grid(path.StartsWith("Animals/") ? 0f : -1f);
+					mesh.name = skin.name;
+					if (path.StartsWith("Animals/"))
+					{
+						skin.AddComponent<SkinnedMeshRenderer>().sharedMesh = mesh;
+					}
+					else
+					{
+						skin.AddComponent<MeshFilter>().sharedMesh = mesh;
+						skin.AddComponent<MeshRenderer>();
+					}
+					var material = new Material();
+					material.name = path.StartsWith("Animals/Horses/") ? "MaterialKon" : path.StartsWith("Animals/Wolves/") ? "Wolf"
+						: path.StartsWith("Animals/Humans/") ? "Torso" : Path.GetFileName(path) + "Material";
+					material.mainTexture = new Texture2D { name = material.name };
+					skin.GetComponent<Renderer>().sharedMaterial = material;
 				}
 				PlayerLoop.objects.Remove(model);
 				return model;
@@ -177,6 +217,36 @@ namespace UnityEngine
 			}
 			asset.name = path;
 			return asset;
+		}
+
+		// A 2 m square of 10 cm cells in each upright plane through the model's centre, from the given height up, with
+		// texture coordinates over the whole texture: a tap from any side hits it, and a sculpting push finds vertices.
+		static Mesh Grid(float bottom)
+		{
+			const int cells = 20;
+			var vertices = new List<Vector3>();
+			var normals = new List<Vector3>();
+			var uv = new List<Vector2>();
+			var triangles = new List<int>();
+			for (int plane = 0; plane < 2; plane++)
+			{
+				for (int i = 0; i <= cells; i++)
+				{
+					for (int j = 0; j <= cells; j++)
+					{
+						float u = (float)i / cells, v = (float)j / cells;
+						vertices.Add(plane == 0 ? new Vector3(0f, bottom + 2f * v, 2f * u - 1f) : new Vector3(2f * u - 1f, bottom + 2f * v, 0f));
+						normals.Add(plane == 0 ? Vector3.right : Vector3.forward);
+						uv.Add(new Vector2(u, v));
+						if (i < cells && j < cells)
+						{
+							int corner = vertices.Count - 1, next = corner + cells + 1;
+							triangles.AddRange(new[] { corner, corner + 1, next + 1, corner, next + 1, next });
+						}
+					}
+				}
+			}
+			return new Mesh { vertices = vertices.ToArray(), normals = normals.ToArray(), uv = uv.ToArray(), triangles = triangles.ToArray() };
 		}
 
 		// The type of the castclass or isinst right after the caller's call to Load(string) (or after the

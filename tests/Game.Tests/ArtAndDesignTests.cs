@@ -94,14 +94,20 @@ public class ArtAndDesignTests
 		Assert.Equal(-1, Engine.Find("Label", "Course 1"));
 	}
 
-	[Fact]
-	public void ArtManageRenamesAHorse()
+	// Starts Show Jumping and opens Art → Horses.
+	internal static void OpenArtHorses()
 	{
 		Engine.StartApp("show-jumping");
 		Assert.True(Engine.RunUntilShown("GUI/ArtButton", 400));
 		Assert.True(GUIRecorder.ClickNext("ArtButton"));
 		Assert.True(Engine.RunUntilShown("GUI/HorsesButton", 50));
 		Assert.True(GUIRecorder.ClickNext("HorsesButton"));
+	}
+
+	[Fact]
+	public void ArtManageRenamesAHorse()
+	{
+		OpenArtHorses();
 		Engine.ClickRow("Appaloosa 1");
 		Engine.ClickButton("Manage");
 		Engine.Type(Engine.RunUntilShown("Button", "Rename", 50) - 1, "Star");
