@@ -10,7 +10,7 @@ namespace UnityEngine
 
 		internal static readonly string[] layers = { "Body&Feet Layer", "Tail Layer", "Neck Layer", "Head Layer" };
 
-		// The body layer's gaits: the first whose speed limit is above Speed.
+		// The body layer's gaits: the first whose speed limit is above Speed (a horse's idle, walk, trot and canter limits).
 		static readonly (float below, string state)[] s_Gaits =
 		{
 			(0f, "WalkBackLeft"), (2f, "Idle"), (5.5f, "WalkLeft"), (12f, "Trot"), (20f, "Canter"), (float.MaxValue, "GallopLeft")
