@@ -20,8 +20,7 @@ public static class Play
 	// Created in this order: the camera first, since the farm script reads Camera.main when it is added.
 	static readonly (string scene, string path, Type[] components)[] SceneObjects =
 	{
-		(EveryScene, "Main Camera", new[] { typeof(Camera), typeof(ZoomAndPanScene), typeof(TakeSnapshotScript) }),
-		(FarmScene, "Main Camera", new[] { typeof(SkyboxManagerScript) }),
+		(EveryScene, "Main Camera", new[] { typeof(Camera), typeof(ZoomAndPanScene), typeof(TakeSnapshotScript), typeof(SkyboxManagerScript) }),
 		(PaddockScene, "Main Camera", new[] { typeof(PickAnimal) }),
 		(EveryScene, "Lights/Directional light", new[] { typeof(Light) }),
 		("BreedingMainMenuScene", "Lights/DL1", new[] { typeof(Light) }),
@@ -56,23 +55,58 @@ public static class Play
 		("MaresAndStallionsBarnPaddock", "BreedingPaddock", None),
 		("LungingPaddock", "Routes/LungingRoute", new[] { typeof(Route) }),
 		("LungingPaddock", "Routes/LungingRoute/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute1", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute1/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute2", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute2/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute3", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowEnterRoute3/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute1", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute1/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute2", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute2/Waypoint#", new[] { typeof(WaypointScript) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute3", new[] { typeof(Route) }),
+		("HorseShowScene", "Routes/HorseShowExitRoute3/Waypoint#", new[] { typeof(WaypointScript) }),
+		(FarmScene, "Clock", new[] { typeof(BoxCollider), typeof(BreedingClockScript) }),
+		(FarmScene, "Clock/HourArrow", new[] { typeof(MeshRenderer) }),
+		(FarmScene, "Clock/MinuteArrow", new[] { typeof(MeshRenderer) }),
 		(EveryScene, "Game", None),
 		(FarmScene, "Game", new[] { typeof(GrowthManagerScript), typeof(ParticleSystem), typeof(BreedingBrowseBarnAndPaddockScript) }),
 		(EveryScene, "Menu", new[] { typeof(NavigationControllerScript) }),
 	};
 
-	// The farm script's settings that each farm scene made in the editor: scene → field → value (a bool, or the path
-	// of an object above for a GameObject or Transform; "{paddock}" gives each paddock for a Transform[]).
-	static readonly (string scene, string field, object value)[] FarmSettings =
+	// The skyboxes of the scenes (missing art): blank materials with the skybox shader's default tint. A scene shows
+	// the day's.
+	static readonly Material[] Skyboxes = new[] { "Morning", "Day", "Evening", "Night" }.Select(Skybox).ToArray();
+
+	// The scripts' settings that the scenes made in the editor: scene (as above) → object → field → value (a bool, a
+	// material, or the path of an object above for a GameObject or Transform; "{paddock}" gives each paddock for a
+	// Transform[]).
+	static readonly (string scene, string path, string field, object value)[] ScriptSettings =
 	{
-		("MaresAndStallionsBarnPaddock", "breedingPaddock", "BreedingPaddock"),
-		("LungingPaddock", "lungingEnabledOnPaddock", true),
-		("LungingPaddock", "lungingRoute", "Routes/LungingRoute"),
-		("RoundPenPaddock", "roundPenEnabledOnPaddock", true),
-		("HydrotherapyPaddock", "hydrotherapyEnabledOnPaddock", true),
-		("LungingPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
-		("RoundPenPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
-		("HydrotherapyPaddock", "multiBigPaddockCameraPositions", "{paddock}"),
+		(EveryScene, "Main Camera", "MorningSkyboxMaterial", Skyboxes[0]),
+		(EveryScene, "Main Camera", "DaySkyboxMaterial", Skyboxes[1]),
+		(EveryScene, "Main Camera", "EveningSkyboxMaterial", Skyboxes[2]),
+		(EveryScene, "Main Camera", "NightSkyboxMaterial", Skyboxes[3]),
+		(FarmScene, "Clock", "hourArrow", "Clock/HourArrow"),
+		(FarmScene, "Clock", "minuteArrow", "Clock/MinuteArrow"),
+		("MaresAndStallionsBarnPaddock", "Game", "breedingPaddock", "BreedingPaddock"),
+		("LungingPaddock", "Game", "lungingEnabledOnPaddock", true),
+		("LungingPaddock", "Game", "lungingRoute", "Routes/LungingRoute"),
+		("RoundPenPaddock", "Game", "roundPenEnabledOnPaddock", true),
+		("HydrotherapyPaddock", "Game", "hydrotherapyEnabledOnPaddock", true),
+		("LungingPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
+		("RoundPenPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
+		("HydrotherapyPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
+	};
+
+	// Where the farm scenes' centres stood, one layout for all on the 1000 by 1000 terrain: object path → position;
+	// the stalls of a # path stand 15 apart along x.
+	static readonly (string path, float x, float y, float z)[] Positions =
+	{
+		("Terrain/BigPaddockCenter/Center", 500, 0, 650),
+		("Barn/Stall#Center", 400, 0, 400),
+		("Barn/SmallPaddock#Center", 400, 0, 430),
 	};
 
 	static bool hooked;
@@ -112,10 +146,11 @@ public static class Play
 		bool farm = BreedingSceneNames.SceneIndex(sceneName) >= 0;
 		bool barn = BreedingSceneNames.BarnNamesInScene(sceneName).Count > 0;
 		bool paddock = BuiltInSpritePackages.ShowJumpingPaddockSceneNames.Contains(sceneName);
+		Func<string, bool> inScene = scene => scene == EveryScene || scene == sceneName || (scene == FarmScene && farm) || (scene == BarnScene && barn)
+			|| (scene == PaddockScene && paddock);
 		foreach (var row in SceneObjects)
 		{
-			if (row.scene != EveryScene && row.scene != sceneName && !(row.scene == FarmScene && farm) && !(row.scene == BarnScene && barn)
-				&& !(row.scene == PaddockScene && paddock))
+			if (!inScene(row.scene))
 				continue;
 			foreach (string path in Paths(row.path, sceneName))
 			{
@@ -126,19 +161,28 @@ public static class Play
 					go.tag = "MainCamera";
 				if (path.Contains("Door"))
 					go.tag = "Door";
+				if (path == "Clock")
+					go.tag = "Clock";
 			}
 		}
-		BreedingBrowseBarnAndPaddockScript farmScript = farm ? GameObject.Find("Game").GetComponent<BreedingBrowseBarnAndPaddockScript>() : null;
-		foreach (var setting in FarmSettings.Where(s => s.scene == sceneName))
+		foreach (var position in Positions)
 		{
-			FieldInfo field = farmScript.GetType().GetField(setting.field);
+			int n = 0;
+			foreach (GameObject go in Paths(position.path, sceneName).Select(GameObject.Find).Where(go => go != null))
+				go.transform.position = new Vector3(position.x + 15 * n++, position.y, position.z);
+		}
+		RenderSettings.skybox = Skyboxes[1];
+		foreach (var setting in ScriptSettings.Where(s => inScene(s.scene)))
+		{
+			Component script = GameObject.Find(setting.path).GetComponents<MonoBehaviour>().First(c => c.GetType().GetField(setting.field) != null);
+			FieldInfo field = script.GetType().GetField(setting.field);
 			object value = setting.value;
 			if (value is string path)
 			{
 				Transform[] objects = Paths(path, sceneName).Select(p => GameObject.Find(p).transform).ToArray();
 				value = field.FieldType == typeof(Transform[]) ? objects : field.FieldType == typeof(Transform) ? objects[0] : objects[0].gameObject;
 			}
-			field.SetValue(farmScript, value);
+			field.SetValue(script, value);
 		}
 	}
 
@@ -151,6 +195,13 @@ public static class Play
 		if (path.Contains("#"))
 			return Enumerable.Range(1, 9).Select(n => path.Replace("#", n.ToString()));
 		return new[] { path };
+	}
+
+	static Material Skybox(string name)
+	{
+		Material material = new Material { name = name + " Skybox" };
+		material.SetColor("_Tint", new Color(0.5f, 0.5f, 0.5f, 0.5f));
+		return material;
 	}
 
 	static GameObject MakePath(string path)

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -88,6 +89,14 @@ public static class Program
 				Input.SimulateTouch(new Vector2(x, y));
 				Run(Step);
 				return true;
+			case "drag":
+				float[] p = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries)
+					.Select(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out x) ? x : float.NaN).ToArray();
+				if (p.Length != 4 || p.Any(float.IsNaN))
+					break;
+				Input.SimulateDrag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]), Step);
+				Run(2 * Step);
+				return true;
 			case "key":
 				if (!Enum.TryParse(rest, true, out key))
 					break;
@@ -96,7 +105,7 @@ public static class Program
 				Run(Step);
 				return true;
 		}
-		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, key NAME, frames N, quit)");
+		Console.WriteLine("unknown command: " + line + " (screen, click N|TEXT, type N TEXT, tap X Y, drag X1 Y1 X2 Y2, key NAME, frames N, quit)");
 		return true;
 	}
 

@@ -135,6 +135,9 @@ namespace UnityEngine
 
 		public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical)
 		{
+			// As in Unity, the position is kept within the contents.
+			scrollPosition.x = Mathf.Clamp(scrollPosition.x, 0, Mathf.Max(viewRect.width - position.width, 0));
+			scrollPosition.y = Mathf.Clamp(scrollPosition.y, 0, Mathf.Max(viewRect.height - position.height, 0));
 			GUIRecorder.PushOffset(position.x - scrollPosition.x, position.y - scrollPosition.y);
 			return scrollPosition;
 		}

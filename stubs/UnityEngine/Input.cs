@@ -1,20 +1,29 @@
 // Stand-in for Unity's Input (engine not available here): no device is read. The start scripts input with
-// SimulateTouch (a tap: a touch that begins in one frame and ends in the next, with mouse button 0 down then up)
-// and SimulateKey (the key is down for the next frame); the player loop moves them on each frame.
+// SimulateTouch (a tap: a touch that begins in one frame and ends in the next, with mouse button 0 down then up),
+// SimulateDrag (a touch that begins, moves a step a frame and ends) and SimulateKey (the key is down for the next
+// frame); the player loop moves them on each frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public sealed class Input
 	{
-		static readonly Queue<Vector2> taps = new Queue<Vector2>();
+		static readonly Queue<Touch> touchQueue = new Queue<Touch>();
 		static readonly List<KeyCode> pendingKeys = new List<KeyCode>();
 		static List<KeyCode> keysDown = new List<KeyCode>();
 		static List<KeyCode> keysUp = new List<KeyCode>();
 		static Touch[] current = new Touch[0];
 		static bool mouseDown, mouseHeld, mouseUp;
 
-		public static void SimulateTouch(Vector2 screenPoint) { taps.Enqueue(screenPoint); }
+		public static void SimulateTouch(Vector2 screenPoint) { SimulateDrag(screenPoint, screenPoint, 0); }
+
+		public static void SimulateDrag(Vector2 from, Vector2 to, int steps)
+		{
+			touchQueue.Enqueue(new Touch { position = from, phase = TouchPhase.Began });
+			for (int i = 1; i <= steps; i++)
+				touchQueue.Enqueue(new Touch { position = from + (to - from) * i / steps, deltaPosition = (to - from) / steps, phase = TouchPhase.Moved });
+			touchQueue.Enqueue(new Touch { position = to, phase = TouchPhase.Ended });
+		}
 
 		public static void SimulateKey(KeyCode key) { pendingKeys.Add(key); }
 
@@ -23,22 +32,17 @@ namespace UnityEngine
 			keysUp = keysDown;
 			keysDown = new List<KeyCode>(pendingKeys);
 			pendingKeys.Clear();
+			current = new Touch[0];
 			mouseDown = mouseUp = false;
-			if (current.Length > 0 && current[0].phase == TouchPhase.Began)
-			{
-				current = new[] { new Touch { position = current[0].position, phase = TouchPhase.Ended, deltaTime = Time.deltaTime } };
-				mouseUp = true;
-				mouseHeld = false;
-			}
-			else if (taps.Count > 0)
-			{
-				Vector2 p = taps.Dequeue();
-				current = new[] { new Touch { position = p, phase = TouchPhase.Began, deltaTime = Time.deltaTime } };
-				mousePosition = p;
-				mouseDown = mouseHeld = true;
-			}
-			else
-				current = new Touch[0];
+			if (touchQueue.Count == 0)
+				return;
+			Touch touch = touchQueue.Dequeue();
+			touch.deltaTime = Time.deltaTime;
+			current = new[] { touch };
+			mousePosition = touch.position;
+			mouseDown = touch.phase == TouchPhase.Began;
+			mouseUp = touch.phase == TouchPhase.Ended;
+			mouseHeld = !mouseUp;
 		}
 
 		public static bool anyKeyDown { get { return keysDown.Count > 0 || mouseDown; } }

@@ -26,7 +26,8 @@ public class BreedingTests : IDisposable
 	// Taps the horse in view and returns the name of the picked horse, once its commands show.
 	static string TapHorse()
 	{
-		Input.SimulateTouch(new Vector2(Screen.width / 2, Screen.height / 2));
+		// The horse of the stall in view stands just below the middle of the screen.
+		Input.SimulateTouch(new Vector2(Screen.width / 2, Screen.height * 0.46f));
 		Assert.True(Engine.RunUntilShown("Customize", 20));
 		return GUIRecorder.Controls.First(c => c.Text != null && c.Text.EndsWith("\npedigree")).Text.Split('\n')[0];
 	}

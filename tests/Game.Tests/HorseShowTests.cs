@@ -85,7 +85,8 @@ public class HorseShowTests : IDisposable
 		Assert.True(Engine.RunUntilShown("Barn", 400));
 		GUIRecorder.ClickNext("Barn");
 		Assert.True(Engine.RunUntilShown("GUI/ArrowRight", 200));
-		Input.SimulateTouch(new Vector2(Screen.width / 2, Screen.height / 2));
+		// The horse of the stall in view stands just below the middle of the screen.
+		Input.SimulateTouch(new Vector2(Screen.width / 2, Screen.height * 0.46f));
 		Assert.True(Engine.RunUntilShown("Customize", 20));
 		string horse = NavigationController.GameParams.SelectedAnimalName;
 		GUIRecorder.ClickNext(horse + "\npedigree");
