@@ -36,13 +36,15 @@ public static class Engine
 
 	/// <summary>
 	/// Starts the app through play as a first run: the game's once-a-process statics (the startup flag, the
-	/// cached settings) are cleared, and the menu tree of the app is built, which a process does only once.
+	/// cached settings) are cleared, the random numbers start over, and the menu tree of the app is built, which
+	/// a process does only once.
 	/// </summary>
 	public static void StartApp(string app)
 	{
 		typeof(ShowJumpingMainMenuScript).GetField("runOnceAtGameStartup", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
 		foreach (FieldInfo field in typeof(Settings).GetFields(BindingFlags.NonPublic | BindingFlags.Static))
 			field.SetValue(null, null);
+		UnityEngine.Random.seed = 1;
 		Play.Start(app, NewDataFolder());
 		BuildTree();
 	}

@@ -26,7 +26,7 @@ public class FarmTests : IDisposable
 	}
 
 	// Starts the farm, goes to the barn and taps the horse of the stall in view, which opens its commands.
-	static void PickHorseInBarn()
+	internal static void PickHorseInBarn()
 	{
 		StartFarm();
 		Assert.True(Engine.RunUntilShown("Barn", 400));

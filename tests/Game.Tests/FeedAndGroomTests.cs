@@ -16,19 +16,10 @@ public class FeedAndGroomTests : IDisposable
 		Engine.StopApp();
 	}
 
-	// Starts the farm where the first run puts it and taps the horse in view, which opens its commands.
-	internal static void TapHorseOnFarm()
-	{
-		Engine.StartApp("breeding");
-		PlayerLoop.RunFrame();
-		Assert.True(Engine.RunUntilShown("Places", 400));
-		Engine.Tap(Screen.width / 2, Screen.height / 2);
-	}
-
 	[Fact]
 	public void FoodPickedFromTheTrayAsksForTheGroundToDropItOn()
 	{
-		TapHorseOnFarm();
+		FarmTests.PickHorseInBarn();
 		Assert.True(GUIRecorder.ClickNext("Feed and groom"));
 		Engine.Run(5);
 		// The food lies at the lower left of the tray that hangs in front of the camera, the brush to its right.

@@ -65,7 +65,7 @@ public class PaintingTests : IDisposable
 	[Fact]
 	public void APushOnTheHorseInSculptMovesItsVerticesWhichSaveKeeps()
 	{
-		FeedAndGroomTests.TapHorseOnFarm();
+		FarmTests.PickHorseInBarn();
 		Assert.True(GUIRecorder.ClickNext("Customize"));
 		Assert.True(Engine.RunUntilShown("GUI/BreedingGUISkin/Sculpt", 100));
 		Assert.True(GUIRecorder.ClickNext("Sculpt"));
