@@ -50,4 +50,19 @@ public class MotionTests : IDisposable
 
 		Assert.True(Engine.RunUntilShown("Button", "Publish Course Design", 50) >= 0);
 	}
+
+	[Fact]
+	public void AHorseLetOutWalksFromItsStallToItsSmallPaddock()
+	{
+		// A horse picked in an earlier test would be sought again on the new farm.
+		NavigationController.GameParams.SelectedAnimalName = null;
+		FarmTests.PickHorseInBarn();
+		Transform horse = GameObject.Find(NavigationController.GameParams.SelectedAnimalName).transform;
+		// Its stall's small paddock is the one nearest to it.
+		Transform paddock = Enumerable.Range(1, 9).Select(n => GameObject.Find("Barn/SmallPaddock" + n + "Center").transform)
+			.OrderBy(p => Vector3.Distance(p.position, horse.position)).First();
+		Assert.True(GUIRecorder.ClickNext("Go to small paddock"));
+
+		Assert.True(Engine.RunUntilInRealTime(() => Vector3.Distance(horse.position, paddock.position) < 2, 3000));
+	}
 }
