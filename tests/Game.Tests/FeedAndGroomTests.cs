@@ -17,14 +17,27 @@ public class FeedAndGroomTests : IDisposable
 	}
 
 	[Fact]
-	public void FoodPickedFromTheTrayAsksForTheGroundToDropItOn()
+	public void FoodDroppedOnTheGroundIsGrazedAndTheBrushDraggedOverTheHorseCleansIt()
 	{
 		FarmTests.PickHorseInBarn();
 		Assert.True(GUIRecorder.ClickNext("Feed and groom"));
 		Engine.Run(5);
-		// The food lies at the lower left of the tray that hangs in front of the camera, the brush to its right.
+		Animal horse = HerdFactory.GetSelectedAnimal().GetComponent<AnimalBehavior>().animal;
+		FoodField foodField = Terrain.activeTerrain.GetComponent<FoodField>();
+		int foodItems = foodField.foodItems.Count;
+		// The food lies at the lower left of the tray that hangs in front of the camera, the brush to its right, and
+		// the ground of the stall shows at the lower right.
 		Engine.Tap(93, 197);
-
 		Assert.True(Engine.RunUntilShown("Touch the ground\nto give me food", 5));
+		Engine.Tap(900, 100);
+
+		Assert.Equal(foodItems + 1, foodField.foodItems.Count);
+		Assert.IsType<GrazeGoal>(horse.currentGoal);
+		Assert.False(Engine.Shows("Touch the ground\nto give me food"));
+
+		float dirt = horse.dirtyQuantity;
+		Input.SimulateDrag(new Vector2(696, 245), new Vector2(Screen.width / 2, Screen.height * 0.46f), 5);
+		Engine.Run(10);
+		Assert.True(horse.dirtyQuantity < dirt);
 	}
 }
