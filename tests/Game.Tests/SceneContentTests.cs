@@ -51,7 +51,7 @@ public class SceneContentTests : IDisposable
 		Vector2 clock = new Vector2(Screen.width * 0.64f, Screen.height * 0.62f);
 		string birth = string.Format(TextManager.GetText("{0} is giving birth"), mare.Name);
 		bool birthShown = false;
-		for (int i = 0; i < 30 && SpritePackages.LoadAnimalPedigree(mare.Name).pregnancy != null; i++)
+		for (int i = 0; i < 30 && !birthShown; i++)
 		{
 			Input.SimulateDrag(clock, clock, 50);
 			for (int frame = 0; frame < 60; frame++)
@@ -62,6 +62,12 @@ public class SceneContentTests : IDisposable
 		}
 
 		Assert.True(birthShown);
+		// The foal's coat is made two seconds after its pixels, on the clock; then the foal stands in the barn beside its
+		// mother, and its pedigree names both parents.
+		Func<Pedigree> foal = () => HerdFactory.herd.Where(h => h != null).Select(h => h.GetComponent<AnimalBehavior>().animal.GetPedigree())
+			.SingleOrDefault(p => p != null && p.motherPedigree != null && p.motherPedigree.name == mare.Name);
+		Assert.True(Engine.RunUntilInRealTime(() => foal() != null, 5000));
+		Assert.Equal(stallion.Name, foal().fatherPedigree.name);
 		Assert.Null(SpritePackages.LoadAnimalPedigree(mare.Name).pregnancy);
 	}
 
