@@ -23,11 +23,18 @@ public class BreedingTests : IDisposable
 		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == sceneName, 20));
 	}
 
-	// Taps the horse in view and returns the name of the picked horse, once its commands show.
+	// Taps the horse of the stall in view where it stands (a greeting may have taken it a few steps) and returns the
+	// name of the picked horse, once its commands show.
 	static string TapHorse()
 	{
-		// The horse of the stall in view stands just below the middle of the screen.
-		Input.SimulateTouch(new Vector2(Screen.width / 2, Screen.height * 0.46f));
+		Vector3 camera = Camera.main.transform.position;
+		Vector3 stall = Enumerable.Range(1, 9).Select(n => GameObject.Find("Barn/Stall" + n + "Center")).Where(g => g != null)
+			.Select(g => g.transform.position).OrderBy(p => Mathf.Abs(p.x - camera.x)).First();
+		Transform horse = UnityEngine.Object.FindObjectsOfType(typeof(AnimalBehavior)).Select(a => ((AnimalBehavior)a).transform)
+			.OrderBy(t => Vector3.Distance(t.position, stall)).First();
+		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (horse.position + Vector3.up - camera);
+		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+		Input.SimulateTouch(new Vector2((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2));
 		Assert.True(Engine.RunUntilShown("Customize", 20));
 		return GUIRecorder.Controls.First(c => c.Text != null && c.Text.EndsWith("\npedigree")).Text.Split('\n')[0];
 	}
@@ -46,7 +53,8 @@ public class BreedingTests : IDisposable
 		{
 			string horse = TapHorse();
 			Gender gender = SpritePackages.LoadAnimalPedigree(horse).gender;
-			if (gender == Gender.Female ? mare == null : stallion == null)
+			// A horse that a greeting took out of its stall is not offered for breeding.
+			if ((gender == Gender.Female ? mare == null : stallion == null) && Engine.Shows("Choose for Breeding"))
 			{
 				Assert.True(GUIRecorder.ClickNext("Choose for Breeding"));
 				if (gender == Gender.Female)
