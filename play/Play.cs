@@ -105,13 +105,27 @@ public static class Play
 		("HydrotherapyPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
 	};
 
-	// Where the farm scenes' centres stood, one layout for all on the 1000 by 1000 terrain: object path → position;
-	// the stalls of a # path stand 15 apart along x.
+	// Where the farm scenes' centres and the horse show's routes stood, one layout for all on the 1000 by 1000 terrain:
+	// object path → position; the stalls or waypoints of a # path stand 15 apart along x (the show's routes lead in to
+	// the ring at the origin and out of it).
 	static readonly (string path, float x, float y, float z)[] Positions =
 	{
 		("Terrain/BigPaddockCenter/Center", 500, 0, 650),
 		("Barn/Stall#Center", 400, 0, 400),
 		("Barn/SmallPaddock#Center", 400, 0, 430),
+		("Routes/HorseShowEnterRoute1/Waypoint#", -120, 0, 0),
+		("Routes/HorseShowEnterRoute2/Waypoint#", -120, 0, -5),
+		("Routes/HorseShowEnterRoute3/Waypoint#", -120, 0, 5),
+		("Routes/HorseShowExitRoute1/Waypoint#", 15, 0, 0),
+		("Routes/HorseShowExitRoute2/Waypoint#", 15, 0, -5),
+		("Routes/HorseShowExitRoute3/Waypoint#", 15, 0, 5),
+	};
+
+	// The waypoints of a route that goes round: path → centre and radius, the first waypoint north of the centre and
+	// the others clockwise.
+	static readonly (string path, float x, float z, float radius)[] Circles =
+	{
+		("Routes/LungingRoute/Waypoint#", 0, 0, 10),
 	};
 
 	static bool hooked;
@@ -175,6 +189,12 @@ public static class Play
 			int n = 0;
 			foreach (GameObject go in Paths(position.path, sceneName).Select(GameObject.Find).Where(go => go != null))
 				go.transform.position = new Vector3(position.x + 15 * n++, position.y, position.z);
+		}
+		foreach (var circle in Circles)
+		{
+			GameObject[] waypoints = Paths(circle.path, sceneName).Select(GameObject.Find).Where(go => go != null).ToArray();
+			for (int n = 0; n < waypoints.Length; n++)
+				waypoints[n].transform.position = new Vector3(circle.x, 0, circle.z) + Quaternion.Euler(0, 360f * n / waypoints.Length, 0) * Vector3.forward * circle.radius;
 		}
 		RenderSettings.skybox = Skyboxes[1];
 		foreach (var setting in ScriptSettings.Where(s => inScene(s.scene)))
