@@ -83,8 +83,8 @@ public static class Play
 	static readonly Material[] Skyboxes = new[] { "Morning", "Day", "Evening", "Night" }.Select(Skybox).ToArray();
 
 	// The scripts' settings that the scenes made in the editor: scene (as above) → object → field → value (a bool, a
-	// material, or the path of an object above for a GameObject or Transform; "{paddock}" gives each paddock for a
-	// Transform[]).
+	// material, a waypoint's role, or the path of an object above for a GameObject or Transform; "{paddock}" gives each
+	// paddock for a Transform[]). A route's last waypoint is its finish, whose passing the game waits for.
 	static readonly (string scene, string path, string field, object value)[] ScriptSettings =
 	{
 		(EveryScene, "Main Camera", "MorningSkyboxMaterial", Skyboxes[0]),
@@ -98,11 +98,18 @@ public static class Play
 		("MaresAndStallionsBarnPaddock", "Game", "breedingPaddock", "BreedingPaddock"),
 		("LungingPaddock", "Game", "lungingEnabledOnPaddock", true),
 		("LungingPaddock", "Game", "lungingRoute", "Routes/LungingRoute"),
+		("LungingPaddock", "Routes/LungingRoute/Waypoint9", "waypointRole", WaypointRoles.Finish),
 		("RoundPenPaddock", "Game", "roundPenEnabledOnPaddock", true),
 		("HydrotherapyPaddock", "Game", "hydrotherapyEnabledOnPaddock", true),
 		("LungingPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
 		("RoundPenPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
 		("HydrotherapyPaddock", "Game", "multiBigPaddockCameraPositions", "{paddock}"),
+		("HorseShowScene", "Routes/HorseShowEnterRoute1/Waypoint9", "waypointRole", WaypointRoles.Finish),
+		("HorseShowScene", "Routes/HorseShowEnterRoute2/Waypoint9", "waypointRole", WaypointRoles.Finish),
+		("HorseShowScene", "Routes/HorseShowEnterRoute3/Waypoint9", "waypointRole", WaypointRoles.Finish),
+		("HorseShowScene", "Routes/HorseShowExitRoute1/Waypoint9", "waypointRole", WaypointRoles.Finish),
+		("HorseShowScene", "Routes/HorseShowExitRoute2/Waypoint9", "waypointRole", WaypointRoles.Finish),
+		("HorseShowScene", "Routes/HorseShowExitRoute3/Waypoint9", "waypointRole", WaypointRoles.Finish),
 	};
 
 	// Where the farm scenes' centres and the horse show's routes stood, one layout for all on the 1000 by 1000 terrain:
@@ -122,10 +129,10 @@ public static class Play
 	};
 
 	// The waypoints of a route that goes round: path → centre and radius, the first waypoint north of the centre and
-	// the others clockwise.
+	// the others clockwise (the lunging route round the big paddock's centre above, where the paddock's horses stand).
 	static readonly (string path, float x, float z, float radius)[] Circles =
 	{
-		("Routes/LungingRoute/Waypoint#", 0, 0, 10),
+		("Routes/LungingRoute/Waypoint#", 500, 650, 10),
 	};
 
 	static bool hooked;
