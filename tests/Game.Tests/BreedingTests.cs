@@ -13,11 +13,10 @@ public class BreedingTests : IDisposable
 	}
 
 	// Starts the farm where the player left it last time, in the given scene.
-	static void StartFarmIn(string sceneName)
+	internal static void StartFarmIn(string sceneName)
 	{
 		NavigationController.GameParams.SelectedAnimalName = null;
 		Engine.StartApp("breeding");
-		UnityEngine.Random.seed = 1;
 		Settings.BreedingGameSettings.SelectedSceneName = sceneName;
 		PlayerLoop.RunFrame();
 		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == sceneName, 20));

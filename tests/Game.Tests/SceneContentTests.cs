@@ -17,15 +17,6 @@ public class SceneContentTests : IDisposable
 		Engine.StopApp();
 	}
 
-	static void StartFarm(string sceneName)
-	{
-		NavigationController.GameParams.SelectedAnimalName = null;
-		Engine.StartApp("breeding");
-		Settings.BreedingGameSettings.SelectedSceneName = sceneName;
-		PlayerLoop.RunFrame();
-		Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == sceneName, 20));
-	}
-
 	static Light Sun
 	{
 		get { return GameObject.Find("Lights/Directional light").GetComponent<Light>(); }
@@ -34,7 +25,7 @@ public class SceneContentTests : IDisposable
 	[Fact]
 	public void HoldingTheTimeMachineClockMakesAPregnantMareFoal()
 	{
-		StartFarm("MaresAndStallionsBarnPaddock");
+		BreedingTests.StartFarmIn("MaresAndStallionsBarnPaddock");
 		Assert.True(Engine.RunUntilShown("Barn", 400));
 		Animal[] horses = HerdFactory.herd.Select(h => h.GetComponent<AnimalBehavior>().animal).ToArray();
 		Animal mare = horses.First(a => a.GetPedigree().gender == Gender.Female);
@@ -74,7 +65,7 @@ public class SceneContentTests : IDisposable
 	[Fact]
 	public void TheTimeOfDayChosenIsAppliedWhenTheSceneStarts()
 	{
-		StartFarm("BreedingPaddock");
+		BreedingTests.StartFarmIn("BreedingPaddock");
 		Assert.True(Engine.RunUntilShown("GUI/Lights", 400));
 		Assert.True(GUIRecorder.ClickNext("GUI/Lights"));
 		Engine.Type(Engine.RunUntilShown("Slider", "13", 20), "18");
@@ -91,7 +82,7 @@ public class SceneContentTests : IDisposable
 	[Fact]
 	public void APlacePastTheTenthIsReachedByDraggingThePlacesList()
 	{
-		StartFarm("BreedingPaddock");
+		BreedingTests.StartFarmIn("BreedingPaddock");
 		Assert.True(Engine.RunUntilShown("Places", 400));
 		Assert.True(GUIRecorder.ClickNext("Places"));
 		Assert.True(Engine.RunUntilShown("Label", "Forest Paddock", 20) >= 0);
