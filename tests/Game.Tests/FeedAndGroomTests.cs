@@ -38,7 +38,10 @@ public class FeedAndGroomTests : IDisposable
 		Assert.False(Engine.Shows("Touch the ground\nto give me food"));
 
 		float dirt = horse.dirtyQuantity;
-		Input.SimulateDrag(new Vector2(696, 245), new Vector2(Screen.width / 2, Screen.height * 0.46f), 5);
+		// The brush is dragged to the middle of the horse, which the pick may have turned and moved a step.
+		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (HerdFactory.GetSelectedAnimal().transform.position + Vector3.up - Camera.main.transform.position);
+		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+		Input.SimulateDrag(new Vector2(696, 245), new Vector2((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2), 5);
 		Engine.Run(10);
 		Assert.True(horse.dirtyQuantity < dirt);
 	}
