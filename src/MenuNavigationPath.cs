@@ -497,10 +497,10 @@ public class MenuNavigationPath
         Node<MenuNavigationItem> feedbackMenuScriptNode = AddNode(mainMenuNode, "Feedback", typeof(JumpyHorseFeedbackScript), null, "JumpyHorseMainScreen1");
 
         Node<MenuNavigationItem> paddocksMenuScriptNode = AddNode(mainMenuNode, "Horse Breeds", typeof(ShowJumpingPaddocksMenuScript), "JumpyHorseMainMenu", null);
-        // As in Show Jumping, each paddock leads into the game and fades when its scene loads.
+        // Each paddock leads into a game node of its own, so that Back returns to it, and fades when its scene loads.
         foreach (Node<MenuNavigationItem> node in AddPaddockNodes(paddocksMenuScriptNode, null))
         {
-            node.AddChildNode(jumpingGameMenuScriptNode);
+            AddNode(node, "Let's Jump", typeof(LetsJumpGameMenuScript), "Jumping", null).Value.reloadSceneRequired = true;
             node.Value.fadeSceneRequired = true;
         }
 

@@ -13,6 +13,8 @@ public class JumpyHorseTests : IDisposable
 	public JumpyHorseTests()
 	{
 		Engine.StartApp("3d");
+		// The first frame replaces the controls an earlier test left.
+		PlayerLoop.RunFrame();
 	}
 
 	public void Dispose()
@@ -82,6 +84,11 @@ public class JumpyHorseTests : IDisposable
 		RideLetsJump();
 
 		Assert.Equal("Hanoverian 1", NavigationController.GameParams.SelectedAnimalName);
+		// Back from the game's menu returns to the main menu it was started from.
+		Assert.True(Engine.RunUntilShown("GUI/Menu", 100) && GUIRecorder.ClickNext("GUI/Menu"));
+		Assert.True(Engine.RunUntilShown("GUI/BreedingGUISkin/Back", 20));
+		Assert.True(GUIRecorder.ClickNext("GUI/BreedingGUISkin/Back"));
+		Assert.True(Engine.RunUntilShown("GUI/JumpyHorseMainScreen", 200));
 	}
 
 	[Fact]
