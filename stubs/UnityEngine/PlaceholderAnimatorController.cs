@@ -10,10 +10,11 @@ namespace UnityEngine
 
 		internal static readonly string[] layers = { "Body&Feet Layer", "Tail Layer", "Neck Layer", "Head Layer" };
 
-		// The body layer's gaits: the first whose speed limit is above Speed (a horse's idle, walk, trot and canter limits).
+		// The body layer's gaits: the first whose speed limit is above Speed (a horse's walk, trot and canter limits; idle
+		// below half its idle limit, where the game counts a horse as standing, so a walk held at the idle limit stays one).
 		static readonly (float below, string state)[] s_Gaits =
 		{
-			(0f, "WalkBackLeft"), (2f, "Idle"), (5.5f, "WalkLeft"), (12f, "Trot"), (20f, "Canter"), (float.MaxValue, "GallopLeft")
+			(0f, "WalkBackLeft"), (1f, "Idle"), (5.5f, "WalkLeft"), (12f, "Trot"), (20f, "Canter"), (float.MaxValue, "GallopLeft")
 		};
 
 		// Command value → layer and state (None enters nothing).

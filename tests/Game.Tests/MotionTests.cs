@@ -58,10 +58,16 @@ public class MotionTests : IDisposable
 		NavigationController.GameParams.SelectedAnimalName = null;
 		FarmTests.PickHorseInBarn();
 		Transform horse = GameObject.Find(NavigationController.GameParams.SelectedAnimalName).transform;
+		// The player reads the horse's commands while it ends its greeting and stands.
+		Animal animal = horse.GetComponent<AnimalBehavior>().animal;
+		Assert.True(Engine.RunUntilInRealTime(() => animal.currentGoal == null && animal.currentAction == null && horse.GetComponent<AnimalBehavior>().IsStandingInOnePlace, 3000));
 		// Its stall's small paddock is the one nearest to it.
 		Transform paddock = Enumerable.Range(1, 9).Select(n => GameObject.Find("Barn/SmallPaddock" + n + "Center").transform)
 			.OrderBy(p => Vector3.Distance(p.position, horse.position)).First();
 		Assert.True(GUIRecorder.ClickNext("Go to small paddock"));
+		// As in a session, the walk goes on more than a second after the order, when a horse without a goal stops.
+		Assert.True(Engine.RunUntil(() => animal.currentGoal is RouteGoal, 500));
+		animal.timing.lastPlayerActionTime = DateTime.MinValue;
 
 		Assert.True(Engine.RunUntilInRealTime(() => Vector3.Distance(horse.position, paddock.position) < 2, 3000));
 	}
