@@ -31,9 +31,7 @@ public class BreedingTests : IDisposable
 			.Select(g => g.transform.position).OrderBy(p => Mathf.Abs(p.x - camera.x)).First();
 		Transform horse = UnityEngine.Object.FindObjectsOfType(typeof(AnimalBehavior)).Select(a => ((AnimalBehavior)a).transform)
 			.OrderBy(t => Vector3.Distance(t.position, stall)).First();
-		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (horse.position + Vector3.up - camera);
-		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-		Input.SimulateTouch(new Vector2((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2));
+		Input.SimulateTouch(Engine.ScreenPoint(horse.position + Vector3.up));
 		Assert.True(Engine.RunUntilShown("Customize", 20));
 		return GUIRecorder.Controls.First(c => c.Text != null && c.Text.EndsWith("\npedigree")).Text.Split('\n')[0];
 	}

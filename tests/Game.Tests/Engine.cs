@@ -124,6 +124,14 @@ public static class Engine
 		Run(5);
 	}
 
+	/// <summary>The screen point at which the main camera shows a point of the world.</summary>
+	public static Vector2 ScreenPoint(Vector3 world)
+	{
+		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (world - Camera.main.transform.position);
+		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
+		return new Vector2((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2);
+	}
+
 	public static void Tap(float x, float y)
 	{
 		Input.SimulateTouch(new Vector2(x, y));

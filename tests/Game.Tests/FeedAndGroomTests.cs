@@ -39,9 +39,7 @@ public class FeedAndGroomTests : IDisposable
 
 		float dirt = horse.dirtyQuantity;
 		// The brush is dragged to the middle of the horse, which the pick may have turned and moved a step.
-		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (HerdFactory.GetSelectedAnimal().transform.position + Vector3.up - Camera.main.transform.position);
-		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-		Input.SimulateDrag(new Vector2(696, 245), new Vector2((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2), 5);
+		Input.SimulateDrag(new Vector2(696, 245), Engine.ScreenPoint(horse.gameObject.transform.position + Vector3.up), 5);
 		Engine.Run(10);
 		Assert.True(horse.dirtyQuantity < dirt);
 	}

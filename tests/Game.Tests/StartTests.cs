@@ -55,9 +55,8 @@ public class StartTests : IDisposable
 		// the camera has arrived and stands still.
 		Vector3 start = Camera.main.transform.position, last = start;
 		Assert.True(Engine.RunUntilInRealTime(() => last == (last = Camera.main.transform.position) && last != start, 5000));
-		Vector3 p = Quaternion.Inverse(Camera.main.transform.rotation) * (horse.position + Vector3.up - Camera.main.transform.position);
-		float tan = Mathf.Tan(Camera.main.fieldOfView * 0.5f * Mathf.Deg2Rad);
-		Engine.Tap((p.x / p.z / tan / Camera.main.aspect + 1) * Screen.width / 2, (p.y / p.z / tan + 1) * Screen.height / 2);
+		Vector2 tap = Engine.ScreenPoint(horse.position + Vector3.up);
+		Engine.Tap(tap.x, tap.y);
 		Assert.Equal(GameStates.Play, GameController.mainGameController.GameState);
 	}
 }
