@@ -219,6 +219,7 @@ public class AddHorseAndRiderScript : GameController {
 				parentalControl.OnGUI ();
 				if (parentalControl.Solved) {
 					Application.OpenURL (parentalControl.Url);
+					parentalControl = null;
 				}
 				return;
 			}
