@@ -316,9 +316,9 @@ public class AnimalBehavior : MonoBehaviour {
 					}
 				}
 
-				// This velocity is measured from the transform's actual movement over one fixed
-				// step, then smoothed.
-				UnityEngine.Vector3 newV = (transform.position - previousPosition) / Time.fixedDeltaTime;
+				// This velocity is measured from the transform's actual movement over the fixed
+				// steps since the last update step, then smoothed.
+				UnityEngine.Vector3 newV = (transform.position - previousPosition) / (Time.fixedDeltaTime * updateInterval);
 				animal.velocity = UnityEngine.Vector3.Lerp(animal.velocity, newV, 10 * Time.fixedDeltaTime);
 				
 				previousPosition = transform.position;
