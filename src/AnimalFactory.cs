@@ -140,6 +140,7 @@ public class AnimalFactory
         if (animalTextureBytes != null && animalTextureBytes.Length > 0)
         {
             SaveAnimalTexture(animalTextureBytes, name, true);
+            SaveAnimalTexture(animalTextureBytes, name, false);
         }
 
         Pedigree pedigree = new Pedigree();
@@ -614,9 +615,12 @@ public class AnimalFactory
         {
             texture = LoadBuiltInTextureForAnimal(pedigree.animalType, pedigree.animalBreed, pedigree.textureNumber, DeviceTextureSize, forPaint);
         }
-        // If neither a custom nor a built-in texture loads, texture is null here and setting its
-        // name throws.
-        texture.name = "texture";
+        // If neither a custom nor a built-in texture loads, texture is null here and is returned
+        // unnamed.
+        if (texture != null)
+        {
+            texture.name = "texture";
+        }
 
         return texture;
     }
@@ -1188,8 +1192,7 @@ public class AnimalFactory
         ab.CancelCurrentAction();
 
         yield return null;
-        // The camera's position and rotation are recorded but never restored, so the camera stays
-        // at the shot position.
+        // The camera's position and rotation are recorded and restored after the capture.
         Vector3 cameraPos = Camera.main.transform.position;
         Quaternion cameraRot = Camera.main.transform.rotation;
 
@@ -1232,6 +1235,8 @@ public class AnimalFactory
 
         yield return new WaitForEndOfFrame();
         RenderSettings.ambientLight = ambientColor;
+        Camera.main.transform.position = cameraPos;
+        Camera.main.transform.rotation = cameraRot;
         
         if (deleteAnimalAfterScreenshot)
         {
