@@ -476,6 +476,7 @@ public class AnimalPainter : AnimalCustomizationBase
 				// kept.
 				var newColor = new Color(brush.color.r, brush.color.g, brush.color.b, material.color.a);
 				material.color = newColor;
+				this.changedAfterLastSave = true;
 			}
 				
 		}
