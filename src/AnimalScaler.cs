@@ -68,8 +68,12 @@ public class AnimalScaler : AnimalCustomizationBase
             // shows as "83.5%".
             pedigree.customScaleX = Mathf.RoundToInt(pedigree.customScaleX * 1000f) / 1000f;
 			GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
+			var resized = false;
 			if (Mathf.Abs(this.lastScale.x - pedigree.customScaleX) > delta)
+			{
 				Resize();
+				resized = true;
+			}
 
 			captionLabelTop +=   verticalSpace * 1.5f;
 			GUI.Label(new Rect(sliderleft, captionLabelTop, labelWidth - 2 * margin, verticalSpace), TextManager.GetText("Height "), UIUtils.LabelStyleRightWhite);
@@ -84,7 +88,10 @@ public class AnimalScaler : AnimalCustomizationBase
 			pedigree.customScaleY = Mathf.RoundToInt(pedigree.customScaleY * 1000f) / 1000f;
 			GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
 			if (Mathf.Abs(this.lastScale.y - pedigree.customScaleY) > delta)
+			{
 				Resize();
+				resized = true;
+			}
 			
 			captionLabelTop +=   verticalSpace * 1.5f;
 			GUI.Label(new Rect(sliderleft, captionLabelTop, labelWidth - 2 * margin, verticalSpace), TextManager.GetText("Length "), UIUtils.LabelStyleRightWhite);
@@ -99,13 +106,19 @@ public class AnimalScaler : AnimalCustomizationBase
 			pedigree.customScaleZ = Mathf.RoundToInt(pedigree.customScaleZ * 1000f) / 1000f;
 			GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
 			if (Mathf.Abs(this.lastScale.z - pedigree.customScaleZ) > delta)
+			{
 				Resize();
+				resized = true;
+			}
 
-	        // The values are recorded only after all three checks, so one frame resizes once for
-	        // each axis that changed.
-	        lastScale.x = pedigree.customScaleX;
-	        lastScale.y = pedigree.customScaleY;
-	        lastScale.z = pedigree.customScaleZ;
+	        // The values are recorded only after all three checks, and only when a resize happened,
+	        // so one frame resizes once for each axis that changed.
+	        if (resized)
+	        {
+	            lastScale.x = pedigree.customScaleX;
+	            lastScale.y = pedigree.customScaleY;
+	            lastScale.z = pedigree.customScaleZ;
+	        }
         }
         catch (Exception ex)
         {
