@@ -931,6 +931,10 @@ public class ApiClient : MonoBehaviour
 				{
 					LoginEvent(null, www.error, userObject);
 				}
+
+				lastLoginError = www.error;
+
+				authenticationInProgress = false;
 			}
 		}
 
@@ -950,6 +954,10 @@ public class ApiClient : MonoBehaviour
 				{
 					LoginEvent(null, "Cannot connect.", userObject);
 				}
+
+				lastLoginError = "Cannot connect.";
+
+				authenticationInProgress = false;
 			}
 			else
 			{
@@ -3034,6 +3042,8 @@ public class ApiClient : MonoBehaviour
     {
         var req = new GetPlayerResultsInCompetitionsRequest();
 
+        req.PlayerId = playerId;
+
         req.CourseDesignType = courseDesignType;
 
         req.Filter = filter;
@@ -3319,6 +3329,8 @@ public class ApiClient : MonoBehaviour
 		
 		yield return null;
 
+		bool alreadyReported = exception;
+
 		foreach (var key in www.responseHeaders.Keys)
 		{
 			if (String.Equals(key, "StatusCode", StringComparison.OrdinalIgnoreCase))
@@ -3335,7 +3347,7 @@ public class ApiClient : MonoBehaviour
 
 					try
 					{
-						if (apiEventHandler != null)
+						if (apiEventHandler != null && !alreadyReported)
 						{
 							apiEventHandler.Invoke(null, LOGIN_REQUIRED, userObject);
 						}
@@ -3361,7 +3373,7 @@ public class ApiClient : MonoBehaviour
 
 					try
 					{
-						if (apiEventHandler != null)
+						if (apiEventHandler != null && !alreadyReported)
 						{
 							apiEventHandler.Invoke(null, error, userObject);
 						}
