@@ -65,7 +65,7 @@ public class ArmatureColliderEventScript : MonoBehaviour
 		// contacts raises the event several times with the same Collision.
 		foreach (var contact in collisionInfo.contacts)
 		{
-			if (Ignore(contact)) 
+			if (Ignore(contact.thisCollider, contact.otherCollider)) 
 			{
 				continue;
 			}
@@ -80,7 +80,7 @@ public class ArmatureColliderEventScript : MonoBehaviour
 	{
 		foreach (var contact in collisionInfo.contacts)
 		{
-			if (Ignore(contact)) 
+			if (Ignore(contact.thisCollider, contact.otherCollider)) 
 			{
 				continue;
 			}
@@ -93,9 +93,18 @@ public class ArmatureColliderEventScript : MonoBehaviour
 
 	void OnCollisionExit(Collision collisionInfo) 
 	{
+		// An exit carries no contacts, so the two colliders are filtered instead.
+		if (collisionInfo.contacts.Length == 0)
+		{
+			if (!Ignore(GetComponent<Collider>(), collisionInfo.collider) && CollisionExit != null)
+			{
+				CollisionExit(collisionInfo);
+			}
+			return;
+		}
 		foreach (var contact in collisionInfo.contacts)
 		{
-			if (Ignore(contact)) 
+			if (Ignore(contact.thisCollider, contact.otherCollider)) 
 			{
 				continue;
 			}
@@ -106,28 +115,28 @@ public class ArmatureColliderEventScript : MonoBehaviour
 		}
 	}
 	
-	bool Ignore(ContactPoint contact)
+	bool Ignore(Collider thisCollider, Collider otherCollider)
 	{
 		
 		// Contacts between two colliders that resolve to the same object through
 		// GameObjectUtils.gameObjectFromChild count as self-contact and are dropped.
-		if (GameObjectUtils.gameObjectFromChild(contact.thisCollider.transform) == GameObjectUtils.gameObjectFromChild(contact.otherCollider.transform)) 
+		if (GameObjectUtils.gameObjectFromChild(thisCollider.transform) == GameObjectUtils.gameObjectFromChild(otherCollider.transform)) 
 		{
 			return true;
 		}
-		if (tagsToIgnore.Contains(contact.otherCollider.gameObject.tag) || 
-			tagsToIgnore.Contains(contact.thisCollider.gameObject.tag)) 
+		if (tagsToIgnore.Contains(otherCollider.gameObject.tag) || 
+			tagsToIgnore.Contains(thisCollider.gameObject.tag)) 
 		{
 			return true;
 		}
 		// Prefix match: a name such as "BarLeft" is skipped because it starts with "Bar".
 		foreach (var name in namesStartToIgnore)
 		{
-			if (contact.otherCollider.gameObject.name.StartsWith(name))
+			if (otherCollider.gameObject.name.StartsWith(name))
 			{
 				return true;
 			}
-			if (contact.thisCollider.gameObject.name.StartsWith(name))
+			if (thisCollider.gameObject.name.StartsWith(name))
 			{				
 				return true;
 			}
@@ -136,13 +145,13 @@ public class ArmatureColliderEventScript : MonoBehaviour
 		// right away, and the later prefixes are not checked.
 		foreach (var name in namesStartWithRigidbodyToIgnore)
 		{
-			if (contact.otherCollider.gameObject.name.StartsWith(name))
+			if (otherCollider.gameObject.name.StartsWith(name))
 			{
-				return contact.otherCollider.transform.GetComponent<Rigidbody>() != null;
+				return otherCollider.transform.GetComponent<Rigidbody>() != null;
 			}
-			if (contact.thisCollider.gameObject.name.StartsWith(name))
+			if (thisCollider.gameObject.name.StartsWith(name))
 			{
-				return contact.thisCollider.transform.GetComponent<Rigidbody>() != null;
+				return thisCollider.transform.GetComponent<Rigidbody>() != null;
 			}
 		}
 		return false;
