@@ -80,9 +80,9 @@ public class BehaviorCorrectionDecisionMaker : DecisionMaker {
 
 	public override Goal CreateGoal()
 	{
-		// When slow and not yet past a full turn, any queued recovery goal is dropped rather than
-		// returned.
-		if (animal.smoothedSpeed < 14 && totalRotation < 360)
+		// When slow and not yet past a full turn, no goal is created unless a recovery goal is
+		// queued.
+		if (pendingCircleMotionRecoveryGoal == null && animal.smoothedSpeed < 14 && totalRotation < 360)
 		{
 			pendingCircleMotionRecoveryGoal = null;
 			return null;
