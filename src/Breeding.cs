@@ -178,7 +178,7 @@ public class Breeding
             else if (childBreed == fatherBreed)
             {
                 textureParam = secondRandomInt <= 50 ? TextureBaseInheritanceParameter.UseFatherTextureTypeDarkerColor : TextureBaseInheritanceParameter.UseFatherTextureTypeBrighterColor;
-                bodyPartParam = BodyPartInheritanceParameter.CopyMotherManeTailAndLowerFeetSpots;
+                bodyPartParam = BodyPartInheritanceParameter.CopyFatherManeTailAndLowerFeetSpots;
 
                 spotParams = SpotInheritanceParameter.CopyAllFatherSpots;
                 if ((secondRandomInt < 25) || (secondRandomInt > 75))
