@@ -137,10 +137,8 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 			// This handler is removed in OnDestroy.
 			pickGameObjectScript.GameObjectSelectedEventHandler += HandleGameObjectSelectedEventHandler;
 			LoadAnimalsInsideBarnAsync ();
-			// Breeding choices are cleared only after the loader has started. The loader reads the
-			// mare choice on a later frame.
-			NavigationController.GameParams.SelectedStallionNameForBreeding = null;
-			NavigationController.GameParams.SelectedMareNameForBreeding = null;
+			// Breeding choices are cleared by the loader once it has read the mare choice on a
+			// later frame.
 		}
 	}
 	
@@ -1663,6 +1661,9 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 		}
 		//  Foals that do not have mares
 		foreach (Pedigree foalPedigree in foalPedigreesNotDistributed) {
+			if (pedigreesInCurrentBarnPerStall.ContainsKey (stallNumber)) {
+				break;
+			}
 			List<Pedigree> pedigreesInStall = new List<Pedigree> ();
 			pedigreesInStall.Add (foalPedigree);
 			pedigreesInCurrentBarnPerStall.Add (stallNumber, pedigreesInStall);
@@ -1671,7 +1672,7 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 			if (barnExists) {
 				herdCenter  = StallCenter(stallNumber).position;
 			} else {
-				int herdCenterIndex = Mathf.Clamp (addedAnimalIndex / BreedingSceneNames.NumPlacesPerPaddockInScene(sceneName), 0, bigPaddockCenters.Count - 1);
+				int herdCenterIndex = BreedingSceneNames.NumPlacesPerPaddockInScene(sceneName) > 0 ? Mathf.Clamp (addedAnimalIndex / BreedingSceneNames.NumPlacesPerPaddockInScene(sceneName), 0, bigPaddockCenters.Count - 1) : 0;
 				foreach (string paddockName in BreedingSceneNames.PaddockNamesInScene(sceneName)) {
 					if (SpritePackages.AnimalNamesOnPaddockOnCurrentScene(paddockName).Contains (foalPedigree.name)) {
 						herdCenterIndex = paddockIndex;
@@ -1751,6 +1752,8 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 				}
 			}
 		}
+		NavigationController.GameParams.SelectedStallionNameForBreeding = null;
+		NavigationController.GameParams.SelectedMareNameForBreeding = null;
 		//  Lunging or RoundPen or Hydrotherapy
 		if (lungingEnabledOnPaddock || roundPenEnabledOnPaddock || hydrotherapyEnabledOnPaddock) {
 			foreach (GameObject animalGameObject in HerdFactory.herd) {
