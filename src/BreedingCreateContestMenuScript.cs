@@ -191,9 +191,9 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			labelStyleBreedingBlueText.normal.textColor = UIUtils.BreedingBlueColor;
 			labelStyleBreedingBlueText.fontStyle = FontStyle.Bold;
 			
-			// These take the shared UIUtils styles by reference; their colour, size and alignment
-			// changes affect every other user of those styles.
-			GUIStyle labelStyle = UIUtils.InvisibleButtonStyle;
+			// labelStyle is a copy; the others below take the shared UIUtils styles by reference,
+			// so their colour changes affect every other user of those styles.
+			GUIStyle labelStyle = new GUIStyle(UIUtils.InvisibleButtonStyle);
 			labelStyle.normal.textColor = Color.white;
 			labelStyle.fontSize = Mathf.RoundToInt(labelStylePinkText.fontSize * 1.38f);
 			labelStyle.fontStyle = FontStyle.Bold;
