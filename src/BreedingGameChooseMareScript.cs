@@ -994,7 +994,7 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 		}
 		else if (GetSelectedMareAnimal().GetPedigree().canUnlockPaddockDoor)
 		{
-			AssignRouteAsync(GetNearestRoute(GetSelectedMareAnimal().GetPosition(), "MareRouteToDoor"), GetSelectedMareAnimal());
+			AssignRouteToBreedingPaddock();
 		}
 		else if (GetSelectedMareAnimal().GetPedigree().canBreakPaddockBorder || GetSelectedMareAnimal().GetPedigree().canJumpPaddockBorder)
 		{
