@@ -356,9 +356,9 @@ public class BreedingGameGUI
                     }
                     else
                     {                        
-                        // This assigns the shared style, not a copy. The colour change remains on
-                        // UIUtils.LabelStyleCenteredWhite after this call.
-                        GUIStyle animalNameStyle = UIUtils.LabelStyleCenteredWhite;
+                        // This copies the shared style, so the colour change stays off
+                        // UIUtils.LabelStyleCenteredWhite.
+                        GUIStyle animalNameStyle = new GUIStyle(UIUtils.LabelStyleCenteredWhite);
                         animalNameStyle.normal.textColor = (animal.GetPedigree().gender != Gender.Male) ? UIUtils.BreedingPinkColor : UIUtils.BreedingBlueColor;
                         GUI.Label(pedigreeRect, animal.Name, animalNameStyle);
                     }
