@@ -25,6 +25,8 @@ public class BreedingHorseShowScript : MenuScriptBase
 	private bool voting;
 
 	private string smallStatusMessage;
+
+	private string loginErrorMessage;
 	
 	private EvviTor.ContestResult[] entries;
 	private int currentEntryIndex;
@@ -153,6 +155,7 @@ public class BreedingHorseShowScript : MenuScriptBase
 			} else {
 				// login attempt failed
 				smallStatusMessage = error;
+				loginErrorMessage = error;
 			}
 		}
 		catch(Exception e) {
@@ -163,7 +166,11 @@ public class BreedingHorseShowScript : MenuScriptBase
 	private void HandleGetContestResultsEvent(object resp, string error, object userObject) {
 		EvviTor.GetContestResultsResponse r = resp as EvviTor.GetContestResultsResponse;
 		if (r != null) {
-			entries = r.Results;
+			if (voting && entries != null) {
+				entries = entries.Select(e => r.Results.FirstOrDefault(x => x.HorseId == e.HorseId) ?? e).ToArray();
+			} else {
+				entries = r.Results;
+			}
 			// When results arrive because of a vote, only the entries are refreshed, so VotedByMe
 			// updates. The horse sequence is not restarted. The voting flag is cleared afterwards
 			// either way.
@@ -225,6 +232,9 @@ public class BreedingHorseShowScript : MenuScriptBase
 		
 			if (State == HorseShowState.LoadingEntries) {
 				smallStatusMessage = NavigationController.GameParams.SelectedContest.Title + "\nby " + NavigationController.GameParams.SelectedContest.CreatedByPlayerDisplayName;
+				if (!string.IsNullOrEmpty(loginErrorMessage)) {
+					smallStatusMessage = loginErrorMessage;
+				}
 			}
 
 			if (State == HorseShowState.Finished) {
