@@ -19,6 +19,9 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 	List<ListItemWithPreview> items = new List<ListItemWithPreview>();
 	public bool removingSoldHorsesInProgress;
 
+	// Counts the list builds, so that a build started again after a sync ends the one before.
+	int listBuildNumber;
+
 	void Start()
 	{
 		base.Start();
@@ -60,6 +63,7 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 
 	IEnumerator DelayedStartActionsCoroutine()
 	{
+		int buildNumber = ++listBuildNumber;
 		// Waits one frame so the menu is up before the pedigree work starts.
 		yield return null;
 
@@ -79,6 +83,10 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 			bool listItemsLoaded = false;
 			foreach (Pedigree pedigree in pedigrees)
 			{
+				if (buildNumber != listBuildNumber)
+				{
+					yield break;
+				}
 				try
 				{
 					ListItemWithPreview item = new ListItemWithPreview();
@@ -102,6 +110,11 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 					ErrorReporter.ReportErrorAsync("Breeding", "BreedingListAllHorsesMenuScript", "DelayedStartActionsCoroutine", ex.ToString(), string.Empty);
 				}
 				yield return null;
+			}
+
+			if (!listItemsLoaded)
+			{
+				LoadListItems();
 			}
 		}
 
@@ -333,6 +346,10 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 				if (availableScenesAndPlaces.Keys.Count == 0)
 				{
 					statusMessage = "Free some space in the paddocks to get the horse.";
+					if (item != null)
+					{
+						item.forDownload = true;
+					}
 					return;
 				}
 				
@@ -382,6 +399,10 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 			else
 			{
 				statusMessage = error;
+				if (item != null)
+				{
+					item.forDownload = true;
+				}
 			}
 		}
 		catch (Exception e)
@@ -507,7 +528,10 @@ public class BreedingListAllHorsesMenuScript : ListItemsScriptBase
 		}
 		else if (removingSoldHorsesInProgress)
 		{
-			LoadListItems();
+			ClearListItemPreviews();
+			allItems.Clear();
+			items.Clear();
+			StartCoroutine(DelayedStartActionsCoroutine());
 			removingSoldHorsesInProgress = false;
 		}
 	}
