@@ -63,6 +63,7 @@ public class BreedingSceneNames
             scenes.Add("SunnyPaddock");
             scenes.Add("MeadowPaddock");
             scenes.Add("BigPaddock");
+            scenes.Add("WashBayPaddock");
             return scenes;
         }
 		
