@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 //
@@ -185,9 +186,9 @@ public class BuiltInSpritePackages
                 AnimalBreeds breed = (AnimalBreeds)Enum.Parse(typeof(AnimalBreeds), lineComponents[1]);
                 Gender gender = (Gender)Enum.Parse(typeof(Gender), lineComponents[2]);
                 int number = Int32.Parse(lineComponents[3]);
-                // float.Parse follows the current culture, so a decimal point may parse
-                // differently on a device that uses a decimal comma.
-                float scale = float.Parse(lineComponents[4]);
+                // The scale is parsed with the invariant culture, so a decimal point parses
+                // the same on every device.
+                float scale = float.Parse(lineComponents[4], CultureInfo.InvariantCulture);
                 
                 Pedigree p = new Pedigree();
                 p.CreateRootPedigree(null, gender, animalType, breed, number, scale);
@@ -359,7 +360,7 @@ public class BuiltInSpritePackages
             foreach (String[] line in lines) {
                 // Dictionary.Add throws on a duplicate asset name, and line[1] throws when a row
                 // has only one field.
-                dict.Add(line[0], float.Parse(line[1]));
+                dict.Add(line[0], float.Parse(line[1], CultureInfo.InvariantCulture));
             }
             
             return dict;
