@@ -120,9 +120,8 @@ public class CalibrationGameController : GameController
 
 	protected override void PlayGameUpdate ()
 	{
-		// Stops when the index reaches 159, so the last row (index 159) is never measured. Its
-		// columns 1 and 2 stay 0 and lower the average for speed 29.
-		if (currentSpeedIndex >= NUM_SPEEDS * NUM_SAMPLES - 1) {
+		// Stops when the index reaches 160, once every row up to index 159 has been measured.
+		if (currentSpeedIndex >= NUM_SPEEDS * NUM_SAMPLES) {
 			Debug.Log ("Summary:");
 			var summaryData = new float[NUM_SPEEDS][];
 
