@@ -72,7 +72,7 @@ public class CameraGUI
 		if (c.simpleMode) {
 			width = 32 * UIUtils.GUIScale;
 			posX = Screen.width - width - (2 * smallMargin);
-			r = new Rect(posX, posY + 3 * smallMargin + 2 * width, width + smallMargin * 6, 2 * width + smallMargin);
+			r = new Rect(posX, posY + 3 * smallMargin + 2 * width, width + smallMargin * 6, 3 * width + 3 * smallMargin);
 		}
 		GUI.BeginGroup(r);
 		
