@@ -12,6 +12,7 @@ public class ColorPicker {
 		skin.button.normal.background = colorsTexture;
 		
 		var style = new GUIStyle(skin.button);
+		Object.DestroyImmediate(skin);
 		
 		if (GUI.RepeatButton(rect, string.Empty, style)) {
 			
