@@ -74,7 +74,7 @@ public class CourseDesignerColorSchemesDialog : CourseDesignerDialog {
 			
 			scrollView.Begin(new Rect(l, t, width, height), 
 			                 scrollView.scrollPosition, 
-			                 new Rect(0, 0, width * 0.94f, fenceColorSchemes.Count * (h+b)), false, false);
+			                 new Rect(0, 0, width * 0.94f, (fenceColorSchemes.Count + 1) * (h+b)), false, false);
 
 			
 			t = 0;
