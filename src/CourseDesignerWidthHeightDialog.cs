@@ -182,6 +182,7 @@ public class CourseDesignerWidthHeightDialog : CourseDesignerDialog
 						CourseDesign.ConvertAllObstaclesToWaypoints ();
 						float defaultSpeedMetersPerMinute = CourseDesign.DefaultSpeedForCourseDesign (CourseDesign.type);
 						CourseDesign.speedMetersPerMinute = defaultSpeedMetersPerMinute;
+						lastCourseDesignType = CourseDesign.type;
 					}
 		            
 					// With a background plan image, the next step is positioning that image;
