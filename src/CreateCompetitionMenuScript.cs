@@ -150,6 +150,7 @@ public class CreateCompetitionMenuScript : MenuScriptBase
 		stage = CreateCompetitionStages.ChoosePrivateOrPublic;
 		competition = new EvviTor.CompetitionInfo();
 		awardsInfo = new CompetitionAwardInfo();
+		awardsInfo.AwardRosetteCountryId = (byte)awardRosetteCountryId;
 		courseDesign = NavigationController.GameParams.SelectedCourseDesign;
 		// The course design is optional. Without one, the competition has no course ids and the
 		// title stage shows a notice instead.
@@ -848,7 +849,7 @@ public class CreateCompetitionMenuScript : MenuScriptBase
 			
 		case CreateCompetitionStages.ChooseOpenDate:
 			
-            stage = CreateCompetitionStages.SetMessageToPlayers;
+            stage = CreateCompetitionStages.SetTitle;
 			return;
 			
 		case CreateCompetitionStages.ChooseCloseDate:
