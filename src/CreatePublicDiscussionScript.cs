@@ -110,6 +110,7 @@ public class CreatePublicDiscussionScript : MonoBehaviour
             else
             {
                 statusMessage = error;
+                stage = CreatePublicDiscussionStages.Error;
                 Debug.Log(error);
             }
         } 
