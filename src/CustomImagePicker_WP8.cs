@@ -50,8 +50,8 @@ public class CustomImagePicker_WP8 : MenuScriptBase {
 			float buttonY = y;
 			float buttonWidth = UIUtils.dialogButtonWidth;
 
-			if (buf != null && buf.Length > 0) {
-				// Builds a fresh texture from buf on every GUI call while buf holds data;
+			if (imageTexture == null && buf != null && buf.Length > 0) {
+				// Builds a texture from buf once, on the first GUI call where buf holds data;
 				// LoadImage resizes the 2x2 placeholder to fit the image.
 				imageTexture = new Texture2D (2, 2, TextureFormat.RGBA32, false);
 				imageTexture.LoadImage (buf);
