@@ -84,9 +84,15 @@ public class GameObjectUtils
     {
         MeshCollider collider = null;
 
-        // If no child's name contains "armature" or "genesis", this is null and the loop throws
-        // when the object has any skinned mesh.
+        // If no child's name contains "armature" or "genesis", this is null and no collider is
+        // added.
         Component armature = findArmature(gameObject);
+
+        if (armature == null)
+        {
+            return collider;
+        }
+
         var meshes = findSkinnedMeshes(gameObject);
 
         foreach (var mesh in meshes)
