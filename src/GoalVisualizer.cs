@@ -84,6 +84,7 @@ public class GoalVisualizer
         if (jumpPosition == null)
         {
             GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            go.name = jumpPositionName;
             go.transform.parent = rootGameObject.transform;
             go.transform.localScale = new Vector3(2f, 0.075f, 0.075f);
             go.GetComponent<Renderer>().material.color = Color.red;
@@ -118,6 +119,7 @@ public class GoalVisualizer
         if (step == null)
         {
             GameObject go = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            go.name = name;
             go.transform.parent = rootGameObject.transform;
             go.transform.localScale = new Vector3(2f, 0.05f, 0.05f);
             go.GetComponent<Renderer>().material.color = Color.blue;
