@@ -625,7 +625,7 @@ public class HerdFactory : MonoBehaviour
         {
             // A new rider object is created each time, not taken from the herd.
             GameObject riderGameObject = AnimalFactory.LoadAnimal(riderName, false, false);
-            Pedigree riderPedigree = riderGameObject.GetComponent<AnimalInfoComponent>().pedigree;
+            Pedigree riderPedigree = riderGameObject != null ? riderGameObject.GetComponent<AnimalInfoComponent>().pedigree : null;
             yield return null;
 
             if (riderGameObject != null)
