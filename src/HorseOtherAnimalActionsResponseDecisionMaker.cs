@@ -45,8 +45,8 @@ public class HorseOtherAnimalActionsResponseDecisionMaker:OtherAnimalActionsResp
 		float distanceToOtherHorse = Vector3.Distance(animal.gameObject.transform.position,otherHorseActionEventArgs.animal.GetPosition());
 		float rand = UnityEngine.Random.value;
 
-		// This reads this horse's own breed, so a donkey never takes the far-away branch.
-		bool otherAnimalIsDonkey = animal.GetPedigree().animalBreed == AnimalBreeds.Donkey;
+		// This reads the other animal's breed, so a donkey's event never takes the far-away branch.
+		bool otherAnimalIsDonkey = otherHorseActionEventArgs.animal.GetPedigree().animalBreed == AnimalBreeds.Donkey;
 		// Beyond 40: it looks 40% of the time and walks forward 40% of the time. The remaining
 		// 20%, or a horse already moving, gets no response.
 		if(distanceToOtherHorse>40 && !otherAnimalIsDonkey){
