@@ -118,11 +118,10 @@ public struct LABColor
         float R = c.r;
         float G = c.g;
         float B = c.b;
-        // The sRGB curve is applied with exponent 2.2 instead of 2.4. As a result,
-        // ToColor(FromColor(c)) does not return c exactly.
-        R = R > 0.04045f ? Mathf.Pow((R + 0.055f) / 1.055f, 2.2f) : R / 12.92f;
-        G = G > 0.04045f ? Mathf.Pow((G + 0.055f) / 1.055f, 2.2f) : G / 12.92f;
-        B = B > 0.04045f ? Mathf.Pow((B + 0.055f) / 1.055f, 2.2f) : B / 12.92f;
+        // The sRGB curve is applied with exponent 2.4, matching the encode in ToColor.
+        R = R > 0.04045f ? Mathf.Pow((R + 0.055f) / 1.055f, 2.4f) : R / 12.92f;
+        G = G > 0.04045f ? Mathf.Pow((G + 0.055f) / 1.055f, 2.4f) : G / 12.92f;
+        B = B > 0.04045f ? Mathf.Pow((B + 0.055f) / 1.055f, 2.4f) : B / 12.92f;
 
         //convert to xyz
         float X = R * 0.4124f + G * 0.3576f + B * 0.1805f;
