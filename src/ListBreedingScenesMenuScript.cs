@@ -184,7 +184,7 @@ public class ListBreedingScenesMenuScript : ListItemsMenuScript
 		yield return null;
 		foreach (var pedigree in pedigreesSortedByAge) {	
 			int age = (int)pedigree.age;
-			if (numYoungerPedigrees > 0 && age < pedigreesSortedByAge[numYoungerPedigrees].age) {
+			if (numYoungerPedigrees > 0 && age <= pedigreesSortedByAge[numYoungerPedigrees - 1].age) {
 				yield return null;
 			}			
 		}
