@@ -266,11 +266,11 @@ public class ListCompetitionsForResultsMenuScript : ListItemsMenuScript {
 	protected override void OnMiddleButtonPressed() {
 		// WEB - flag/un-flag competition as inappropriate content
 		if (selectedListItem != null) {
-			// In My Scores mode userInfo is not a CompetitionInfoExtended, and competitionInfo is
-			// then null.
+			// In My Scores mode userInfo is a CompetitionResult, which names its competition by id.
 			var competitionInfo = selectedListItem.userInfo as CompetitionInfoExtended;
+			var competitionResult = selectedListItem.userInfo as CompetitionResult;
 			// Sends a rating of 0 with an empty comment and the inappropriate flag set.
-			apiClient.RateCompetitionAsync(competitionInfo.Id, 0, string.Empty, true);
+			apiClient.RateCompetitionAsync(competitionInfo != null ? competitionInfo.Id : competitionResult.CompetitionId, 0, string.Empty, true);
 			smallStatusMessage = "Reporting...";
 		}
 	}
