@@ -235,6 +235,7 @@ public class ListCompetitionsICanPlayMenuScript : ListItemsMenuScript {
 		if(selectedListItem != null)
 		{
 			EvviTor.CompetitionInfoExtended compInfo = selectedListItem.userInfo as EvviTor.CompetitionInfoExtended;
+			if(compInfo == null) return;
 			
 			// Sends a rating of 0 with an empty comment and the flag set to true; the status only
 			// changes to the flagged text when the reply arrives.
