@@ -196,6 +196,13 @@ public class ListCourseDesignsMenuScript : ListItemsMenuScript
 	
 	protected override void TopLeftChoiceButtonPressed(int index)
 	{
+		// The single competition button stands for "My Web", which SelectedTopLeftChoiceButtonIndex
+		// already gives; the saved choice of the course list is left alone.
+		if (chooseCourseDesignForCompetition)
+		{
+			ReloadListItemsAsync();
+			return;
+		}
 		// The index is turned into the enum through its numeric string, so button order must match
 		// ListItemsSelectionType: 0 Local, 1 My Web, 2 Web.
 		Settings.AppSettings.ListCourseDesignsSelectionType = (ListItemsSelectionType)(int)Enum.Parse(typeof(ListItemsSelectionType), index.ToString());
