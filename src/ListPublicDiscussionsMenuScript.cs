@@ -251,9 +251,9 @@ public class ListPublicDiscussionsMenuScript : ListItemsMenuScript
 	{
 		get
 		{
-			// UIUtils.ButtonStyleWhite is changed in place here, unlike the copies made by the
+			// A copy of UIUtils.ButtonStyleWhite is changed here, like the copies made by the
 			// other style getters below.
-			GUIStyle style =  UIUtils.ButtonStyleWhite;
+			GUIStyle style =  new GUIStyle(UIUtils.ButtonStyleWhite);
 
 			UIUtils.MakeTextBlue(style);
 
