@@ -361,6 +361,7 @@ public class ListSportHorsesMenuScript : ListItemsScriptBase
             else
             {
                 LoadWebListItems();
+                authenticationFinished = true;
             }
         }
         catch (Exception ex)
@@ -594,7 +595,7 @@ public class ListSportHorsesMenuScript : ListItemsScriptBase
 
             // Relies on selectedItem still being the horse that was downloaded; selection is
             // locked during the transfer.
-            if (horseIdsAndNamesDictionary.ContainsKey(new Guid(selectedItem.horseData.HorseId)) == false)
+            if (selectedItem != null && horseIdsAndNamesDictionary.ContainsKey(new Guid(selectedItem.horseData.HorseId)) == false)
             {
                 horseIdsAndNamesDictionary.Add(new Guid(selectedItem.horseData.HorseId), animalName);
             }
