@@ -181,9 +181,9 @@ public abstract class MenuScriptBase : MonoBehaviour {
     protected bool ShowMenuButton(float xCoeff, float yCoeff, float width, float height, string title, GUIStyle buttonStyle, string hint, float hintXOffset, float hintYOffset) {
         float w = Screen.width * width;
         if (!string.IsNullOrEmpty(hint)) {
-	        // Edits the shared LabelStyle in place; the colour is restored afterwards but the font
-	        // size reduction and alignment are not, so repeated calls keep shrinking the font.
-	        GUIStyle style = UIUtils.LabelStyle;
+	        // Works on a copy of the shared LabelStyle, so the font size reduction and alignment
+	        // stay local to this call.
+	        GUIStyle style = new GUIStyle(UIUtils.LabelStyle);
 	        style.alignment = TextAnchor.MiddleCenter;
 	        style.fontSize = Mathf.FloorToInt(style.fontSize * 0.92f);
 	        Color oldTextColor = style.normal.textColor;
