@@ -15,13 +15,13 @@ public class NodeList<T> : Collection<Node<T>> {
 	}
 	        
 	/// <summary>
-	/// Returns the first match, or null if nothing matches. A null entry or a null Value throws
-	/// here, and the list built with a size holds only nulls.
+	/// Returns the first match, or null if nothing matches. Null entries are skipped,
+	/// and the list built with a size holds only nulls.
 	/// </summary>
 	public Node<T> FindByValue(T value) {
 		// search the list for the value
 		foreach (Node<T> node in Items)
-			if (node.Value.Equals(value))
+			if (node != null && object.Equals(node.Value, value))
 				return node;
 
 		// if we reached here, we didn't find a matching node
