@@ -119,8 +119,8 @@ public class ObstacleAheadGoalProcessor : GoalProcessor
 		float distance = animal.sensoryInput.DistanceToGameObjectAhead( goal.obstacleAhead, animal.crossCountryJumps ? 16 : 12);
 
 		// Cross country chances
-		if( animal.crossCountryJumps ) { // Not goal.crossCountry, because it is not defined before shortage
-			// Cross-country adds 0.8 m of length and 0.5 m of advance on every call; the
+		if( animal.crossCountryJumps && !goal.crossCountryDetected ) { // Not goal.crossCountry, because it is not defined before shortage
+			// Cross-country adds 0.8 m of length and 0.5 m of advance until detection; the
 			// height-based advance below is added only once, on detection.
 			goal.addedJumpLengthMeters = 0.8f;
 			goal.addedJumpAdvanceMeters = goal.addedJumpLengthMeters / 1.6f;
