@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -569,8 +570,7 @@ public class ObstacleFactory
 
 	/// <summary>
 	/// Expects the "Bar | (x, y, z) | (...)" name format. Any other number of '|' parts gives
-	/// Vector3.zero. float.Parse uses the current culture, so a comma decimal separator would break
-	/// the split on ','.
+	/// Vector3.zero.
 	/// </summary>
 	public static Vector3 BarGameObjectPositionFromName(string name) {
 		var names = name.Split(new Char [] {'|'});
@@ -578,9 +578,9 @@ public class ObstacleFactory
 			string position = names[1];
 			position = position.Replace("(", string.Empty).Replace(")", string.Empty);
 			var listCoordinates = position.Split(new Char[] {','});
-			return new Vector3 (float.Parse (listCoordinates [0]), 
-			                      float.Parse (listCoordinates [1]), 
-			                      float.Parse (listCoordinates [2]));
+			return new Vector3 (float.Parse (listCoordinates [0], CultureInfo.InvariantCulture), 
+			                      float.Parse (listCoordinates [1], CultureInfo.InvariantCulture), 
+			                      float.Parse (listCoordinates [2], CultureInfo.InvariantCulture));
 		}
 		return Vector3.zero;
 	}
@@ -597,9 +597,9 @@ public class ObstacleFactory
 
 			var listCoordinates = position.Split(new Char[] {','});
 
-			gameObject.transform.localPosition = new Vector3(float.Parse(listCoordinates[0]), 
-			                                                 float.Parse(listCoordinates[1]), 
-			                                                 float.Parse(listCoordinates[2]));
+			gameObject.transform.localPosition = new Vector3(float.Parse(listCoordinates[0], CultureInfo.InvariantCulture), 
+			                                                 float.Parse(listCoordinates[1], CultureInfo.InvariantCulture), 
+			                                                 float.Parse(listCoordinates[2], CultureInfo.InvariantCulture));
 
 			string rotation = names[2];
 			
@@ -607,16 +607,16 @@ public class ObstacleFactory
 			
 			var listQuaternions = rotation.Split(new Char[] {','});
 			
-			gameObject.transform.localRotation = new Quaternion(float.Parse(listQuaternions[0]),
-			                                                   float.Parse(listQuaternions[1]),
-			                                                   float.Parse(listQuaternions[2]),
-			                                                   float.Parse(listQuaternions[3]));
+			gameObject.transform.localRotation = new Quaternion(float.Parse(listQuaternions[0], CultureInfo.InvariantCulture),
+			                                                   float.Parse(listQuaternions[1], CultureInfo.InvariantCulture),
+			                                                   float.Parse(listQuaternions[2], CultureInfo.InvariantCulture),
+			                                                   float.Parse(listQuaternions[3], CultureInfo.InvariantCulture));
 		}
 	}
 
 	/// <summary>
-	/// Every child whose name starts with "Bar" is reset to the pose stored in its name and given a
-	/// fresh body and joint.
+	/// Every child whose name starts with "Bar" is reset to the pose stored in its name; all but the
+	/// parts of a wall are given a fresh body and joint.
 	/// </summary>
 	public static void RepairObstacle(GameObject obstacleGameObject)
 	{
@@ -627,6 +627,11 @@ public class ObstacleFactory
 			if (t.gameObject.name.StartsWith("Bar"))
 			{
 				ApplyBarGameObjectPositionAndRotationFromName(t.gameObject);
+				// Wall parts stay as built: top bricks loose, the invisible bar without a body.
+				if (t.parent != null && t.parent.GetComponentsInChildren<BarColliderScript>().Any(s => s.wall))
+				{
+					continue;
+				}
 				AddRigidbodyAndFixedJoint(t.gameObject);
 			}
 		}
