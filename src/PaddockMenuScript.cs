@@ -20,6 +20,10 @@ using System;
 		/// closing the dialog can restore it.
 		/// </summary>
 		private bool controlsWereMinimized;
+		/// <summary>
+		/// The animal whose controls are restored when the photo script enables this menu again.
+		/// </summary>
+		private Animal animalToRestoreAfterPhoto;
 
 		// Use this for initialization
 		void Start ()
@@ -73,6 +77,7 @@ using System;
 							GameObject.Destroy(pedigreeGUI);
 							pedigreeGUI = null;
 						}
+						animalToRestoreAfterPhoto = selectedAnimal;
 						TakeAnimalPhotoScript takePortraitPhotoScript = gameObject.AddComponent<TakeAnimalPhotoScript>();
 						takePortraitPhotoScript.animalGameObject = selectedAnimal.gameObject;
 						takePortraitPhotoScript.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Portrait;
@@ -84,6 +89,7 @@ using System;
 							GameObject.Destroy(pedigreeGUI);
 							pedigreeGUI = null;
 						}
+						animalToRestoreAfterPhoto = selectedAnimal;
 						TakeAnimalPhotoScript takePreviewPhotoScript = gameObject.AddComponent<TakeAnimalPhotoScript>();
 						takePreviewPhotoScript.animalGameObject = selectedAnimal.gameObject;
 						takePreviewPhotoScript.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Preview;
@@ -92,6 +98,7 @@ using System;
 					case BreedingMenuCommand.HideDialog:
 						GameObject.Destroy(pedigreeGUI);
 						pedigreeGUI = null;
+						RestoreControlsMinimized(selectedAnimal);
 						// Resetting command has no effect after the switch; the dialog is gone and
 						// the next pass takes the else branch.
 						command = BreedingMenuCommand.None;
@@ -165,6 +172,7 @@ using System;
 					if(ShowMenuButton (0.564f, MenuButtonWidthType.Short, TextManager.GetText ("End feed and groom")))
 					{
 						groomingMode = false;
+						DisableFeedAndGrooming();
 						GameMenuScript.showMenuButtons = false;
 						HerdFactory.SelectAnimalAsync(selectedAnimalName, this, true);
 						StartCoroutine(EnableOtherGameControls());
@@ -318,6 +326,25 @@ using System;
 
 		public override void DoGameOverActions()
 		{
+		}
+
+		void OnEnable()
+		{
+			if(animalToRestoreAfterPhoto != null)
+			{
+				RestoreControlsMinimized(animalToRestoreAfterPhoto);
+				animalToRestoreAfterPhoto = null;
+			}
+		}
+
+		private void RestoreControlsMinimized(Animal animal)
+		{
+			if(!controlsWereMinimized && animal.gameObject != null)
+			{
+				ControlsScript controlsScript = animal.gameObject.GetComponent<ControlsScript>();
+				if(controlsScript != null)
+					controlsScript.minimized = false;
+			}
 		}
 
 		public override IEnumerator EnableOtherGameControls()
