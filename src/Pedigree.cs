@@ -115,12 +115,11 @@ public class Pedigree
 	}
 
 	/// <summary>
-	/// Equality uses guid but the hash is the base reference hash, so two equal pedigrees may hash
-	/// differently in a dictionary or set.
+	/// Equality and the hash both use guid, so two equal pedigrees hash alike in a dictionary or set.
 	/// </summary>
 	public override int GetHashCode ()
 	{
-		return base.GetHashCode ();
+		return this.guid.GetHashCode ();
 	}
 	
 	public override bool Equals (object o)
