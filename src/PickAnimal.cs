@@ -78,9 +78,10 @@ using UnityEngine;
 
 			RaycastHit[] hits;
 			Ray ray = Camera.main.ScreenPointToRay((Vector3) touchPosition);
-			// Rays reach 500 units; every animal hit is reported, so one tap can select several
-			// animals in turn and the last one wins.
+			// Rays reach 500 units; hits are ordered by distance and only the nearest animal
+			// is selected.
 			hits = Physics.RaycastAll(ray, 500);
+			System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
 			foreach (RaycastHit hit in hits)
 			{
 				GameObject animalGameObject = GameObjectUtils.gameObjectFromHit(hit);
@@ -101,6 +102,7 @@ using UnityEngine;
 						// is told.
 						AnimalSelectedEventHandler(animalGameObject.name);
 					}
+					break;
 				}
 			}
 		}
