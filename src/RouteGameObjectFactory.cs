@@ -254,6 +254,9 @@ public class RouteGameObjectFactory
             // An existing object is reused, so its old fences and number sign are cleared before
             // new ones are added.
             RemoveChildGameObjects(waypointGameObject);
+            var prefabObject = (GameObject)Resources.Load(waypoint.waypointRole == WaypointRoles.Start || waypoint.waypointRole == WaypointRoles.Finish ? Paths.BuiltInStartFinishWaypointPath(courseDesign.type, courseDesign.MainFencesSetName) : Paths.BuiltInWaypointPath(waypointType));
+            waypointGameObject.transform.parent = null;
+            waypointGameObject.transform.localScale = prefabObject.transform.localScale;
         }
         waypointGameObject.GetComponent<Renderer>().material.color = AppSettings.WaypointColor;
         waypointGameObject.tag = "Waypoint";
@@ -346,6 +349,11 @@ public class RouteGameObjectFactory
         }
         if (showNumbers)
         {
+            var oldLabel = routeGameObject.transform.FindChild("WaypointLabel" + waypoint.number);
+            if (oldLabel != null)
+            {
+                UnityEngine.Object.DestroyImmediate(oldLabel.gameObject);
+            }
             GameObject labelObject = (GameObject)GameObject.Instantiate(Resources.Load(Paths.BuiltInWaypointLabelPath));
             labelObject.tag = "WaypointLabel";
             labelObject.name = "WaypointLabel" + waypoint.number;
