@@ -110,6 +110,11 @@ public class SkyboxManagerScript : MonoBehaviour
         controlsBoxRect = new Rect();
     }
 
+    private void OnDestroy()
+    {
+        OnDispose();
+    }
+
     private void ApplySkyboxMaterial(Material material, float hour)
     {
         // Materials without a _Tint property are left alone, as the tint is set on that property.
