@@ -378,11 +378,16 @@ public class TakeSnapshotScript : MonoBehaviour
 							var resWidth = Screen.width; 
 							var resHeight = Screen.height;
 			        Texture2D screenShot = new Texture2D(resWidth, resHeight, TextureFormat.RGB24, false);
+							try {
 							screenShot.ReadPixels(new Rect(0, 0, resWidth, resHeight), 0, 0);
 							byte[] bytes = screenShot.EncodeToPNG();
 				      System.IO.File.WriteAllBytes(fullPathToScreenshot, bytes);
+							} catch (Exception exception) {
+								Debug.Log(exception);
+							} finally {
 							UnityEngine.Object.Destroy(screenShot);
 							screenShot = null;
+							}
 							
 							Debug.Log(String.Format("Took screenshot to: {0}", fullPathToScreenshot));
 						}else {			
