@@ -325,7 +325,7 @@ public class TexturePaint
 					var mainColorMapPixelColor = (Color)mainColorBrightnessMapTexturePixels[point.x + point.y * width];
 					var bodyPartPixelBrightness = mainColorMapPixelColor.grayscale;
 
-					var multiplyCoeff = grayscaleMapTextureApplyCoeff * bodyPartPixelBrightness / grayscaleMapTextureAverageBrightness;
+					var multiplyCoeff = grayscaleMapTextureApplyCoeff * bodyPartPixelBrightness / grayscaleMapTextureAverageBrightness + 1f * (1f - grayscaleMapTextureApplyCoeff);
 
 					spotColor = PaintUtils.CreateColor(colorBrightened, multiplyCoeff);
 				}
@@ -397,7 +397,13 @@ public class TexturePaint
 		Color32[] sourceTexturePixels = sourceTexture.GetPixels32();
 		Color32[] destTexturePixels = destTexture.GetPixels32();
 		var maskPixels = TextureAnalytics.BodyPartPixelsFromMaskTexture(mask);
-		return CopyBodyParts(sourceTexturePixels, destTexturePixels, maskPixels, bodyParts);
+		var copied = CopyBodyParts(sourceTexturePixels, destTexturePixels, maskPixels, bodyParts);
+		if (copied)
+		{
+			destTexture.SetPixels32(destTexturePixels);
+			destTexture.Apply();
+		}
+		return copied;
 	}
 
 	/// <summary>
