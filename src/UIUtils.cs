@@ -440,9 +440,9 @@ public class ListItemView
 		if(item.locked)
 		{
 			int lockWidthHeight = 64;
-			// The lock icon is centred on the preview rect. Without a preview that rect is empty,
-			// so the icon lands centred at the row's origin.
-			GUI.DrawTexture(new Rect(previewTextureRect.center.x - lockWidthHeight/2, previewTextureRect.center.y - lockWidthHeight/2, lockWidthHeight, lockWidthHeight), 
+			Rect lockAnchorRect = previewTextureRect.width>0 ? previewTextureRect : rect;
+			// The lock icon is centred on the preview rect, or on the row when there is no preview.
+			GUI.DrawTexture(new Rect(lockAnchorRect.center.x - lockWidthHeight/2, lockAnchorRect.center.y - lockWidthHeight/2, lockWidthHeight, lockWidthHeight), 
 				(Texture2D)Resources.Load("GUI/BreedingGUISkin/Lock"));
 		}
 
