@@ -570,7 +570,7 @@ public class ColorPickerScript : MonoBehaviour {
 			pickerTextureRect = new Rect(controlsBoxRect.x, controlsBoxRect.y + colorHeight, pickerWidth, pickerHeight);
 			Rect colorTextureRect = new Rect(controlsBoxRect.x, controlsBoxRect.y, colorWidth, colorHeight);
 
-			GUIStyle boxStyle = UIUtils.BoxStyle;
+			GUIStyle boxStyle = new GUIStyle(UIUtils.BoxStyle);
 			boxStyle.normal.background = controlsBoxTexture;
 			GUI.Box(controlsBoxRect, string.Empty, boxStyle);
 

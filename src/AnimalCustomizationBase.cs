@@ -585,7 +585,7 @@ public abstract class AnimalCustomizationBase : MonoBehaviour
     
             if (paintedGameObject != null) {
                 float animalNameWidth = Screen.width / 3;
-                GUIStyle animalNameTextStyle = UIUtils.LabelStyleWhite;
+                GUIStyle animalNameTextStyle = new GUIStyle(UIUtils.LabelStyleWhite);
                 animalNameTextStyle.alignment = TextAnchor.MiddleLeft;
                 GUI.Label(new Rect(2 * margin, UIUtils.dialogButtonHeight + margin, animalNameWidth, h), paintedGameObject.name, animalNameTextStyle); 
                 

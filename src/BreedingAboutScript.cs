@@ -18,17 +18,14 @@ public class BreedingAboutScript : MenuScriptBase {
 		float y = y0;
 		float h = Screen.height * 0.065f;
 
-		// The shared LabelStyle is changed in place, and labelStyleCenteredWhite points to the
-		// same object, so the italic setting below also reaches labelStyle and any other user of
-		// that style.
-		GUIStyle labelStyle = UIUtils.LabelStyle;
+		GUIStyle labelStyle = new GUIStyle(UIUtils.LabelStyle);
 		labelStyle.alignment = TextAnchor.MiddleCenter;
 		labelStyle.normal.textColor = UIUtils.BreedingBlueColor;
 		
 		GUIStyle labelStyleWhite = new GUIStyle( UIUtils.LabelStyle );
 		labelStyleWhite.normal.textColor = Color.white;
 		
-		GUIStyle labelStyleCenteredWhite = UIUtils.LabelStyle;
+		GUIStyle labelStyleCenteredWhite = new GUIStyle(UIUtils.LabelStyle);
 		labelStyleCenteredWhite.alignment = TextAnchor.MiddleCenter;
 		labelStyleCenteredWhite.fontStyle = FontStyle.Italic;
 		labelStyleCenteredWhite.normal.textColor = UIUtils.BreedingBlueColor;

@@ -191,21 +191,20 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			labelStyleBreedingBlueText.normal.textColor = UIUtils.BreedingBlueColor;
 			labelStyleBreedingBlueText.fontStyle = FontStyle.Bold;
 			
-			// labelStyle is a copy; the others below take the shared UIUtils styles by reference,
-			// so their colour changes affect every other user of those styles.
+			// These are copies too, so their colour and size changes stay off the shared styles.
 			GUIStyle labelStyle = new GUIStyle(UIUtils.InvisibleButtonStyle);
 			labelStyle.normal.textColor = Color.white;
 			labelStyle.fontSize = Mathf.RoundToInt(labelStylePinkText.fontSize * 1.38f);
 			labelStyle.fontStyle = FontStyle.Bold;
 			
-			GUIStyle datePickerStyle = UIUtils.LabelStyleCenteredWhite;
+			GUIStyle datePickerStyle = new GUIStyle(UIUtils.LabelStyleCenteredWhite);
 			datePickerStyle.normal.textColor = UIUtils.BreedingBlueColor;
 			
 			GUIStyle buttonStyle = UIUtils.InvisibleButtonStyle;
 			
 			GUIStyle SquareButtonStyle = UIUtils.ButtonSquareStyle;
 			
-			GUIStyle centeredWhiteText = UIUtils.LabelStyleCenteredWhite;
+			GUIStyle centeredWhiteText = new GUIStyle(UIUtils.LabelStyleCenteredWhite);
 			centeredWhiteText.normal.textColor = UIUtils.BreedingBlueColor;
 			
 						
@@ -252,7 +251,7 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 				float titleFieldY = y0 + 0.16f;
 				GUI.Label(labelPosition, TextManager.GetText("Horse Show Title"), UIUtils.LabelStyleCenteredWhite);
 				
-				GUIStyle textStyle = UIUtils.TextFieldStyle;
+				GUIStyle textStyle = new GUIStyle(UIUtils.TextFieldStyle);
 				textStyle.alignment = TextAnchor.MiddleCenter;
 				textStyle.wordWrap = true;
 				
@@ -311,7 +310,7 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 				break;
 			case CreateContestStages.ChooseCloseDate:
 				
-				GUIStyle endVotingEventStyle = UIUtils.LabelStyleCenteredWhite;
+				GUIStyle endVotingEventStyle = new GUIStyle(UIUtils.LabelStyleCenteredWhite);
 				endVotingEventStyle.normal.textColor = UIUtils.BreedingPinkColor;
 				GUI.Label(labelPosition, TextManager.GetText("End of Voting Date and Time\nEnd of voting, time for awards for the winners"), endVotingEventStyle);
 				

@@ -171,9 +171,7 @@ public class BreedingMainMenuScript : MenuScriptBase
             // LoadMenu.
             NavigationController.GameParams.SelectedContestStateFilter = ContestStates.All;
             Node<MenuNavigationItem> itemNode = MenuNavigationPath.NavigationPath.currentNode.ChildNodes[0];
-            GUIStyle style = UIUtils.BreedingButtonStyle;
-            // This assigns into the shared BreedingButtonStyle object, so other screens using that
-            // style see the bigger font too.
+            GUIStyle style = new GUIStyle(UIUtils.BreedingButtonStyle);
             style.fontSize = Mathf.RoundToInt(UIUtils.ButtonStyle.fontSize / 0.62f);
             GUIStyle blueStyle = new GUIStyle(style);
             blueStyle.normal.textColor = UIUtils.BreedingBlueColor;

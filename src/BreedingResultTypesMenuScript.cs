@@ -106,9 +106,7 @@ public class BreedingResultTypesMenuScript : MenuScriptBase
             // Child node order is fixed: 0 purchases, 1 sales, 2 results, 3 wallet; the tiles
             // below depend on it.
             Node<MenuNavigationItem> node = MenuNavigationPath.NavigationPath.currentNode.ChildNodes[0];
-            GUIStyle toggleStyle = UIUtils.BreedingButtonStyle;
-            // This changes the shared button style itself, not a copy, so the larger font applies
-            // wherever it is used.
+            GUIStyle toggleStyle = new GUIStyle(UIUtils.BreedingButtonStyle);
             toggleStyle.fontSize = Mathf.RoundToInt(UIUtils.ButtonStyle.fontSize / 0.62f);
 
             GUIStyle numberStyle1 = new GUIStyle(toggleStyle);

@@ -76,7 +76,7 @@ public class CameraGUI
 		}
 		GUI.BeginGroup(r);
 		
-		GUIStyle buttonStyle = UIUtils.GameLabelStyle;
+		GUIStyle buttonStyle = new GUIStyle(UIUtils.GameLabelStyle);
 		// This changes the shared GameLabelStyle in place, so its font shrinks by a quarter on
 		// every call.
 		buttonStyle.fontSize = (int)(buttonStyle.fontSize * 0.75f);

@@ -39,7 +39,7 @@ public class ChatEulaWindowScript : MonoBehaviour {
 
 			GUI.Box(masterRect, string.Empty, whiteStyle);
 
-			GUIStyle eulaStyle = UIUtils.LabelStyleBlueCentered;
+			GUIStyle eulaStyle = new GUIStyle(UIUtils.LabelStyleBlueCentered);
 			eulaStyle.fontSize = Mathf.RoundToInt(eulaStyle.fontSize * 0.8f);
 
 			// The label height leaves room for one row of buttons and a margin at the bottom of

@@ -583,7 +583,7 @@ public class ChatWindowScript : MonoBehaviour
             {
                 title = statusMessage;
             }
-            GUIStyle headerLabelStyle = UIUtils.ButtonStyleWhite;
+            GUIStyle headerLabelStyle = new GUIStyle(UIUtils.ButtonStyleWhite);
             UIUtils.MakeTextBlue(headerLabelStyle);
 
             GUI.Label(new Rect(rect.x, rect.y, labelWidth - UIUtils.dialogMargin, UIUtils.dialogButtonHeight),

@@ -83,7 +83,7 @@ public class ControlsGUI
 							controlsBoxRectDirection.height
 						));
 						
-						GUIStyle style = UIUtils.GameLabelStyle;
+						GUIStyle style = new GUIStyle(UIUtils.GameLabelStyle);
 						style.normal.textColor = new Color (1, 1, 0);
 						style.alignment = TextAnchor.MiddleCenter;
 						style.normal.background = this.keysBackgroundTexture;
@@ -153,7 +153,7 @@ public class ControlsGUI
 							controlsBoxRectAction.height*1.2f
 						));
 						
-						GUIStyle style = UIUtils.GameLabelStyle;
+						GUIStyle style = new GUIStyle(UIUtils.GameLabelStyle);
 						style.normal.textColor = new Color (1, 1, 0);
 						style.alignment = TextAnchor.MiddleCenter;
 						style.normal.background = this.keysBackgroundTexture;

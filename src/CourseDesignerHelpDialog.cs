@@ -34,9 +34,7 @@ public class CourseDesignerHelpDialog : CourseDesignerDialog {
 				
 				courseDesigner.ControlsBoxRects.Add(dialogRect);
 				
-				// BoxStyle and LabelStyle are modified directly, so the background and margins
-				// also affect other users of those shared styles.
-				var boxStyle = UIUtils.BoxStyle;
+				var boxStyle = new GUIStyle(UIUtils.BoxStyle);
 				boxStyle.normal.background = scrollBackgroundTexture;
 				GUI.Box(dialogRect, "", boxStyle);
 
@@ -47,7 +45,7 @@ public class CourseDesignerHelpDialog : CourseDesignerDialog {
 					helpTextAsset = (TextAsset)Resources.Load(Paths.BuiltInCourseDesignerHelpPath);
 				}
 
-				var style = UIUtils.LabelStyle;
+				var style = new GUIStyle(UIUtils.LabelStyle);
 				// Text margins scale with the dialog margin, e.g. m = 10 gives 170 sides and 100
 				// top and bottom.
 				int s = (int)(m * 17);

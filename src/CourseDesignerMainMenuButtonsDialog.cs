@@ -198,9 +198,7 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
 
                     showBox = true;
 
-                    GUIStyle infoLabel = UIUtils.LabelStyle;
-                    // This style is modified in place. Any persistent change to the shared style
-                    // would grow the font on every pass, depending on what LabelStyle returns.
+                    GUIStyle infoLabel = new GUIStyle(UIUtils.LabelStyle);
                     infoLabel.fontSize = Mathf.RoundToInt(infoLabel.fontSize * 1.4f);
                     infoLabel.normal.textColor = Color.white;
                     GUI.Label(new Rect(dialogX + 1 * margin, dialogY + margin, unitWidth, unitHeight), courseDesigner.SelectedWaypoint.ToString(), infoLabel);
@@ -211,7 +209,7 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
                     if (courseDesigner.SelectedWaypoint is Obstacle)
                     {
                         Obstacle obstacle = courseDesigner.SelectedWaypoint as Obstacle;
-                        GUIStyle label = UIUtils.LabelStyle;
+                        GUIStyle label = new GUIStyle(UIUtils.LabelStyle);
                         label.normal.textColor = Color.white;
                         GUI.Label(new Rect(dialogX + 2 * margin, dialogY + 3 * margin, unitWidth + margin, unitHeight), obstacle.Description, label);
                     }
@@ -340,9 +338,7 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
                 // Shows "Saved" for STATUS_MSG_TIME_SECONDS after the last save.
                 if (courseDesigner.LastSaveDateTime.AddSeconds(Constants.STATUS_MSG_TIME_SECONDS) > System.DateTime.Now)
                 {
-                    GUIStyle style = UIUtils.LabelStyleStatusMessage;
-                    // This changes the colour on the shared status style, which other users of the
-                    // style will also see.
+                    GUIStyle style = new GUIStyle(UIUtils.LabelStyleStatusMessage);
                     style.normal.textColor = new Color(0.8f, 0.6f, 0.1f);
                     GUI.Label(new Rect(dialogX, dialogY - unitHeight, unitWidth, unitHeight / 2), TextManager.GetText("Saved"), style);
                 }
@@ -411,8 +407,7 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
     /// </summary>
     private void DrawBox()
     {
-        GUIStyle labelStyle = UIUtils.BoxStyle;
-        // This loads the texture and assigns it to the shared box style on every call.
+        GUIStyle labelStyle = new GUIStyle(UIUtils.BoxStyle);
         labelStyle.normal.background = (Texture2D)Resources.Load(Paths.BuiltInGUITexturePath("GUISkin/HighlightedButtonBackgroundHover"));
         Rect r = new Rect(dialogRect.x + 1, dialogRect.y, waypointSectionEnd - dialogRect.x, dialogRect.height);
         GUI.Box(r, string.Empty, labelStyle);

@@ -55,7 +55,7 @@ public class CourseDesignerWidthHeightDialog : CourseDesignerDialog
 		
 				left += 3 * margin;
 				top += 7 * 2 * margin;
-				GUIStyle courseTypeArrowStyle = UIUtils.GameLabelStyle;
+				GUIStyle courseTypeArrowStyle = new GUIStyle(UIUtils.GameLabelStyle);
 				// Sets the color on the shared GameLabelStyle itself, so other users of that style
 				// see the faint color too.
 				courseTypeArrowStyle.normal.textColor = new Color (1f, 1f, 1f, 0.2f);

@@ -282,7 +282,7 @@ public class CreateCompetitionMenuScript : MenuScriptBase
 			
 				GUI.Label(centerLabelRect, TextManager.GetText("Competition Title"), UIUtils.LabelStyleCenteredWhite);
 				
-				GUIStyle tfs = UIUtils.TextFieldStyle;
+				GUIStyle tfs = new GUIStyle(UIUtils.TextFieldStyle);
 				tfs.wordWrap = true;
 				GUI.SetNextControlName("Focus");
 				this.competition.Title = GUI.TextField(new Rect((Screen.width - buttonWidth) / 2.0f, Screen.height * setTitleStartY + UIUtils.dialogButtonHeight, buttonWidth, UIUtils.dialogButtonHeight * 2.0f), this.competition.Title, tfs);

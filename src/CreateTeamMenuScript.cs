@@ -124,9 +124,7 @@ public class CreateTeamMenuScript : WebMenuScriptBase
 			{
 				case CreateTeamStages.SetName:
 					GUI.Label(labelRect, TextManager.GetText("Team Name"), UIUtils.LabelStyleCenteredWhite);
-					GUIStyle style = UIUtils.TextFieldStyle;
-					// TextFieldStyle is a shared style object, so turning on word wrap here
-					// changes it for every user of that style.
+					GUIStyle style = new GUIStyle(UIUtils.TextFieldStyle);
 					style.wordWrap = true;
 					// The name matches the FocusControl call below, which keeps keyboard focus in
 					// the field on every repaint.
@@ -149,7 +147,7 @@ public class CreateTeamMenuScript : WebMenuScriptBase
 					break;
 				case CreateTeamStages.SetDescription:
 					GUI.Label(labelRect, TextManager.GetText("Description"), UIUtils.LabelStyleCenteredWhite);
-					GUIStyle style2 = UIUtils.TextFieldStyle;
+					GUIStyle style2 = new GUIStyle(UIUtils.TextFieldStyle);
 					style2.wordWrap = true;
 					GUI.SetNextControlName("Focus");
 					teamDescription = GUI.TextField(new Rect((Screen.width - normalButtonWidth) / 2, Screen.height * yFraction + UIUtils.dialogButtonHeight, normalButtonWidth, UIUtils.dialogButtonHeight * 5),

@@ -76,9 +76,7 @@ public class CustomImagePicker_OSX : ListItemsMenuScript {
 
 	protected override GUIStyle ButtonStyle {
 		get {
-			// Changes the shared UIUtils style it is given, unlike ListButtonStyleSelected, which
-			// works on a copy.
-			GUIStyle buttonStyle = UIUtils.ButtonStyleWhite;
+			GUIStyle buttonStyle = new GUIStyle(UIUtils.ButtonStyleWhite);
 			UIUtils.MakeTextBlue (buttonStyle);
 			return buttonStyle;
 		}
@@ -86,7 +84,7 @@ public class CustomImagePicker_OSX : ListItemsMenuScript {
 
 	protected override GUIStyle ButtonStyleSelected {
 		get {
-			GUIStyle buttonStyle = UIUtils.ButtonStyleWhiteSelected;
+			GUIStyle buttonStyle = new GUIStyle(UIUtils.ButtonStyleWhiteSelected);
 			UIUtils.MakeTextBlue (buttonStyle);
 			return buttonStyle;
 		}
@@ -95,7 +93,7 @@ public class CustomImagePicker_OSX : ListItemsMenuScript {
 
 	protected override GUIStyle ListButtonStyle {
 		get {
-			GUIStyle buttonStyle = UIUtils.ButtonStyleWhite;
+			GUIStyle buttonStyle = new GUIStyle(UIUtils.ButtonStyleWhite);
 			UIUtils.MakeTextBlue (buttonStyle);
 			buttonStyle.normal.background = UIUtils.WhiteTexture;
 			buttonStyle.active.background = UIUtils.WhiteTexture;

@@ -209,9 +209,7 @@ public class FenceEditScript : CourseDesignerDialog
 					colorPicker.ColorPickedEvent += HandleColorPickedEvent;
 				}
 
-				GUIStyle colorViewerStyle = UIUtils.InvisibleButtonStyle;
-				// The shared style is changed in place, so each swatch sets all four state
-				// backgrounds before drawing.
+				GUIStyle colorViewerStyle = new GUIStyle(UIUtils.InvisibleButtonStyle);
 				colorViewerStyle.normal.background = UIUtils.TextureWithColor(color);
 				colorViewerStyle.hover.background = colorViewerStyle.normal.background;
 				colorViewerStyle.active.background = colorViewerStyle.normal.background;

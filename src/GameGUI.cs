@@ -24,7 +24,7 @@ public class GameGUI
 		// tall.
 		topTextRect = new Rect (0, 0, Screen.width, Screen.height / 6);
 		
-		topTextStyle = UIUtils.GameLabelStyle;
+		topTextStyle = new GUIStyle(UIUtils.GameLabelStyle);
 		topTextStyle.normal.background = null;
 		topTextStyle.normal.textColor = new Color (1f, 1f, 0.9f, 1f);
 		topTextStyle.alignment = TextAnchor.MiddleCenter;
@@ -43,7 +43,7 @@ public class GameGUI
 		// 50.
 		timeTextRect = new Rect (Screen.width - width - height/2, height/2, width, height);
 		
-		timeTextStyle = UIUtils.GameLabelStyle;
+		timeTextStyle = new GUIStyle(UIUtils.GameLabelStyle);
 		timeTextStyle.normal.background = null;
 		timeTextStyle.normal.textColor = new Color (1f, 1f, 0.9f, 1f);
 		timeTextStyle.alignment = TextAnchor.MiddleRight;
@@ -59,7 +59,7 @@ public class GameGUI
 		
 		scoreTextRect = new Rect (0, height, width, height);
 		
-		scoreTextStyle = UIUtils.GameLabelStyle;
+		scoreTextStyle = new GUIStyle(UIUtils.GameLabelStyle);
 		scoreTextStyle.normal.background = null;
 		scoreTextStyle.normal.textColor = new Color (1f, 1f, 0.9f, 1f);
 		scoreTextStyle.alignment = TextAnchor.MiddleCenter;
@@ -73,7 +73,7 @@ public class GameGUI
 		// and is height/1.8 tall, so for 900 px it runs from 150 to 650.
 		centralTextRect = new Rect (0.10f*Screen.width, Screen.height / 6, 0.8f*Screen.width, Screen.height / 1.8f);
 		
-		centralTextStyle = UIUtils.GameLabelStyle;
+		centralTextStyle = new GUIStyle(UIUtils.GameLabelStyle);
 		centralTextStyle.normal.background = null;
 		centralTextStyle.normal.textColor = new Color (1f, 1f, 0.9f, 1f);
 		centralTextStyle.alignment = TextAnchor.UpperCenter;

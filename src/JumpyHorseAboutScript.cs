@@ -50,10 +50,10 @@ public class JumpyHorseAboutScript : MenuScriptBase {
 		
 		DrawYellowBackground ();
 
-		GUIStyle st = UIUtils.LabelStyle;
+		GUIStyle st = new GUIStyle(UIUtils.LabelStyle);
 		st.alignment = TextAnchor.MiddleCenter;
 		st.normal.textColor = new Color(0, 0, 0.2f, 1);
-		GUIStyle underSt = UIUtils.LabelStyle;
+		GUIStyle underSt = new GUIStyle(UIUtils.LabelStyle);
 		underSt.alignment = TextAnchor.MiddleCenter;
 		underSt.fontStyle = FontStyle.Italic;
 		underSt.normal.textColor = new Color(0, 0, 0.2f, 1);

@@ -59,7 +59,7 @@ public class JumpyHorseAppSettingsScript : MenuScriptBase {
 		float y = Screen.height * 0.30f;
 		float ySlider = Screen.height * 0.065f;
 
-		GUIStyle labelStyle = UIUtils.LabelStyle;
+		GUIStyle labelStyle = new GUIStyle(UIUtils.LabelStyle);
 		labelStyle.normal.textColor = new Color(0, 0, 0.2f, 1);
 
 		DrawYellowBackground ();

@@ -47,7 +47,7 @@ public class JumpyHorseFeedbackScript : MenuScriptBase {
 		
 		DrawYellowBackground ();
 		
-		GUIStyle st = UIUtils.LabelStyle;
+		GUIStyle st = new GUIStyle(UIUtils.LabelStyle);
 		st.alignment = TextAnchor.MiddleCenter;
 		st.normal.textColor = new Color(0, 0.4f, 0.2f, 1);
 

@@ -66,7 +66,7 @@ public class JumpyHorseHowToPlayScript : MenuScriptBase {
 						helpTextAsset = Resources.Load (Paths.BuiltInAppHelpPath) as TextAsset;						
 				}
 		
-				GUIStyle helpTextStyle = UIUtils.LabelStyle;
+				GUIStyle helpTextStyle = new GUIStyle(UIUtils.LabelStyle);
 				int horzMargin = (int)(margin * 17);
 				int vertMargin = (int)(horzMargin / 1.7f);
 				// The margins are recomputed every frame on the style returned by

@@ -202,7 +202,7 @@ public class ListChatsMenuScript : ListItemsMenuScript
     {
         get
         {
-            var style = UIUtils.ButtonStyleWhite;
+            var style = new GUIStyle(UIUtils.ButtonStyleWhite);
             UIUtils.MakeTextBlue(style);
             return style;
         }
@@ -212,7 +212,7 @@ public class ListChatsMenuScript : ListItemsMenuScript
     {
         get
         {
-            var style = UIUtils.ButtonStyleWhiteSelected;
+            var style = new GUIStyle(UIUtils.ButtonStyleWhiteSelected);
             UIUtils.MakeTextBlue(style);
             return style;
         }
@@ -222,7 +222,7 @@ public class ListChatsMenuScript : ListItemsMenuScript
     {
         get
         {
-            GUIStyle style = UIUtils.ButtonStyleWhite;
+            GUIStyle style = new GUIStyle(UIUtils.ButtonStyleWhite);
             UIUtils.MakeTextBlue(style);
             style.normal.background = UIUtils.WhiteTexture;
             style.active.background = UIUtils.WhiteTexture;

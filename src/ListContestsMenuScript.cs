@@ -317,10 +317,7 @@ public class ListContestsMenuScript : ListItemsScriptBase
                         itemRect.width - aRect.width,
                         itemRect.height / 2.7f);
 
-                    // The shared label styles are changed in place. Each block resets the font
-                    // size from the style's current value, so the result depends on how UIUtils
-                    // hands back these styles.
-                    GUIStyle style = UIUtils.LabelStyleCentered;
+                    GUIStyle style = new GUIStyle(UIUtils.LabelStyleCentered);
                     style.normal.textColor = new Color(0.12156863f, 0.4745098f, 0.8235294f);
                     style.fontSize = Mathf.RoundToInt(style.fontSize * 1.12f);
 
@@ -336,7 +333,7 @@ public class ListContestsMenuScript : ListItemsScriptBase
                         titleTextRect.width,
                         titleTextRect.height * 0.6f);
 
-                    style = UIUtils.LabelStyleCentered;
+                    style = new GUIStyle(UIUtils.LabelStyleCentered);
                     style.fontSize = Mathf.RoundToInt(style.fontSize * fontSizeCoeff);
                     style.normal.textColor = new Color(0.12156863f, 0.4745098f, 0.8235294f);
 
@@ -357,7 +354,7 @@ public class ListContestsMenuScript : ListItemsScriptBase
                         (titleTextRect.width - 2 * tm) / 2,
                         titleTextRect.height * 0.6f);
 
-                    style = UIUtils.LabelStyle;
+                    style = new GUIStyle(UIUtils.LabelStyle);
                     style.fontSize = Mathf.RoundToInt(style.fontSize * fontSizeCoeff);
                     style.normal.textColor = new Color(1.0f, 0.0f, 1.0f);
 
@@ -371,7 +368,7 @@ public class ListContestsMenuScript : ListItemsScriptBase
                             numHorsesRect.width,
                             numHorsesRect.height);
 
-                        style = UIUtils.LabelStyle;
+                        style = new GUIStyle(UIUtils.LabelStyle);
                         style.alignment = TextAnchor.UpperLeft;
                         style.fontSize = Mathf.RoundToInt(style.fontSize * fontSizeCoeff);
                         style.normal.textColor = new Color(1.0f, 0.0f, 1.0f);
@@ -394,7 +391,7 @@ public class ListContestsMenuScript : ListItemsScriptBase
                         numHorsesRect.width * 2 + tm,
                         numHorsesRect.height);
 
-                    style = UIUtils.LabelStyle;
+                    style = new GUIStyle(UIUtils.LabelStyle);
                     style.fontSize = Mathf.RoundToInt(style.fontSize * fontSizeCoeff * 0.8f);
                     style.normal.textColor = new Color(0.0f, 0.2f, 0.6f);
 

@@ -1147,13 +1147,10 @@ public abstract class ListItemsMenuScript : MenuScriptBase
 
                     GUI.Label(titleRect, Title, titleStyle);
 
-                    GUIStyle sortButtonStyle = ButtonStyle;
-                    // ButtonStyle and LabelStyle are assigned, not copied here, so these changes
-                    // affect the shared style objects if the UIUtils getters return the same
-                    // instance.
+                    GUIStyle sortButtonStyle = new GUIStyle(ButtonStyle);
                     sortButtonStyle.alignment = TextAnchor.MiddleLeft;
 
-                    GUIStyle sortButtonLabelStyle = UIUtils.LabelStyle;
+                    GUIStyle sortButtonLabelStyle = new GUIStyle(UIUtils.LabelStyle);
                     sortButtonLabelStyle.normal.textColor = ButtonStyle.normal.textColor;
                     sortButtonLabelStyle.alignment = TextAnchor.LowerCenter;
                     sortButtonLabelStyle.fontSize = Mathf.RoundToInt(sortButtonLabelStyle.fontSize * 0.6f);
@@ -1214,7 +1211,7 @@ public abstract class ListItemsMenuScript : MenuScriptBase
 
                         if (String.IsNullOrEmpty(searchString))
                         {
-                            GUIStyle searchFieldPromptStyle = UIUtils.LabelStyle;
+                            GUIStyle searchFieldPromptStyle = new GUIStyle(UIUtils.LabelStyle);
                             searchFieldPromptStyle.normal.textColor = Color.gray;
                             GUI.Label(new Rect(LeftX + scrollViewWidth - textFieldWidth * 0.95f, ButtonHeight * 1.2f, textFieldWidth * 0.9f, ButtonHeight), TextManager.GetText("Find..."), searchFieldPromptStyle);
                         }
@@ -1379,7 +1376,7 @@ public abstract class ListItemsMenuScript : MenuScriptBase
 
                     if (!String.IsNullOrEmpty(statusMessage))
                     {
-                        GUIStyle centeredStatusMessageStyle = UIUtils.LabelStyle;
+                        GUIStyle centeredStatusMessageStyle = new GUIStyle(UIUtils.LabelStyle);
                         centeredStatusMessageStyle.alignment = TextAnchor.LowerCenter;
                         centeredStatusMessageStyle.wordWrap = true;
                         centeredStatusMessageStyle.normal.textColor = new Color(centeredStatusMessageStyle.normal.textColor.r,

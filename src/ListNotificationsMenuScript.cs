@@ -70,9 +70,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
   {
     get
     {
-      // This changes the shared UIUtils.ButtonStyleWhite instance itself, so the white backgrounds
-      // also appear wherever that style is used.
-      GUIStyle guiStyle = UIUtils.ButtonStyleWhite;
+      GUIStyle guiStyle = new GUIStyle(UIUtils.ButtonStyleWhite);
       guiStyle.normal.background = UIUtils.WhiteTexture;
       guiStyle.active.background = UIUtils.WhiteTexture;
       guiStyle.hover.background = UIUtils.WhiteTexture;

@@ -296,9 +296,7 @@ public class ListPlayersToChatMenuScript : ListItemsMenuScript {
 	{
 		get
 		{
-            // This style is changed in place rather than copied, so the changes also reach
-            // UIUtils.ButtonStyleWhite wherever it is used.
-            var style = UIUtils.ButtonStyleWhite;
+            var style = new GUIStyle(UIUtils.ButtonStyleWhite);
 			UIUtils.MakeTextBlue(style);
 			style.normal.background = UIUtils.WhiteTexture;
 			style.active.background = UIUtils.WhiteTexture;

@@ -121,9 +121,7 @@ public class ListPlayersToInviteToContestMenuScript : ListItemsMenuScript
 	{
 		get
 		{
-			// The style returned by UIUtils.ButtonStyleWhite is changed in place, so its
-			// backgrounds change for every other user of it too.
-			GUIStyle style = UIUtils.ButtonStyleWhite;
+			GUIStyle style = new GUIStyle(UIUtils.ButtonStyleWhite);
 			style.normal.background = UIUtils.WhiteTexture;
 			style.active.background = UIUtils.WhiteTexture;
 			style.hover.background = UIUtils.WhiteTexture;

@@ -431,9 +431,7 @@ public class ListPurchasesMenuScript : ListItemsScriptBase
                         // Horse name
                         var horseNameRect = new Rect(previewTextureRect.xMax, itemRect.y, itemRect.width - previewTextureRect.width,
                             itemRect.height/2.2f);
-                        // The style is changed after it is fetched, so the size multiplier
-                        // compounds on every frame if this getter returns a shared instance.
-                        var nameLabelStyle = UIUtils.LabelStyleCentered;
+                        var nameLabelStyle = new GUIStyle(UIUtils.LabelStyleCentered);
                         nameLabelStyle.normal.textColor = new Color(31/255.0f, 121/255.0f, 210/255.0f);
                         nameLabelStyle.fontSize = Mathf.RoundToInt(nameLabelStyle.fontSize*fontsMultiplierBig2x);
                         GUI.Label(horseNameRect, item.saleInfo.HorseName, nameLabelStyle);
@@ -444,7 +442,7 @@ public class ListPurchasesMenuScript : ListItemsScriptBase
                             );
                         if (item.saleInfo.Price > 0)
                         {
-                            var priceLabelStyle = UIUtils.LabelStyleCentered;
+                            var priceLabelStyle = new GUIStyle(UIUtils.LabelStyleCentered);
                             priceLabelStyle.normal.textColor = new Color(1, 0, 1);
                             priceLabelStyle.fontSize = Mathf.RoundToInt(priceLabelStyle.fontSize*fontsMultiplierMed1x);
                             GUI.Label(priceLabelRect, String.Format("{0:n0}", item.saleInfo.Price), priceLabelStyle);
@@ -454,7 +452,7 @@ public class ListPurchasesMenuScript : ListItemsScriptBase
                         var toPlayerLabelRect = new Rect(previewTextureRect.xMax, priceLabelRect.y + priceLabelRect.height*0.5f,
                             itemRect.width - previewTextureRect.width, horseNameRect.height
                             );
-                        var labelStyle = UIUtils.LabelStyleCentered;
+                        var labelStyle = new GUIStyle(UIUtils.LabelStyleCentered);
                         labelStyle.normal.textColor = new Color(31/255.0f, 121/255.0f, 210/255.0f);
                         labelStyle.fontSize = Mathf.RoundToInt(labelStyle.fontSize*fontsMultiplierMed2x);
                         var purchasedFromText = String.Empty;
@@ -491,7 +489,7 @@ public class ListPurchasesMenuScript : ListItemsScriptBase
                             toPlayerLabelRect.y + toPlayerLabelRect.height*0.6f,
                             itemRect.width - previewTextureRect.width, (horseNameRect.height*0.6f)
                             );
-                        var dateAndTimeLabelStyle = UIUtils.LabelStyleCentered;
+                        var dateAndTimeLabelStyle = new GUIStyle(UIUtils.LabelStyleCentered);
                         dateAndTimeLabelStyle.fontSize =
                             Mathf.RoundToInt(dateAndTimeLabelStyle.fontSize*fontsMultiplierSmall2x);
                         dateAndTimeLabelStyle.normal.textColor = new Color(0.0f, 0.20f, 0.60f);

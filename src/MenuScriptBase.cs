@@ -341,7 +341,7 @@ public abstract class MenuScriptBase : MonoBehaviour {
         float x = (Screen.width - w)/2.0f;
         float y = Screen.height * 0.2f;
         Rect r = new Rect(x, y, w, h);
-        GUIStyle boxStyle = UIUtils.BoxStyle;
+        GUIStyle boxStyle = new GUIStyle(UIUtils.BoxStyle);
         // Assigns the background onto the shared BoxStyle, which affects other users of that
         // style.
         boxStyle.normal.background = scrollBackgroundTexture;

@@ -205,9 +205,7 @@ public class ObstacleEditScript : CourseDesignerDialog
 				}
 				// The ">" marker is shown only for short titles, where it fits inside the button.
 				if(title.Length < 11 && selectedFenceNumber == i) {
-					// Changes the shared label style in place, so its text colour stays changed
-					// for other users.
-					GUIStyle triangleStyle = UIUtils.GameLabelStyle;
+					GUIStyle triangleStyle = new GUIStyle(UIUtils.GameLabelStyle);
 					triangleStyle.normal.textColor = new Color(0.1f, 0.1f, 0.25f, 0.5f);
 					GUI.Label(new Rect(buttonLeft + boxContentsWidth * 0.82f, buttonTop + buttonHeight/8, boxContentsWidth * 0.5f, buttonHeight), ">", triangleStyle);
 				}

@@ -56,11 +56,11 @@ public class ShowJumpingAboutScript : MenuScriptBase
 			var y=y1;
 			var labelHeight=Screen.height*0.065f;
 		
-			var labelStyle=UIUtils.LabelStyle;
+			var labelStyle= new GUIStyle(UIUtils.LabelStyle);
 			labelStyle.alignment=TextAnchor.MiddleCenter;
 			labelStyle.normal.textColor=Color.white;
 		
-			var linkLabelStyle=UIUtils.LabelStyle;
+			var linkLabelStyle= new GUIStyle(UIUtils.LabelStyle);
 			linkLabelStyle.alignment=TextAnchor.MiddleCenter;
 			linkLabelStyle.fontStyle=FontStyle.Italic;
 			linkLabelStyle.normal.textColor=Color.white;

@@ -725,7 +725,7 @@ public class ShowJumpingGameController : GameController
 			// Numbers of obstacles jumped over
 			if (route != null) {
 				if (!CameraGUI.ShowChoosePresetControls) {
-					GUIStyle gameLabelStyle = UIUtils.GameLabelStyle;
+					GUIStyle gameLabelStyle = new GUIStyle(UIUtils.GameLabelStyle);
 
 					if (GameState >= GameStates.StartGame &&
 					    GameState <= GameStates.EndGame) {

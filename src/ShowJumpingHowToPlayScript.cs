@@ -56,7 +56,7 @@ public class ShowJumpingHowToPlayScript : MenuScriptBase
 						helpTextAsset = Resources.Load (Paths.BuiltInAppHelpPath) as TextAsset;						
 				}
 		
-				GUIStyle helpTextStyle = UIUtils.LabelStyleWhite;
+				GUIStyle helpTextStyle = new GUIStyle(UIUtils.LabelStyleWhite);
 				int horzMargin = (int)(margin * 17);
 				int vertMargin = (int)(horzMargin / 1.7f);
 				helpTextStyle.margin = new RectOffset (horzMargin, horzMargin, vertMargin, vertMargin);					

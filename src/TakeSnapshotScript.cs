@@ -331,10 +331,10 @@ public class TakeSnapshotScript : MonoBehaviour
 
 					float labelWidth = controlsBoxRect.width * 1.4f;
 					if(Time.timeSinceLevelLoad < Constants.HINT_SHOW_TIME_SECONDS){
-						GUIStyle style = UIUtils.LabelStyleWhite;
+						GUIStyle style = new GUIStyle(UIUtils.LabelStyleWhite);
 						style.alignment = TextAnchor.MiddleCenter;
 					}
-					GUIStyle labelStyle = UIUtils.LabelStyleWhite;
+					GUIStyle labelStyle = new GUIStyle(UIUtils.LabelStyleWhite);
 					labelStyle.alignment = TextAnchor.MiddleCenter;
 					
 					if(this.saveScreenshotInProgress){
