@@ -7,8 +7,8 @@ using Xunit;
 public class ArtAndDesignTests
 {
 	// A new design of three waypoints `spacing` pixels apart, the middle one an obstacle of the given type,
-	// left with the save dialog open.
-	internal static void DesignAndOpenSaveDialog(int spacing, string obstacleType = null)
+	// left with the save dialog open; a competition type, where given, is chosen in the arena first.
+	internal static void DesignAndOpenSaveDialog(int spacing, string obstacleType = null, string courseType = null)
 	{
 		Engine.StartApp("show-jumping");
 		Engine.Run(1);
@@ -18,6 +18,11 @@ public class ArtAndDesignTests
 		Engine.RunUntilShown("Course Plans", 20);
 		Engine.ClickRow("<New Design>");
 		Engine.ClickButton("Create");
+		if (courseType != null)
+		{
+			Engine.ClickButton("Competition Type: Show Jumping", 100);
+			Engine.ClickButton(courseType);
+		}
 		Engine.ClickButton("Done", 100);
 		DrawCourseAndOpenSaveDialog(spacing, obstacleType);
 	}

@@ -92,10 +92,17 @@ public class CompetitionTests : IDisposable
 		Click("Create | Manage");
 		ClickRow("<New Competition>");
 		Click("Create");
+		// The competition's one tab lists the player's published designs, not the local ones.
+		Click("My Web");
 		ClickRow("Anna's Course");
+		Assert.True(Find("Label", "Course 1") < 0);
 		Click("Next");
 		Click("Public\n(Available for everyone to play)");
 		Type("Spring Cup");
+		// Back from the opening date returns to the title.
+		Click("Next");
+		Click("BreedingGUISkin/Back");
+		Assert.True(Online.Wait(() => Find("TextField", "Spring Cup") >= 0));
 		for (int stage = 0; stage < 5; stage++)
 			Click("Next");
 		for (int award = 0; award < 3; award++)
@@ -139,6 +146,10 @@ public class CompetitionTests : IDisposable
 		Click("CompetitionsButton");
 		Click("Results");
 		Assert.True(Online.Wait(() => GUIRecorder.Controls.Any(c => c.Text != null && c.Text.StartsWith("Rank 1/1 ") && c.Text.Contains("s  0sp  "))));
+		// The flag of a score flags the competition it was made in.
+		ClickRow("Spring Cup");
+		Click("FlagAsInappropriate");
+		Assert.True(Online.Shown("Flagged as Inappropriate"));
 	}
 
 	[Fact]

@@ -13,6 +13,20 @@ public class DesignerTests
 		Engine.ClickButton("Save");
 
 		Assert.Contains("My Test Course", SpritePackages.CourseDesignNames);
+		// The course list changed only a copy of the shared label style, which keeps its size.
+		Assert.Equal(Mathf.RoundToInt(UIUtils.FontSize * UIUtils.GUIScale), UIUtils.LabelStyle.fontSize);
+	}
+
+	[Fact]
+	public void ObstaclesStayWhenTheArenaIsDoneAgainAfterTheTypeChanged()
+	{
+		ArtAndDesignTests.DesignAndOpenSaveDialog(50, null, "Free Jumping");
+		Engine.ClickButton("Cancel");
+		Engine.Tap(700, 600);
+		Engine.ClickButton("Arena");
+		Engine.ClickButton("Done");
+
+		Assert.Equal(1, UnityEngine.Object.FindObjectOfType<CourseDesignerScript>().CourseDesign.NumObstacles);
 	}
 
 	[Fact]
