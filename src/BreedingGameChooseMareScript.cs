@@ -71,32 +71,32 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 	{
 		get
 		{
-			return (!(CurrentPlace != null)) ? null : GameObjectUtils.SearchHierarchy(CurrentPlace, "Door");
+			return (CurrentPlace == null) ? null : GameObjectUtils.SearchHierarchy(CurrentPlace, "Door");
 		}
 	}
 
 	private void OpenCurrentPlaceDoor()
 	{
-		if (CurrentPlaceDoor.transform.localRotation.eulerAngles.y < 170f)
+		if (CurrentPlaceDoor.transform.localRotation.eulerAngles.y < openDoorAngle)
 		{
 			// The closed door is held by joints and rigidbodies added in CloseCurrentPlaceDoor;
 			// they are removed first so physics does not fight the scripted rotation.
-			Joint[] componentsInChildren = CurrentPlaceDoor.GetComponentsInChildren<Joint>();
-			if (componentsInChildren.Length > 0)
+			Joint[] joints = CurrentPlaceDoor.GetComponentsInChildren<Joint>();
+			if (joints.Length > 0)
 			{
-				foreach (Joint obj in componentsInChildren)
+				foreach (Joint joint in joints)
 				{
-					Object.Destroy(obj);
+					Object.Destroy(joint);
 				}
-				Rigidbody[] componentsInChildren2 = CurrentPlaceDoor.GetComponentsInChildren<Rigidbody>();
-				foreach (Rigidbody obj2 in componentsInChildren2)
+				Rigidbody[] rigidbodies = CurrentPlaceDoor.GetComponentsInChildren<Rigidbody>();
+				foreach (Rigidbody rigidbody in rigidbodies)
 				{
-					Object.Destroy(obj2);
+					Object.Destroy(rigidbody);
 				}
 			}
 			// Eases toward 170° at 0.75 × fixedDeltaTime per step, so it slows near the end;
 			// IsCurrentPlaceDoorOpen already counts the door open past 85°.
-			CurrentPlaceDoor.transform.localRotation = Quaternion.Lerp(CurrentPlaceDoor.transform.localRotation, Quaternion.Euler(0f, 170f, 0f), 0.75f * Time.fixedDeltaTime);
+			CurrentPlaceDoor.transform.localRotation = Quaternion.Lerp(CurrentPlaceDoor.transform.localRotation, Quaternion.Euler(0f, openDoorAngle, 0f), 0.75f * Time.fixedDeltaTime);
 		}
 	}
 
@@ -110,10 +110,10 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 		}
 		else
 		{
-			Joint[] componentsInChildren = CurrentPlaceDoor.GetComponentsInChildren<Joint>();
+			Joint[] joints = CurrentPlaceDoor.GetComponentsInChildren<Joint>();
 			// Joints are added only when none exist, so repeated FixedUpdate calls after closing
 			// do not stack joints.
-			if (componentsInChildren.Length == 0)
+			if (joints.Length == 0)
 			{
 				foreach (Rigidbody rigidbody in CurrentPlaceDoor.GetComponentsInChildren<Rigidbody>())
 				{
@@ -166,11 +166,11 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 	/// </summary>
 	private Vector3 cameraPositionForMarePaddock(float rotationDegrees)
 	{
-		float f = 0.017453292f * rotationDegrees;
-		float num = marePaddocksRadus * Mathf.Sin(f);
-		float num2 = marePaddocksRadus * Mathf.Cos(f);
+		float angleRadians = Mathf.Deg2Rad * rotationDegrees;
+		float offsetX = marePaddocksRadus * Mathf.Sin(angleRadians);
+		float offsetZ = marePaddocksRadus * Mathf.Cos(angleRadians);
 		Vector3 sceneCenter = SceneCenter;
-		return new Vector3(sceneCenter.x + num, cameraY, SceneCenter.z + num2);
+		return new Vector3(sceneCenter.x + offsetX, cameraY, SceneCenter.z + offsetZ);
 	}
 
 	private void Start()
@@ -201,16 +201,16 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 					}
 					else if (BreedingSceneNames.AnimalNamesInScenePaddocks(SceneManager.GetActiveScene().name).Contains(pedigree.name))
 					{
-						string text = SpritePackages.FindSceneWhereAnimalIs(pedigree.name);
-						if (!string.IsNullOrEmpty(text))
+						string sceneName = SpritePackages.FindSceneWhereAnimalIs(pedigree.name);
+						if (!string.IsNullOrEmpty(sceneName))
 						{
-							AnimalBreeds[] array = (AnimalBreeds[])Enum.GetValues(typeof(AnimalBreeds));
-							foreach (AnimalBreeds animalBreeds in array)
+							AnimalBreeds[] breeds = (AnimalBreeds[])Enum.GetValues(typeof(AnimalBreeds));
+							foreach (AnimalBreeds breed in breeds)
 							{
-								if (text.ToLowerInvariant().Contains(MarePaddockNameForBreed(animalBreeds).ToLowerInvariant()))
+								if (sceneName.ToLowerInvariant().Contains(MarePaddockNameForBreed(breed).ToLowerInvariant()))
 								{
-									currentChooseMarePaddock = animalBreeds;
-									Settings.BreedingGameSettings.SelectedMareBreedOnBreedingPaddock = animalBreeds;
+									currentChooseMarePaddock = breed;
+									Settings.BreedingGameSettings.SelectedMareBreedOnBreedingPaddock = breed;
 									Settings.BreedingGameSettings.Save();
 									break;
 								}
@@ -298,10 +298,10 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 				{
 					foreach (GameObject gameObject in HerdFactory.herd)
 					{
-						AnimalBehavior component = gameObject.GetComponent<AnimalBehavior>();
-						if (component != null)
+						AnimalBehavior animalBehavior = gameObject.GetComponent<AnimalBehavior>();
+						if (animalBehavior != null)
 						{
-							component.GreetOwner(Camera.main.transform.position, false);
+							animalBehavior.GreetOwner(Camera.main.transform.position, false);
 						}
 					}
 					zoomAndPanScript.DestroyEmptyTarget();
@@ -477,10 +477,10 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 							Object.Destroy(pedigreeGUI);
 							pedigreeGUI = null;
 						}
-						TakeAnimalPhotoScript takeAnimalPhotoScript = base.gameObject.AddComponent<TakeAnimalPhotoScript>();
-						takeAnimalPhotoScript.animalGameObject = animal.gameObject;
-						takeAnimalPhotoScript.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Portrait;
-						takeAnimalPhotoScript.parentScript = this;
+						TakeAnimalPhotoScript portraitPhotoScript = base.gameObject.AddComponent<TakeAnimalPhotoScript>();
+						portraitPhotoScript.animalGameObject = animal.gameObject;
+						portraitPhotoScript.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Portrait;
+						portraitPhotoScript.parentScript = this;
 						break;
 					case BreedingMenuCommand.TakePreviewPhoto:
 						if (pedigreeGUI != null)
@@ -488,10 +488,10 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 							Object.Destroy(pedigreeGUI);
 							pedigreeGUI = null;
 						}
-						TakeAnimalPhotoScript takeAnimalPhotoScript2 = base.gameObject.AddComponent<TakeAnimalPhotoScript>();
-						takeAnimalPhotoScript2.animalGameObject = animal.gameObject;
-						takeAnimalPhotoScript2.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Preview;
-						takeAnimalPhotoScript2.parentScript = this;
+						TakeAnimalPhotoScript previewPhotoScript = base.gameObject.AddComponent<TakeAnimalPhotoScript>();
+						previewPhotoScript.animalGameObject = animal.gameObject;
+						previewPhotoScript.takeAnimalPhotoMode = TakeAnimalPhotoScript.TakeAnimalPhotoMode.Preview;
+						previewPhotoScript.parentScript = this;
 						break;
 					case BreedingMenuCommand.Customize:
 						GoToCustomizeScene(selectedAnimalName);
@@ -585,23 +585,23 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 						// Stepping skips breeds not in marePaddockBreeds, wrapping at either end;
 						// if no listed breed were reachable this loop would never end, so the list
 						// must keep at least one breed.
-						AnimalBreeds animalBreeds = currentChooseMarePaddock;
+						AnimalBreeds previousBreed = currentChooseMarePaddock;
 						do
 						{
-							animalBreeds = animalBreeds.PreviousOrLast<AnimalBreeds>();
+							previousBreed = previousBreed.PreviousOrLast<AnimalBreeds>();
 						}
-						while (!marePaddockBreeds.Contains(animalBreeds));
-						ChangeMaresPaddock(animalBreeds);
+						while (!marePaddockBreeds.Contains(previousBreed));
+						ChangeMaresPaddock(previousBreed);
 					}
 					else if (panDirection == PanDirection.Right)
 					{
-						AnimalBreeds animalBreeds2 = currentChooseMarePaddock;
+						AnimalBreeds nextBreed = currentChooseMarePaddock;
 						do
 						{
-							animalBreeds2 = animalBreeds2.NextOrFirst<AnimalBreeds>();
+							nextBreed = nextBreed.NextOrFirst<AnimalBreeds>();
 						}
-						while (!marePaddockBreeds.Contains(animalBreeds2));
-						ChangeMaresPaddock(animalBreeds2);
+						while (!marePaddockBreeds.Contains(nextBreed));
+						ChangeMaresPaddock(nextBreed);
 					}
 					break;
 				case BreedingGameState.MareWaiting:
@@ -617,12 +617,12 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 						// arrived.
 						if (Vector3.Distance(GetPaddock("BreedingPaddock").transform.position, GetSelectedMareAnimal().GetPosition()) < 14f)
 						{
-							string text = "I am in the breeding paddock!";
+							string hint = "I am in the breeding paddock!";
 							if (!HerdFactory.StallionForBreedingExistsInHerd)
 							{
-								text += "\nChoose stallion from the barns for me!";
+								hint += "\nChoose stallion from the barns for me!";
 							}
-							gui.ShowHint(text);
+							gui.ShowHint(hint);
 						}
 						else
 						{
@@ -674,16 +674,16 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 	{
 		// With lerpCoeff 0.5 going from Appaloosa (0°) to Arabian (45°), the target yaw is 22.5°,
 		// so the camera waits midway while the herd reloads.
-		Quaternion quaternion = Quaternion.Lerp(cameraRotationForMarePaddock(previousChooseMarePaddock), cameraRotationForMarePaddock(currentChooseMarePaddock), lerpCoeff);
-		Vector3 vector = cameraPositionForMarePaddock(quaternion.eulerAngles.y);
-		float num = 10f;
+		Quaternion targetRotation = Quaternion.Lerp(cameraRotationForMarePaddock(previousChooseMarePaddock), cameraRotationForMarePaddock(currentChooseMarePaddock), lerpCoeff);
+		Vector3 targetPosition = cameraPositionForMarePaddock(targetRotation.eulerAngles.y);
+		float easeRate = 10f;
 		// Each step moves a fraction 10 × fixedDeltaTime of the remaining gap; at the default 0.02
 		// s that is 20 % per physics step, so the camera eases in and never jumps.
-		Camera.main.transform.position = Vector3.Lerp(Camera.main.transform.position, vector, num * Time.fixedDeltaTime);
-		Camera.main.transform.rotation = Quaternion.Lerp(Camera.main.transform.rotation, quaternion, num * Time.fixedDeltaTime);
+		Camera.main.transform.position = Vector3.Lerp(Camera.main.transform.position, targetPosition, easeRate * Time.fixedDeltaTime);
+		Camera.main.transform.rotation = Quaternion.Lerp(Camera.main.transform.rotation, targetRotation, easeRate * Time.fixedDeltaTime);
 		// The check is on position only; the rotation keeps easing after the method reports
 		// arrival.
-		return Vector3.Distance(vector, Camera.main.transform.position) < 1f;
+		return Vector3.Distance(targetPosition, Camera.main.transform.position) < 1f;
 	}
 
 	private void HandleGameObjectSelectedEventHandler(Vector2 screenPoint, Vector3 worldPoint, GameObject obj, GameObject root, Animal animal)
@@ -696,26 +696,26 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 		}
 		// IMGUI rects use a top-left origin while the screen point is bottom-left, so y is flipped
 		// before testing against the menu rects.
-		Vector2 vector = new Vector2(screenPoint.x, (float)Screen.height - screenPoint.y);
+		Vector2 guiPoint = new Vector2(screenPoint.x, (float)Screen.height - screenPoint.y);
 		foreach (Rect rect in controlsBoxRects)
 		{
-			if (rect.Contains(vector))
+			if (rect.Contains(guiPoint))
 			{
 				return;
 			}
 		}
 		// The previous frame's rects are checked too, because OnGUI rebuilds controlsBoxRects each
 		// frame and a tap could otherwise fall through a menu that was just drawn.
-		foreach (Rect rect2 in previousControlsBoxRects)
+		foreach (Rect rect in previousControlsBoxRects)
 		{
-			if (rect2.Contains(vector))
+			if (rect.Contains(guiPoint))
 			{
 				return;
 			}
 		}
-		foreach (Rect rect3 in panControlsRects)
+		foreach (Rect rect in panControlsRects)
 		{
-			if (rect3.Contains(vector))
+			if (rect.Contains(guiPoint))
 			{
 				return;
 			}
@@ -736,14 +736,14 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 			}
 			foreach (GameObject gameObject in HerdFactory.herd)
 			{
-				AnimalBehavior component = gameObject.GetComponent<AnimalBehavior>();
-				component.animal.routeGoal = null;
-				component.animal.wildlifeBehaviorEnabled = false;
+				AnimalBehavior animalBehavior = gameObject.GetComponent<AnimalBehavior>();
+				animalBehavior.animal.routeGoal = null;
+				animalBehavior.animal.wildlifeBehaviorEnabled = false;
 				// Every other animal goes back to barn behaviour while the tapped one stays where
 				// it is, and all route goals are dropped.
-				if (component.animal != animal)
+				if (animalBehavior.animal != animal)
 				{
-					component.animal.barnBehaviourEnabled = true;
+					animalBehavior.animal.barnBehaviourEnabled = true;
 				}
 			}
 			EmitParticles(worldPoint);
@@ -803,18 +803,18 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 	private Route GetNearestRoute(Vector3 pos, string routeName)
 	{
 		Route result = null;
-		float num = float.MaxValue;
-		AnimalBreeds[] array = (AnimalBreeds[])Enum.GetValues(typeof(AnimalBreeds));
-		foreach (AnimalBreeds animalBreeds in array)
+		float nearestDistance = float.MaxValue;
+		AnimalBreeds[] breeds = (AnimalBreeds[])Enum.GetValues(typeof(AnimalBreeds));
+		foreach (AnimalBreeds breed in breeds)
 		{
-			string routeName2 = "Routes/" + animalBreeds.ToString() + routeName;
-			Route route = GetRoute(routeName2);
+			string fullRouteName = "Routes/" + breed.ToString() + routeName;
+			Route route = GetRoute(fullRouteName);
 			if (route != null && route.Waypoints != null && route.Waypoints.Count > 0)
 			{
-				float num2 = Vector3.Distance(pos, route.Waypoints[0].Position);
-				if (num2 < num)
+				float distance = Vector3.Distance(pos, route.Waypoints[0].Position);
+				if (distance < nearestDistance)
 				{
-					num = num2;
+					nearestDistance = distance;
 					result = route;
 				}
 			}
@@ -827,27 +827,27 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 		// herdCreated stays false while the herd loads, so OnGUI shows no menus over a half-built
 		// herd.
 		HerdFactory.herdCreated = false;
-		List<string> list = SpritePackages.AnimalNamesOnPaddockOnCurrentScene(paddockName);
+		List<string> animalNames = SpritePackages.AnimalNamesOnPaddockOnCurrentScene(paddockName);
 		// Animals are spawned around the paddock's HerdCenter child within 9 units.
 		Vector3 position = PaddockGameObject(paddockName).transform.FindChild("HerdCenter").position;
-		foreach (string text in list)
+		foreach (string animalName in animalNames)
 		{
-			GameObject gameObject = HerdFactory.AddAnimal(text, AnimalTypes.Horse, position, 9f);
+			GameObject gameObject = HerdFactory.AddAnimal(animalName, AnimalTypes.Horse, position, 9f);
 			// An animal facing within 60° of the camera's forward direction shows its back, so its
 			// yaw is mirrored to turn it more toward the viewer.
 			if (Mathf.Abs(Vector3.Angle(Camera.main.gameObject.transform.forward, gameObject.transform.forward)) < 60f)
 			{
 				gameObject.transform.rotation = Quaternion.Euler(gameObject.transform.rotation.eulerAngles.x, -gameObject.transform.rotation.eulerAngles.y, gameObject.transform.rotation.eulerAngles.z);
 			}
-			AnimalBehavior component = gameObject.GetComponent<AnimalBehavior>();
-			component.animal.barnBehaviourEnabled = true;
+			AnimalBehavior animalBehavior = gameObject.GetComponent<AnimalBehavior>();
+			animalBehavior.animal.barnBehaviourEnabled = true;
 			// About 30 % of the mares start grazing, so the paddock does not look uniform.
 			if (UnityEngine.Random.value > 0.7f)
 			{
-				component.Graze(ActionParams.RandomActionParams);
+				animalBehavior.Graze(ActionParams.RandomActionParams);
 			}
-			AnimalBrain component2 = gameObject.GetComponent<AnimalBrain>();
-			component2.RouteEventDelegate += HandlePaddockRouteEventDelegate;
+			AnimalBrain animalBrain = gameObject.GetComponent<AnimalBrain>();
+			animalBrain.RouteEventDelegate += HandlePaddockRouteEventDelegate;
 		}
 		try
 		{
@@ -855,11 +855,11 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 			// the herd, so a reload does not duplicate him.
 			if (!string.IsNullOrEmpty(NavigationController.GameParams.SelectedStallionNameForBreeding) && HerdFactory.GetHerdAnimal(NavigationController.GameParams.SelectedStallionNameForBreeding) == null && BreedingSceneNames.AnimalNamesInSceneBarnsAndPaddocks(SceneManager.GetActiveScene().name).Contains(NavigationController.GameParams.SelectedStallionNameForBreeding))
 			{
-				GameObject gameObject2 = HerdFactory.AddAnimal(NavigationController.GameParams.SelectedStallionNameForBreeding);
-				HalterAnimal(gameObject2);
-				Vector3 position2 = GameObject.Find("BreedingPaddock").transform.position;
-				position2.y = TerrainSensoryData.SampleHeight(position2);
-				gameObject2.transform.position = position2;
+				GameObject stallionGameObject = HerdFactory.AddAnimal(NavigationController.GameParams.SelectedStallionNameForBreeding);
+				HalterAnimal(stallionGameObject);
+				Vector3 breedingPaddockPosition = GameObject.Find("BreedingPaddock").transform.position;
+				breedingPaddockPosition.y = TerrainSensoryData.SampleHeight(breedingPaddockPosition);
+				stallionGameObject.transform.position = breedingPaddockPosition;
 			}
 		}
 		catch (Exception exception)
@@ -955,15 +955,14 @@ public class BreedingGameChooseMareScript : BreedingGameBase
 			GetSelectedMareAnimal().GetPedigree().greetsOwnerByNeighing = Convert.ToBoolean(RandomUtils.RandomNumber(0, 1));
 			// RandomNumber(0, 10) > 4 decides whether any escape ability is set at all; otherwise
 			// all five stay as they were.
-			bool flag = RandomUtils.RandomNumber(0, 10) > 4;
-			if (flag)
+			if (RandomUtils.RandomNumber(0, 10) > 4)
 			{
-				int num = RandomUtils.RandomNumber(0, 4);
-				GetSelectedMareAnimal().GetPedigree().canBreakPaddockBorder = (num == 0);
-				GetSelectedMareAnimal().GetPedigree().canBreakPaddockDoor = (num == 1);
-				GetSelectedMareAnimal().GetPedigree().canJumpPaddockBorder = (num == 2);
-				GetSelectedMareAnimal().GetPedigree().canJumpPaddockDoor = (num == 3);
-				GetSelectedMareAnimal().GetPedigree().canUnlockPaddockDoor = (num == 4);
+				int escapeAbility = RandomUtils.RandomNumber(0, 4);
+				GetSelectedMareAnimal().GetPedigree().canBreakPaddockBorder = (escapeAbility == 0);
+				GetSelectedMareAnimal().GetPedigree().canBreakPaddockDoor = (escapeAbility == 1);
+				GetSelectedMareAnimal().GetPedigree().canJumpPaddockBorder = (escapeAbility == 2);
+				GetSelectedMareAnimal().GetPedigree().canJumpPaddockDoor = (escapeAbility == 3);
+				GetSelectedMareAnimal().GetPedigree().canUnlockPaddockDoor = (escapeAbility == 4);
 			}
 			SpritePackages.SaveAnimalPedigree(GetSelectedMareAnimal().GetPedigree(), GetSelectedMareAnimal().GetPedigree().name);
 		}
