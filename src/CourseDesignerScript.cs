@@ -1587,47 +1587,47 @@ public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {
 			// The first waypoint is aimed from its vector away from the next point. The sign is
 			// flipped when the cross product's y is zero or more, which turns Vector3.Angle's
 			// 0..180 range into a signed angle.
-			var prevToCurrent = position(current) - position(next);
-			prevToCurrent.y = 0;
-			current.angle = Vector3.Angle(prevToCurrent, Vector3.forward);
-			var axis = Vector3.Cross(prevToCurrent, Vector3.forward);
+			var fromNext = position(current) - position(next);
+			fromNext.y = 0;
+			current.angle = Vector3.Angle(fromNext, Vector3.forward);
+			var axis = Vector3.Cross(fromNext, Vector3.forward);
 			if (axis.y >= 0) {
 				current.angle = -current.angle;
 			}
 			return;
 		}
 		if (next == null) {
-			var nextToCurrent = position(prev) - position(current);
-			nextToCurrent.y = 0;
-			current.angle = Vector3.Angle(nextToCurrent, Vector3.forward);
-			var axis = Vector3.Cross(nextToCurrent, Vector3.forward);
+			var toPrev = position(prev) - position(current);
+			toPrev.y = 0;
+			current.angle = Vector3.Angle(toPrev, Vector3.forward);
+			var axis = Vector3.Cross(toPrev, Vector3.forward);
 			if (axis.y >= 0) {
 				current.angle = -current.angle;
 			}
 			return;
 		}
 	
-		var prevToNext = position(current) - position(next);
-		prevToNext.y = 0;
-		current.angle = Vector3.Angle(prevToNext, Vector3.forward);
-		var axis1 = Vector3.Cross(prevToNext, Vector3.forward);
+		var nextToCurrent = position(current) - position(next);
+		nextToCurrent.y = 0;
+		current.angle = Vector3.Angle(nextToCurrent, Vector3.forward);
+		var axis1 = Vector3.Cross(nextToCurrent, Vector3.forward);
 		if (axis1.y >= 0) {
 			current.angle = -current.angle;
 		}
 		
 		var currentToPrev = position(prev) - position(current);
 		currentToPrev.y = 0;
-		var nextToPrevAngle = Vector3.Angle(Vector3.forward, currentToPrev);
+		var prevAngle = Vector3.Angle(Vector3.forward, currentToPrev);
 		var axis2 = Vector3.Cross(currentToPrev, Vector3.forward);
 		if (axis2.y >= 0) {
-			nextToPrevAngle = -nextToPrevAngle;
+			prevAngle = -prevAngle;
 		}
 		
 		// In the middle of the route, the angles toward next and toward previous are averaged only
 		// when they share a sign. When the signs differ, the angle stays the one taken from the
 		// next point alone.
-		if (Mathf.Sign(current.angle) == Mathf.Sign(nextToPrevAngle)) {
-			current.angle = (current.angle + nextToPrevAngle) / 2;
+		if (Mathf.Sign(current.angle) == Mathf.Sign(prevAngle)) {
+			current.angle = (current.angle + prevAngle) / 2;
 		}
 	}
 

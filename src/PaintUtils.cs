@@ -695,13 +695,13 @@ public class PaintUtils
             for (int xPixel = 0; xPixel < destWidth; ++xPixel)
             {
                 int thisOriginalWidthIndex = (int)Mathf.Floor((xPixel) * horizontalFactor);
-                float verticalDistanceToOriginalPixel = (((xPixel) * horizontalFactor) - thisOriginalWidthIndex);
+                float horizontalDistanceToOriginalPixel = (((xPixel) * horizontalFactor) - thisOriginalWidthIndex);
 
                 int thisAndFollowingOriginalWidthFirstIndex = thisOriginalHeightStartIndex + thisOriginalWidthIndex;
                 int thisAndFollowingOriginalWidthSecondIndex = nextOriginalHeightStartIndex + thisOriginalWidthIndex;
 
-                Color topPixel = ColorLerpUnclamped(sourcePixels[thisAndFollowingOriginalWidthFirstIndex], sourcePixels[thisAndFollowingOriginalWidthFirstIndex + 1], verticalDistanceToOriginalPixel);
-                Color bottomPixel = ColorLerpUnclamped(sourcePixels[thisAndFollowingOriginalWidthSecondIndex], sourcePixels[thisAndFollowingOriginalWidthSecondIndex + 1], verticalDistanceToOriginalPixel);
+                Color topPixel = ColorLerpUnclamped(sourcePixels[thisAndFollowingOriginalWidthFirstIndex], sourcePixels[thisAndFollowingOriginalWidthFirstIndex + 1], horizontalDistanceToOriginalPixel);
+                Color bottomPixel = ColorLerpUnclamped(sourcePixels[thisAndFollowingOriginalWidthSecondIndex], sourcePixels[thisAndFollowingOriginalWidthSecondIndex + 1], horizontalDistanceToOriginalPixel);
 
                 destPixels[destPixelsRowStartIndex + xPixel] = ColorLerpUnclamped(topPixel, bottomPixel, yPixel * verticalFactor - thisOriginalHeightRow);
             }

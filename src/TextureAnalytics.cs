@@ -221,8 +221,7 @@ public class TextureAnalytics
 		Dictionary<Color, int> mergedPixelsPerColor = new Dictionary<Color, int>(pixelsPerColor);
 		foreach (float mergeCoefficient in mergeCoefficientsArray)
 		{
-			float diffRed = (float)mergeCoefficient;
-			mergedPixelsPerColor = MergeColorGroups(mergedPixelsPerColor, diffRed);
+			mergedPixelsPerColor = MergeColorGroups(mergedPixelsPerColor, mergeCoefficient);
 		}
 		
 		int pixelCount = 0;
