@@ -77,13 +77,13 @@ public class ListItemsMenuUtils
     item.typeParameter = Enum.Parse(typeof (CourseDesignTypes), design.TypeId.ToString()).ToString();
     item.type2Parameter = (float) System.Convert.ToDouble(design.HeightMeters);
     item.chatId = design.ChatId;
-    item.userInfo = (object) design;
+    item.userInfo = design;
     if (design.PreviewBytes == null || design.PreviewBytes.Length <= 0)
       return;
     item.previewTexture = ListItemsMenuUtils.CreatePreviewTexture(design.PreviewBytes);
     // Clearing the bytes lets the record held in userInfo drop the encoded image once the texture
     // exists. A second call on the same record will therefore produce no preview.
-    design.PreviewBytes = (byte[]) null;
+    design.PreviewBytes = null;
   }
   /// <summary>
   /// Fills a result row. Ranks of 100000 or more are treated as unranked.
@@ -92,8 +92,8 @@ public class ListItemsMenuUtils
   {
     // Unranked rows get a random id in the range 100000 to 199999 so they do not collide with real
     // ranks. Two unranked rows can still draw the same id.
-    bool flag = result.Rank < 100000;
-    if (flag)
+    bool ranked = result.Rank < 100000;
+    if (ranked)
     {
       item.id = result.Rank;
     }
@@ -105,7 +105,7 @@ public class ListItemsMenuUtils
     EvviTor.CourseDesignInfo courseDesignInfo = result.CompetitionInfo.CourseDesignInfo;
     // A rank of int.MaxValue is shown as "-". The format string goes through TextManager, so
     // translations must keep placeholders {0} to {7}.
-    item.parameter1 = string.Format(TextManager.GetText("Rank {0}/{1}  {2}s  {3}sp  horse {4}  {5}  {6}  {7}"), result.Rank >= int.MaxValue ? (object) "-" : (object) result.Rank.ToString() , result.CompetitionInfo.NumPlayersPlayed, result.Performance.TimeAchievedSeconds, result.Performance.TotalPenaltyPoints, result.HorseName,  UIUtils.StringFromTwoDates(result.CompetitionInfo.OpenDateTime, result.CompetitionInfo.CloseDateTime), courseDesignInfo.HeightMeters.ToString("0.00 m") + "  " + courseDesignInfo.NumEfforts + " efforts  " + courseDesignInfo.SpeedMetersPerMinute + " m/min  " + courseDesignInfo.TimeAllowedSeconds + " s  ", !result.CompetitionInfo.Finished ? (object) string.Empty : (object) TextManager.GetText("Finished"));
+    item.parameter1 = string.Format(TextManager.GetText("Rank {0}/{1}  {2}s  {3}sp  horse {4}  {5}  {6}  {7}"), result.Rank >= int.MaxValue ? "-" : result.Rank.ToString() , result.CompetitionInfo.NumPlayersPlayed, result.Performance.TimeAchievedSeconds, result.Performance.TotalPenaltyPoints, result.HorseName,  UIUtils.StringFromTwoDates(result.CompetitionInfo.OpenDateTime, result.CompetitionInfo.CloseDateTime), courseDesignInfo.HeightMeters.ToString("0.00 m") + "  " + courseDesignInfo.NumEfforts + " efforts  " + courseDesignInfo.SpeedMetersPerMinute + " m/min  " + courseDesignInfo.TimeAllowedSeconds + " s  ", !result.CompetitionInfo.Finished ? string.Empty : TextManager.GetText("Finished"));
     item.parameter2 = !result.CompetitionInfo.PrivateCompetition ? string.Empty : TextManager.GetText("Private");
     item.dateModified = result.CompetitionInfo.OpenDateTime;
     // This uses the opposite fallback to the other methods. The created date is preferred, and the
@@ -114,9 +114,9 @@ public class ListItemsMenuUtils
     if (result.CompetitionInfo.CourseDesignInfo.PreviewBytes != null && result.CompetitionInfo.CourseDesignInfo.PreviewBytes.Length > 0)
     {
         item.previewTexture = ListItemsMenuUtils.CreatePreviewTexture(result.CompetitionInfo.CourseDesignInfo.PreviewBytes);
-        result.CompetitionInfo.CourseDesignInfo.PreviewBytes = (byte[]) null;
+        result.CompetitionInfo.CourseDesignInfo.PreviewBytes = null;
     }
-    item.userInfo = (object) result;
+    item.userInfo = result;
   }
   /// <summary>
   /// Fills a competition row. dateModified holds the close time, which the list presumably uses for
@@ -127,17 +127,17 @@ public class ListItemsMenuUtils
     item.id = competitionInfo.Id;
     item.name = competitionInfo.Title;
     EvviTor.CourseDesignInfo courseDesignInfo = competitionInfo.CourseDesignInfo;
-    string info2 = courseDesignInfo.HeightMeters.ToString("0.00 m") + "  " + courseDesignInfo.NumEfforts + " efforts  " + courseDesignInfo.SpeedMetersPerMinute + " m/min  " + courseDesignInfo.TimeAllowedSeconds + " s   ";
-    string src1 = string.Empty;
+    string courseSummary = courseDesignInfo.HeightMeters.ToString("0.00 m") + "  " + courseDesignInfo.NumEfforts + " efforts  " + courseDesignInfo.SpeedMetersPerMinute + " m/min  " + courseDesignInfo.TimeAllowedSeconds + " s   ";
+    string stateLabel = string.Empty;
         // The state label is derived from the local clock. A competition that is closed but not
         // yet marked finished gets an empty label.
         if (competitionInfo.Finished)
-            src1 = TextManager.GetText("finished");
+            stateLabel = TextManager.GetText("finished");
         else if (competitionInfo.OpenDateTime < DateTime.Now && competitionInfo.CloseDateTime > DateTime.Now)
-            src1 = TextManager.GetText("ongoing");
+            stateLabel = TextManager.GetText("ongoing");
         else if (competitionInfo.OpenDateTime > DateTime.Now)
-            src1 = TextManager.GetText("forthcoming");
-    item.parameter1 = string.Format(TextManager.GetText("{0}   {1}   {2}   players {3}/{4}   {5}   {6}"), UIUtils.StringFromTwoDates(competitionInfo.OpenDateTime, competitionInfo.CloseDateTime), info2, competitionInfo.CreatedByPlayerDisplayName, competitionInfo.NumPlayersPlayed, competitionInfo.MaxPlayersAllowed, src1, !string.IsNullOrEmpty(competitionInfo.WinnerPlayerDisplayName) ? TextManager.GetText("winner ") + competitionInfo.WinnerPlayerDisplayName : string.Empty);
+            stateLabel = TextManager.GetText("forthcoming");
+    item.parameter1 = string.Format(TextManager.GetText("{0}   {1}   {2}   players {3}/{4}   {5}   {6}"), UIUtils.StringFromTwoDates(competitionInfo.OpenDateTime, competitionInfo.CloseDateTime), courseSummary, competitionInfo.CreatedByPlayerDisplayName, competitionInfo.NumPlayersPlayed, competitionInfo.MaxPlayersAllowed, stateLabel, !string.IsNullOrEmpty(competitionInfo.WinnerPlayerDisplayName) ? TextManager.GetText("winner ") + competitionInfo.WinnerPlayerDisplayName : string.Empty);
     // This maps PlayControlsMode to GameControlsType by name, so Enum.Parse throws if the name has
     // no matching member.
     string titleString = GameControlsUtils.GetTitleString((GameControlsType) Enum.Parse(typeof (GameControlsType), competitionInfo.PlayControlsMode.ToString()));
@@ -151,9 +151,9 @@ public class ListItemsMenuUtils
       item.previewTexture.LoadImage(competitionInfo.CourseDesignInfo.PreviewBytes);
       item.previewTexture.Compress(true);
       item.previewTexture.Apply(true, true);
-      competitionInfo.CourseDesignInfo.PreviewBytes = (byte[]) null;
+      competitionInfo.CourseDesignInfo.PreviewBytes = null;
     }
-    item.userInfo = (object) competitionInfo;
+    item.userInfo = competitionInfo;
   }
   /// <summary>
   /// Fills a contest row with the enter and voting windows. The preview is a generated award image
@@ -163,16 +163,16 @@ public class ListItemsMenuUtils
   {
     item.id = contestInfo.Id;
     item.name = contestInfo.Title + (!contestInfo.Finished ? string.Empty : " [Finished]");
-        string str1 = !contestInfo.EnterAllowed ? TextManager.GetText("Event ") : TextManager.GetText("ENTER before ");
-        string str2 = !contestInfo.VoteAllowed ? TextManager.GetText("Voting ") : TextManager.GetText("VOTING ");
-        item.parameter1 = string.Format(TextManager.GetText("{0} {1}\n{2} till {3} \nCreated by  {4}   horses {5}/{6}  total votes {7}   {8}"), str1, contestInfo.EventDateTime.ToString("f"), str2, contestInfo.EndVotingDateTime.ToString("f"), contestInfo.CreatedByPlayerDisplayName, contestInfo.NumPlayersEnteredContest, contestInfo.MaxPlayersAllowed, contestInfo.NumPlayersVoted, !string.IsNullOrEmpty(contestInfo.WinnerPlayerDisplayName) ? (TextManager.GetText("winner ") + contestInfo.WinnerHorseName + " owner " + contestInfo.WinnerPlayerDisplayName + " votes " + contestInfo.NumVotesForTheWinner) : string.Empty);
+        string enterLabel = !contestInfo.EnterAllowed ? TextManager.GetText("Event ") : TextManager.GetText("ENTER before ");
+        string votingLabel = !contestInfo.VoteAllowed ? TextManager.GetText("Voting ") : TextManager.GetText("VOTING ");
+        item.parameter1 = string.Format(TextManager.GetText("{0} {1}\n{2} till {3} \nCreated by  {4}   horses {5}/{6}  total votes {7}   {8}"), enterLabel, contestInfo.EventDateTime.ToString("f"), votingLabel, contestInfo.EndVotingDateTime.ToString("f"), contestInfo.CreatedByPlayerDisplayName, contestInfo.NumPlayersEnteredContest, contestInfo.MaxPlayersAllowed, contestInfo.NumPlayersVoted, !string.IsNullOrEmpty(contestInfo.WinnerPlayerDisplayName) ? (TextManager.GetText("winner ") + contestInfo.WinnerHorseName + " owner " + contestInfo.WinnerPlayerDisplayName + " votes " + contestInfo.NumVotesForTheWinner) : string.Empty);
     item.parameter2 = contestInfo.Description;
     item.dateModified = contestInfo.EventDateTime;
         item.previewTextureScaleMode = ScaleMode.ScaleAndCrop;
         // AwardRosetteCountryId is used as a position in the declared order of RosetteCountries,
         // not as the member value. An id past the last member throws.
         item.previewTexture = AwardFactory.CreateContestPreview(contestInfo.AwardTrophyNumber, contestInfo.AwardMedalNumber, contestInfo.AwardRosetteNumber, (RosetteCountries) Enum.GetValues(typeof (RosetteCountries)).GetValue(contestInfo.AwardRosetteCountryId), true);
-    item.userInfo = (object) contestInfo;
+    item.userInfo = contestInfo;
   }
   public static void AddListItemPropertiesFromPlayerInfo(ListItem item, EvviTor.PlayerInfo playerInfo)
   {
@@ -185,7 +185,7 @@ public class ListItemsMenuUtils
     else if (playerInfo.Invited)
       item.parameter1 = TextManager.GetText("Invited");
     item.dateModified = playerInfo.LastLoginDateTime;
-    item.userInfo = (object) playerInfo;
+    item.userInfo = playerInfo;
   }
   /// <summary>
   /// Reuses the Played and Invited flags as Friend and Blocked for the chat player list. parameter1
@@ -202,7 +202,7 @@ public class ListItemsMenuUtils
     else
       item.parameter1 = string.Empty;
     item.dateModified = playerInfo.LastLoginDateTime;
-    item.userInfo = (object) playerInfo;
+    item.userInfo = playerInfo;
   }
   public static void AddListItemPropertiesFromChatInfo(ListItem item, EvviTor.ChatInfo chatInfo)
   {
@@ -225,7 +225,7 @@ public class ListItemsMenuUtils
     item.dateModified = chatInfo.LastMessageDateTime;
     // The row is shown bold when there are messages newer than the last one read.
     item.bold = chatInfo.LastReadMessageId < chatInfo.LastMessageId;
-    item.userInfo = (object) chatInfo;
+    item.userInfo = chatInfo;
     item.chatId = chatInfo.Id;
   }
   /// <summary>
@@ -234,8 +234,8 @@ public class ListItemsMenuUtils
   /// </summary>
   public static void AddListItemPropertiesFromCompetitionResult(ListItem item, EvviTor.CompetitionResult result)
   {
-    bool flag = result.Rank < 100000;
-    if (flag)
+    bool ranked = result.Rank < 100000;
+    if (ranked)
     {
       item.id = result.Rank;
     }
@@ -243,12 +243,12 @@ public class ListItemsMenuUtils
     {
       item.id = 100000 + (int) (UnityEngine.Random.value * 100000f);
     }
-        item.name = (!flag ? "-" : result.Rank.ToString()) + "    " + result.PlayerDisplayName;
-        if (flag)
+        item.name = (!ranked ? "-" : result.Rank.ToString()) + "    " + result.PlayerDisplayName;
+        if (ranked)
       item.parameter1 = string.Format(TextManager.GetText("{0}s  {1}sp  Horse {2}"), result.Performance.TimeAchievedSeconds, result.Performance.TotalPenaltyPoints, result.HorseName);
     else
       item.parameter1 = string.Format("Horse {0}", result.HorseName);
-    item.userInfo = (object) result;
+    item.userInfo = result;
   }
   public static void AddListItemPropertiesFromContestEntry(ListItem item, EvviTor.ContestResult result)
   {
@@ -265,7 +265,7 @@ public class ListItemsMenuUtils
       item.previewTexture.Apply(true, true);
     }
     item.parameter2 = !result.VotedByMe ? string.Empty : "Voted";
-    item.userInfo = (object) result;
+    item.userInfo = result;
   }
   public static void AddListItemPropertiesFromMessage(ListItem item, EvviTor.Message message)
   {
@@ -273,6 +273,6 @@ public class ListItemsMenuUtils
     item.name = message.ContentText;
     item.parameter1 = UIUtils.StringFromDate(message.DateTimeSent);
     item.dateModified = message.DateTimeSent;
-    item.userInfo = (object) message;
+    item.userInfo = message;
   }
 }

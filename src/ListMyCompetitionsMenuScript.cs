@@ -94,12 +94,11 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
   }
   protected override void LeftChoiceButtonPressed(int index)
   {
-    List<string> stringList1 = new List<string>();
+    List<string> names = new List<string>();
     foreach (string courseDesignType in System.Enum.GetNames(typeof (CourseDesignTypes)))
-      stringList1.Add(courseDesignType);
-    List<string> stringList2 = stringList1;
+      names.Add(courseDesignType);
     // The index maps back through the same name order used for the titles.
-    this.selectedCourseDesignType = (CourseDesignTypes) System.Enum.Parse(typeof (CourseDesignTypes), stringList2[index]);
+    this.selectedCourseDesignType = (CourseDesignTypes) System.Enum.Parse(typeof (CourseDesignTypes), names[index]);
     this.ReloadListItemsAsync();
   }
   protected override List<string> RightChoiceButtonTitles
@@ -108,7 +107,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     {
       // The state buttons are hidden while the first top-left choice is selected.
       if (this.SelectedTopLeftChoiceButtonIndex == 0)
-        return (List<string>) null;
+        return null;
       List<string> stringList = new List<string>();
       foreach (string competitionState in System.Enum.GetNames(typeof (EvviTor.CompetitionStates)))
         stringList.Add(UIUtils.AddSpacesToSentence(competitionState, true));
@@ -124,11 +123,10 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
   }
   protected override void RightChoiceButtonPressed(int index)
   {
-    List<string> stringList1 = new List<string>();
+    List<string> names = new List<string>();
     foreach (string competitionState in System.Enum.GetNames(typeof (EvviTor.CompetitionStates)))
-      stringList1.Add(competitionState);
-    List<string> stringList2 = stringList1;
-    this.selectedCompetitionState = (EvviTor.CompetitionStates) System.Enum.Parse(typeof (EvviTor.CompetitionStates), stringList2[index]);
+      names.Add(competitionState);
+    this.selectedCompetitionState = (EvviTor.CompetitionStates) System.Enum.Parse(typeof (EvviTor.CompetitionStates), names[index]);
     this.ReloadListItemsAsync();
   }
   protected override string EditButtonTitle
@@ -198,7 +196,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
           id = NavigationController.GameParams.SelectedCompetition.Id,
           name = NavigationController.GameParams.SelectedCompetition.Title
         };
-      return (ListItem) null;
+      return null;
     }
   }
   protected override void OnSortTypeChanged()
@@ -223,7 +221,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     {
       this.LoadWebListItems();
     }
-    yield return (object) null;
+    yield return null;
   }
   protected override void DeleteSelectedItem()
   {
@@ -242,9 +240,9 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     // would take this branch too.
     if (string.Equals(this.selectedListItem.name, "<New Competition>"))
     {
-      NavigationController.GameParams.SelectedCourseDesign = (CourseDesign) null;
-      NavigationController.GameParams.SelectedCompetition = (EvviTor.CompetitionInfoExtended) null;
-      NavigationController.GameParams.SelectedCompetitionResult = (EvviTor.CompetitionResult) null;
+      NavigationController.GameParams.SelectedCourseDesign = null;
+      NavigationController.GameParams.SelectedCompetition = null;
+      NavigationController.GameParams.SelectedCompetitionResult = null;
       NavigationController.GoNext(0);
       // The component is destroyed right after navigation, so nothing after GoNext may touch this
       // script.
@@ -252,7 +250,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     }
     else
     {
-      NavigationController.GameParams.SelectedCourseDesign = (CourseDesign) null;
+      NavigationController.GameParams.SelectedCourseDesign = null;
       // Only one of these casts can succeed, so the other selection is cleared to null.
       NavigationController.GameParams.SelectedCompetition = this.selectedListItem.userInfo as EvviTor.CompetitionInfoExtended;
       NavigationController.GameParams.SelectedCompetitionResult = this.selectedListItem.userInfo as EvviTor.CompetitionResult;
@@ -269,7 +267,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     try
     {
       // Logins started by other screens share the event and are ignored here.
-      if (!object.Equals((object) this.GetType().ToString(), userObject))
+      if (!object.Equals(this.GetType().ToString(), userObject))
         return;
       if (resp != null)
         this.LoadWebListItems();
@@ -278,7 +276,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     }
     catch (Exception ex)
     {
-      Debug.Log((object) ex);
+      Debug.Log(ex);
     }
   }
   private void LoadWebListItems()
@@ -316,9 +314,9 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
       catch (Exception ex)
       {
         Exception e = ex;
-        Debug.Log((object) e);
+        Debug.Log(e);
       }
-      yield return (object) null;
+      yield return null;
     }
     // A short page means the last page has been reached. A pending reload also ends this page so
     // the new request can take over.
@@ -326,9 +324,9 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
       this.AllListItemsLoadFinshed();
     else
       this.WebListItemsPageLoaded();
-    yield return (object) null;
+    yield return null;
     this.GetAttachedChatIdsToCompetitions(competitionsInfo);
-    yield return (object) null;
+    yield return null;
   }
   protected override void OnPreviewTextureRequested(ListItem listItem)
   {
@@ -354,7 +352,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     }
     catch (Exception ex)
     {
-      Debug.Log((object) ex);
+      Debug.Log(ex);
     }
   }
   protected override void OnPreviewTextureNotNeeded(ListItem listItem)
@@ -368,7 +366,7 @@ public class ListMyCompetitionsMenuScript : ListItemsMenuScript
     }
     catch (Exception ex)
     {
-      Debug.Log((object) ex);
+      Debug.Log(ex);
     }
   }
 }

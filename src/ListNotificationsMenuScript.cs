@@ -35,7 +35,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
   {
     get
     {
-      return (ListItem) null;
+      return null;
     }
   }
   protected override SortTypes DefaultSortType
@@ -91,10 +91,10 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
       if (this.downloadCompetitionInfoInProgress)
         return TextManager.GetText("Downloading...");
       if (this.selectedListItem == null)
-        return (string) null;
+        return null;
       EvviTor.Message userInfo = this.selectedListItem.userInfo as EvviTor.Message;
       if (userInfo == null)
-        return (string) null;
+        return null;
       // JoinContest also reads "Enter Competition". Any Action not listed here hides the edit
       // button by returning null.
       if (string.Equals(userInfo.Action, "JoinCompetition"))
@@ -103,7 +103,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
         return "Enter Competition";
       if (string.Equals(userInfo.Action, "GetCompetitionResults"))
         return "Results";
-      return (string) null;
+      return null;
     }
   }
   protected override bool ListViewTypeButtonEnabled
@@ -168,13 +168,13 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
     {
       this.LoadWebListItems();
     }
-    yield return (object) null;
+    yield return null;
   }
   private void HandleLoginEvent(object resp, string error, object userObject)
   {
     try
     {
-      if (!object.Equals((object) this.GetType().ToString(), userObject))
+      if (!object.Equals(this.GetType().ToString(), userObject))
         return;
       if (resp != null)
         this.LoadWebListItems();
@@ -183,7 +183,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
     }
     catch (Exception ex)
     {
-      Debug.Log((object) ex);
+      Debug.Log(ex);
     }
   }
   private void LoadWebListItems()
@@ -215,9 +215,9 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
       catch (Exception ex)
       {
         Exception e = ex;
-        Debug.Log((object) e);
+        Debug.Log(e);
       }
-      yield return (object) null;
+      yield return null;
     }
     // Messages are fetched in a single call with no page index. Only a full page size, with no
     // reload pending, reports another page.
@@ -225,7 +225,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
       this.AllListItemsLoadFinshed();
     else
       this.WebListItemsPageLoaded();
-    yield return (object) null;
+    yield return null;
   }
   protected override void OnBackButtonPressed()
   {
@@ -242,17 +242,17 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
     // added as a component on this same GameObject, with this script as its parent.
     if (string.Equals(userInfo.Action, "JoinCompetition"))
     {
-      NavigationController.GameParams.SelectedCompetition = (EvviTor.CompetitionInfoExtended) null;
+      NavigationController.GameParams.SelectedCompetition = null;
       CompetitionPreviewMenuScript component = this.gameObject.AddComponent<CompetitionPreviewMenuScript>();
-      component.parentScript = (MonoBehaviour) this;
+      component.parentScript = this;
       component.competitionId = long.Parse(userInfo.Parameter);
     }
     else if (string.Equals(userInfo.Action, "JoinContest"))
     {
       // The cached contest is cleared so the contest screen selects by the id given below.
-      NavigationController.GameParams.SelectedContest = (EvviTor.ContestInfoExtended) null;
+      NavigationController.GameParams.SelectedContest = null;
       ListContestsMenuScript component = this.gameObject.AddComponent<ListContestsMenuScript>();
-      component.parentScript = (MonoBehaviour) this;
+      component.parentScript = this;
       component.selectedContestId = long.Parse(userInfo.Parameter);
     }
     else
@@ -260,7 +260,7 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
       if (!string.Equals(userInfo.Action, "GetCompetitionResults"))
         return;
       ListCompetitionResultsMenuScript component = this.gameObject.AddComponent<ListCompetitionResultsMenuScript>();
-      component.parentScript = (MonoBehaviour) this;
+      component.parentScript = this;
       component.competitionId = long.Parse(userInfo.Parameter);
     }
   }
