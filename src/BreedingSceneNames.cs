@@ -77,7 +77,7 @@ public class BreedingSceneNames
     {
         get
         {
-            return SceneNames[(int)MaresWithFoalsPaddock];
+            return SceneNames[MaresWithFoalsPaddock];
         }
     }
 
@@ -110,53 +110,53 @@ public class BreedingSceneNames
             {
                 switch (i)
                 {
-                    case (int)BreedingPaddock:
+                    case BreedingPaddock:
                         return new List<string>() { "StallionsBarn1", "StallionsBarn2" };
-                    case (int)MaresWithFoalsPaddock:
+                    case MaresWithFoalsPaddock:
                         return new List<string>() { "MaresWithFoalsBarn" };
-                    case (int)MountainPaddock:
+                    case MountainPaddock:
                         return new List<string>() { "MountainBarn" };
-                    case (int)SeasidePaddock:
+                    case SeasidePaddock:
                         return new List<string>() { "SeasideBarn" };
-                    case (int)ForestPaddock:
+                    case ForestPaddock:
 						return new List<string>() { };
-                    case (int)IslandPaddock:
+                    case IslandPaddock:
 						return new List<string>() { };
-                    case (int)LovelyPaddock:
+                    case LovelyPaddock:
                         return new List<string>() { "LovelyBarn" };
-                    case (int)HomePaddock:
+                    case HomePaddock:
                         return new List<string>() { "Home" };
-                    case (int)VillagePaddock:
+                    case VillagePaddock:
 						return new List<string>() { };
-                    case (int)RiverPaddock:
+                    case RiverPaddock:
 						return new List<string>() { };
-                    case (int)CastlePaddock:
+                    case CastlePaddock:
                         return new List<string> ();
                     // This scene reuses the same barn name as MaresWithFoalsPaddock. Configs are
                     // looked up as scene plus barn name, so the two remain separate places.
-                    case (int)MaresAndStallionsBarnPaddock:
+                    case MaresAndStallionsBarnPaddock:
                         return new List<string>() { "MaresWithFoalsBarn" };
-                    case (int)RoundPenPaddock:
+                    case RoundPenPaddock:
                         return new List<string> ();
-                    case (int)FeedingPaddock:
+                    case FeedingPaddock:
                         return new List<string> ();
-                    case (int)LungingPaddock:
+                    case LungingPaddock:
                         return new List<string> ();
-                    case (int)HydrotherapyPaddock:
+                    case HydrotherapyPaddock:
                         return new List<string> ();
-                    case (int)BeautyPaddock:
+                    case BeautyPaddock:
                         return new List<string> ();
-                    case (int)FunnyPaddock:
+                    case FunnyPaddock:
                         return new List<string> ();
-                    case (int)FlowersPaddock:
+                    case FlowersPaddock:
                         return new List<string> ();
-                    case (int)SunnyPaddock:
+                    case SunnyPaddock:
                         return new List<string> ();
-                    case (int)MeadowPaddock:
+                    case MeadowPaddock:
                         return new List<string> ();
-                    case (int)BigPaddock:
+                    case BigPaddock:
                         return new List<string> ();
-                    case (int)WashBayPaddock:
+                    case WashBayPaddock:
                         return new List<string> ();
                 }
             }
@@ -177,53 +177,51 @@ public class BreedingSceneNames
             {
                 switch (i)
                 {
-                    case (int)BreedingPaddock:
+                    case BreedingPaddock:
                         return 9;
-                    case (int)MaresWithFoalsPaddock:
+                    case MaresWithFoalsPaddock:
                         return 8;
-                    case (int)MountainPaddock:
+                    case MountainPaddock:
                         return 9;
-                    case (int)SeasidePaddock:
+                    case SeasidePaddock:
                         return 9;
-                    case (int)ForestPaddock:
+                    case ForestPaddock:
                         return 0;
-                    case (int)IslandPaddock:
+                    case IslandPaddock:
                         return 0;
-                    // CastlePaddock is the constant 10, so this returns 10 stalls, not a scene
-                    // index.
-                    case (int)LovelyPaddock:
-                        return (int)CastlePaddock;
-                    case (int)HomePaddock:
+                    case LovelyPaddock:
+                        return 10;
+                    case HomePaddock:
                         return 1;
-                    case (int)VillagePaddock:
+                    case VillagePaddock:
                         return 0;
-                    case (int)RiverPaddock:
+                    case RiverPaddock:
                         return 0;
-                    case (int)CastlePaddock:
+                    case CastlePaddock:
                         return 0;
-                    case (int)MaresAndStallionsBarnPaddock:
-                        return (int)CastlePaddock;
-                    case (int)RoundPenPaddock:
+                    case MaresAndStallionsBarnPaddock:
+                        return 10;
+                    case RoundPenPaddock:
                         return 0;
-                    case (int)FeedingPaddock:
+                    case FeedingPaddock:
                         return 0;
-                    case (int)LungingPaddock:
+                    case LungingPaddock:
                         return 0;
-                    case (int)HydrotherapyPaddock:
+                    case HydrotherapyPaddock:
                         return 0;
-                    case (int)BeautyPaddock:
+                    case BeautyPaddock:
                         return 0;
-                    case (int)FunnyPaddock:
+                    case FunnyPaddock:
                         return 0;
-                    case (int)FlowersPaddock:
+                    case FlowersPaddock:
                         return 0;
-                    case (int)SunnyPaddock:
+                    case SunnyPaddock:
                         return 0;
-                    case (int)MeadowPaddock:
+                    case MeadowPaddock:
                         return 0;
-                    case (int)BigPaddock:
+                    case BigPaddock:
                         return 0;
-                    case (int)WashBayPaddock:
+                    case WashBayPaddock:
                         return 0;
                 }
             }
@@ -244,51 +242,51 @@ public class BreedingSceneNames
             {
                 switch(i)
                 {
-                    case (int)BreedingPaddock:
+                    case BreedingPaddock:
                         return new List<string>() { "Appaloosas", "Arabians", "Hanoverians", "Mustangs", "Shires", "Thoroughbreds", "Zebras", "ShetlandPonies"}; 
-                    case (int)MaresWithFoalsPaddock:
+                    case MaresWithFoalsPaddock:
 						return new List<string>() {};
-                    case (int)MountainPaddock:
+                    case MountainPaddock:
 						return new List<string>() {};
-                    case (int)SeasidePaddock:
+                    case SeasidePaddock:
 						return new List<string>() {};
-                    case (int)ForestPaddock:
+                    case ForestPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)IslandPaddock:
+                    case IslandPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)LovelyPaddock:
+                    case LovelyPaddock:
 						return new List<string>() {};
-                    case (int)HomePaddock:
+                    case HomePaddock:
 						return new List<string>() {};
-                    case (int)VillagePaddock:
+                    case VillagePaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)RiverPaddock:
+                    case RiverPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)CastlePaddock:
+                    case CastlePaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)MaresAndStallionsBarnPaddock:
+                    case MaresAndStallionsBarnPaddock:
                         return new List<string>() { };
-                    case (int)RoundPenPaddock:
+                    case RoundPenPaddock:
                         return new List<string>() {"Paddock"};
-                    case (int)FeedingPaddock:
+                    case FeedingPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)LungingPaddock:
+                    case LungingPaddock:
 						return new List<string>() { "RoundPaddock1", "RoundPaddock2", "RoundPaddock3"};
-                    case (int)HydrotherapyPaddock:
+                    case HydrotherapyPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)BeautyPaddock:
+                    case BeautyPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)FunnyPaddock:
+                    case FunnyPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)FlowersPaddock:
+                    case FlowersPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)SunnyPaddock:
+                    case SunnyPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)MeadowPaddock:
+                    case MeadowPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)BigPaddock:
+                    case BigPaddock:
 						return new List<string>() {"Paddock"};
-                    case (int)WashBayPaddock:
+                    case WashBayPaddock:
 						return new List<string>() {"Paddock"};
                 }
             }
@@ -298,8 +296,8 @@ public class BreedingSceneNames
     }
 
     /// <summary>
-    /// Horse places per paddock, applied to every paddock in the scene. Each (int)CastlePaddock
-    /// below evaluates to 10. For example, BreedingPaddock with 8 paddocks gives 80 places.
+    /// Horse places per paddock, applied to every paddock in the scene. For example,
+    /// BreedingPaddock with 8 paddocks gives 80 places.
     /// </summary>
     public static int NumPlacesPerPaddockInScene(string sceneName)
     {
@@ -309,51 +307,51 @@ public class BreedingSceneNames
             {
                 switch (i)
                 {
-                    case (int)BreedingPaddock:
-                        return (int)CastlePaddock;
-                    case (int)MaresWithFoalsPaddock:
+                    case BreedingPaddock:
+                        return 10;
+                    case MaresWithFoalsPaddock:
                         return 0;
-                    case (int)MountainPaddock:
+                    case MountainPaddock:
                         return 0;
-                    case (int)SeasidePaddock:
+                    case SeasidePaddock:
                         return 0;
-                    case (int)ForestPaddock:
-                        return (int)CastlePaddock;
-                    case (int)IslandPaddock:
-                        return (int)CastlePaddock;
-                    case (int)LovelyPaddock:
+                    case ForestPaddock:
+                        return 10;
+                    case IslandPaddock:
+                        return 10;
+                    case LovelyPaddock:
                         return 0;
-                    case (int)HomePaddock:
+                    case HomePaddock:
                         return 0;
-                    case (int)VillagePaddock:
-                        return (int)CastlePaddock;
-                    case (int)RiverPaddock:
-                        return (int)CastlePaddock;
-                    case (int)CastlePaddock:
-                        return (int)CastlePaddock;
-                    case (int)MaresAndStallionsBarnPaddock:
+                    case VillagePaddock:
+                        return 10;
+                    case RiverPaddock:
+                        return 10;
+                    case CastlePaddock:
+                        return 10;
+                    case MaresAndStallionsBarnPaddock:
                         return 0;
-                    case (int)RoundPenPaddock:
+                    case RoundPenPaddock:
                         return 1;
-                    case (int)FeedingPaddock:
+                    case FeedingPaddock:
                         return 8;
-                    case (int)LungingPaddock:
+                    case LungingPaddock:
                         return 1;
-                    case (int)HydrotherapyPaddock:
+                    case HydrotherapyPaddock:
                         return 1;
-                    case (int)BeautyPaddock:
+                    case BeautyPaddock:
                         return 8;
-                    case (int)FunnyPaddock:
+                    case FunnyPaddock:
                         return 8;
-                    case (int)FlowersPaddock:
-                        return (int)CastlePaddock;
-                    case (int)SunnyPaddock:
-                        return (int)CastlePaddock;
-                    case (int)MeadowPaddock:
-                        return (int)CastlePaddock;
-                    case (int)BigPaddock:
+                    case FlowersPaddock:
+                        return 10;
+                    case SunnyPaddock:
+                        return 10;
+                    case MeadowPaddock:
+                        return 10;
+                    case BigPaddock:
                         return 300;
-                    case (int)WashBayPaddock:
+                    case WashBayPaddock:
                         return 8;
                 }
             }
