@@ -921,7 +921,7 @@ public class AnimalBrain : MonoBehaviour
             ab.animal.currentGoal.timesSaved++;
             // timesSaved is increased before the check, so a goal can be saved 5 times, not 6.
             // Obstacle, stuck and route goals are never saved.
-            if (ab.animal.currentGoal.timesSaved < 6
+            if (ab.animal.currentGoal.timesSaved < Goal.MAX_TIMES_SAVED
                 && !(ab.animal.currentGoal is ObstacleGoal)
                 && !(ab.animal.currentGoal is StuckConditionRecoveryGoal)
                 && !(ab.animal.currentGoal is RouteGoal)

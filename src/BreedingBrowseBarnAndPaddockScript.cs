@@ -585,17 +585,17 @@ public class BreedingBrowseBarnAndPaddockScript : BreedingGameBase
 	private void ConfigureFollowGoalOnFoal(Animal foal, bool strictNearFollow) {
 		if (foal.followGoal != null) {
 			if (strictNearFollow) {
-				foal.followGoal.minDistance = 4.0f;
+				foal.followGoal.minDistance = FollowGoal.FOAL_MARE_MIN_DISTANCE;
 				foal.followGoal.maxDistance = 6.0f;
 				foal.followGoal.delay = 0.0f;
 				foal.followGoal.foodAndDrinkSearchPadding = 0.0f;
 			} else {
-				foal.followGoal.minDistance = 4.0f;
-				foal.followGoal.maxDistance = 18.0f;
+				foal.followGoal.minDistance = FollowGoal.FOAL_MARE_MIN_DISTANCE;
+				foal.followGoal.maxDistance = FollowGoal.FOAL_MARE_MAX_DISTANCE;
 				// The loose follow gets a random delay of up to 5 s, so foals do not all react at
 				// the same moment.
 				foal.followGoal.delay = 5.0f * UnityEngine.Random.value;
-				foal.followGoal.foodAndDrinkSearchPadding = 1.5f;
+				foal.followGoal.foodAndDrinkSearchPadding = FollowGoal.FOAL_FOOD_AND_DRINK_SEARCH_PADDING;
 			}
 		}							
 	}

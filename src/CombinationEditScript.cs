@@ -65,7 +65,7 @@ public class CombinationEditScript : MonoBehaviour {
 					// Values are clamped to 7..14.6 before moving, e.g. typing 20 places the next
 					// obstacle 14.6 away, while the text field still shows 20.
 					if (distance < 7) distance = 7;
-					if (distance > 14.6f) distance = 14.6f;
+					if (distance > Combination.maxCombinationDistance) distance = Combination.maxCombinationDistance;
 					
 					// Only obstacle i+1 moves along the existing line between the pair, keeping
 					// its heading; y is zeroed so the move stays on the ground plane.

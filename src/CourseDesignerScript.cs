@@ -1537,7 +1537,7 @@ public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {
 					// into "3a". Any longer gap gives obstacleNumber + 1.
 					int obstacleNumber = Obstacle.DecodeObstacleNumber(prevObstacle.obstacleNumber, out suffix);
 					
-					if (totalTrackDistanceFromPrevObstacle < 14.6f) {
+					if (totalTrackDistanceFromPrevObstacle < Combination.maxCombinationDistance) {
 						// Combination obstacle - need to calculate a suffix
 						if (string.IsNullOrEmpty(suffix)) {
 							// Set first suffix in combination

@@ -13,7 +13,7 @@ public class FollowGoal : Goal {
     public float minDistance = 10;
     public float maxDistance = 40;
 
-    public float foodAndDrinkSearchPadding = 5;
+    public float foodAndDrinkSearchPadding = FOOD_AND_DRINK_SEARCH_PADDING;
     public const float FOAL_MARE_MIN_DISTANCE = 4;
     public const float FOAL_MARE_MAX_DISTANCE = 18;
     public const float FOOD_AND_DRINK_SEARCH_PADDING = 5;

@@ -438,7 +438,7 @@ public class GrowthManagerScript : MonoBehaviour
                     save = true;
                     // An 11-month pregnancy maps to progress01 running from 0 to 1. For example,
                     // one speed-up adds about 0.99 / 11 ≈ 0.09.
-                    pregnancyAddedProgress = gameMonths / 11.0f;
+                    pregnancyAddedProgress = gameMonths / Pregnancy.FULL_PREGNANCY_MONTHS;
 
                     pedigree.pregnancy.progress01 += pregnancyAddedProgress;
 

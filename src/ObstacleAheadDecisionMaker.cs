@@ -13,7 +13,7 @@ public class ObstacleAheadDecisionMaker : DecisionMaker {
 	public override Goal CreateGoal ()
 	{
 		//Determine if there is an obstalce ahead
-		ObstacleCheckInfo obstacleCheck = animal.sensoryInput.CheckForObstacleAhead(0, animal.crossCountryJumps ? 16 : 12);
+		ObstacleCheckInfo obstacleCheck = animal.sensoryInput.CheckForObstacleAhead(0, animal.crossCountryJumps ? Animal.OBSTACLE_AHEAD_CHECK_DISTANCE_CROSS_COUNTRY : Animal.OBSTACLE_AHEAD_CHECK_DISTANCE);
 		if(obstacleCheck!=null){
 			//Ignore an obstacle when it lives at the same height as animal
 			if(obstacleCheck.gameObject.tag == "Fence" || obstacleCheck.gameObject.tag == "Obstacle") {

@@ -69,8 +69,8 @@ public class SkyboxManagerScript : MonoBehaviour
 
     private float defaultMainLightIntensity;
 
-    private static float hourOfDay = 13;
-    private static float lightIntensityMultiplier = 1;
+    private static float hourOfDay = SkyboxManagerSettings.DEFAULT_HOUR;
+    private static float lightIntensityMultiplier = SkyboxManagerSettings.DEFAULT_LIGHT_INTENSITY_MULTIPLIER;
 
     private Material defaultSkyboxMaterial;
 

@@ -23,12 +23,12 @@ namespace EvviTor
 
 			using (Stream stream = new MemoryStream ()) {
 				// Get the fixed header fields 
-				WriteFixedLengthString (token, 50, stream);
-				WriteFixedLengthString (apiMethod, 48, stream);
-				WriteFixedLengthString (((int)serializationType).ToString (), 2, stream);
+				WriteFixedLengthString (token, ApiConstants.TOKEN_FIELD_LENGTH, stream);
+				WriteFixedLengthString (apiMethod, ApiConstants.API_METHOD_NAME_LENGTH, stream);
+				WriteFixedLengthString (((int)serializationType).ToString (), ApiConstants.API_SERIALIZATION_TYPE_LENGTH, stream);
 				// position the stream for the body
 
-				stream.Seek (100, SeekOrigin.Begin);
+				stream.Seek (ApiConstants.API_HEADER_LENGTH, SeekOrigin.Begin);
 
 				switch (serializationType) {
 				case SerializationTypes.BinaryFormatter:

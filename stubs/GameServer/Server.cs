@@ -103,10 +103,10 @@ namespace GameServer
 			if (body.Length < ApiConstants.API_HEADER_LENGTH) {
 				throw Fail("Bad request.");
 			}
-			string token = Encoding.UTF8.GetString(body, 0, 50).Trim();
-			string operation = Encoding.UTF8.GetString(body, 50, 48).Trim();
+			string token = Encoding.UTF8.GetString(body, 0, ApiConstants.TOKEN_FIELD_LENGTH).Trim();
+			string operation = Encoding.UTF8.GetString(body, ApiConstants.TOKEN_FIELD_LENGTH, ApiConstants.API_METHOD_NAME_LENGTH).Trim();
 			int number;
-			var serialization = int.TryParse(Encoding.UTF8.GetString(body, 98, 2).Trim(), out number) ? (SerializationTypes)number : SerializationTypes.Xml;
+			var serialization = int.TryParse(Encoding.UTF8.GetString(body, ApiConstants.TOKEN_FIELD_LENGTH + ApiConstants.API_METHOD_NAME_LENGTH, ApiConstants.API_SERIALIZATION_TYPE_LENGTH).Trim(), out number) ? (SerializationTypes)number : SerializationTypes.Xml;
 			(Type Request, Func<object, object> Handle) op;
 			if (!operations.TryGetValue(operation, out op)) {
 				throw Fail("Unknown operation " + operation + ".");
