@@ -83,11 +83,11 @@ public class BreedingCustomizeMenuScript : GameMenuScript
 
       if (deleteMode)
       {
-        if (GUI.Button(new Rect(0.04f * Screen.width, 0.75f * Screen.height, (float)buttonWidth, UIUtils.dialogButtonHeight), TextManager.GetText("Cancel"), UIUtils.BreedingButtonStyle))
+        if (GUI.Button(new Rect(0.04f * Screen.width, 0.75f * Screen.height, buttonWidth, UIUtils.dialogButtonHeight), TextManager.GetText("Cancel"), UIUtils.BreedingButtonStyle))
         {
           deleteMode = false;
         }
-        if (GUI.Button(new Rect(0.04f * Screen.width, 0.55f * Screen.height, (float)buttonWidth, UIUtils.dialogButtonHeight), TextManager.GetText("Confirm Delete?\nNo Undo or Restore"), UIUtils.BreedingButtonStyle))
+        if (GUI.Button(new Rect(0.04f * Screen.width, 0.55f * Screen.height, buttonWidth, UIUtils.dialogButtonHeight), TextManager.GetText("Confirm Delete?\nNo Undo or Restore"), UIUtils.BreedingButtonStyle))
         {
           SpritePackages.DeleteAnimal(animalGameObject.name);
           NavigationController.GameParams.SelectedAnimalName = null;

@@ -19,8 +19,7 @@ public class CombinationEditScript : MonoBehaviour {
 	/// </summary>
 	void Start () {
 		foreach (var distance in combination.distances) {
-			var distAsFloat = (float)distance;
-			distancesStrings.Add(distAsFloat.ToString("0.00"));
+			distancesStrings.Add(distance.ToString("0.00"));
 		}
 	}
 

@@ -175,7 +175,7 @@ public class ObstacleAheadGoalProcessor : GoalProcessor
 		// Should use MaxStride but it might too large for horses which do not run
 		// And use MinStride, which depends on velocity, for horses which gallop
 		for( float larger = strideData.MaxStride * strideStep; larger > strideData.MinStride * strideStep; larger -= strideApproximationStep ) {
-			int numSteps = (int)Mathf.RoundToInt( distanceToJumpFinish / larger - 0.5f );
+			int numSteps = Mathf.RoundToInt( distanceToJumpFinish / larger - 0.5f );
 			float strideError = Mathf.Abs( distanceToJumpFinish - larger * (numSteps + 0.5f));
 			if( strideError < smallestStrideError ) {
 				numApproachStepsLeft = numSteps;

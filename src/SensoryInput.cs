@@ -571,7 +571,7 @@ public class SensoryInput {
 
 		// Grid side is 1.5 times the distance, at least 4 and rounded up to even, e.g. distance 5
 		// gives 7.5, ceil 8.
-		int gridSize = (int)Mathf.CeilToInt (distance * 1.5f);
+		int gridSize = Mathf.CeilToInt (distance * 1.5f);
 		if (gridSize < 4) {
 			gridSize = 4;
 		}
@@ -597,8 +597,8 @@ public class SensoryInput {
 
 		// World coordinates map to cells by offset from the corner times scale, e.g. 3.26 units
 		// gives cell round(6.52) = 7.
-		GridPos gpStart = new GridPos((int)Mathf.RoundToInt((animal.GetGrazePosition().x - topLeftCornerOfGrid.x) * grid.scale), (int)Mathf.RoundToInt((animal.GetGrazePosition().z - topLeftCornerOfGrid.z) * grid.scale));
-		GridPos gpEnd = new GridPos((int)Mathf.RoundToInt((targetPoint.x - topLeftCornerOfGrid.x) * grid.scale), (int)Mathf.RoundToInt((targetPoint.z - topLeftCornerOfGrid.z) * grid.scale));
+		GridPos gpStart = new GridPos(Mathf.RoundToInt((animal.GetGrazePosition().x - topLeftCornerOfGrid.x) * grid.scale), Mathf.RoundToInt((animal.GetGrazePosition().z - topLeftCornerOfGrid.z) * grid.scale));
+		GridPos gpEnd = new GridPos(Mathf.RoundToInt((targetPoint.x - topLeftCornerOfGrid.x) * grid.scale), Mathf.RoundToInt((targetPoint.z - topLeftCornerOfGrid.z) * grid.scale));
 
 		JumpPointParam jpParam = new JumpPointParam (grid, gpStart, gpEnd, false, false, false, HeuristicMode.EUCLIDEAN);
 		List<GridPos> pathPositions = JumpPointFinder.FindPath (jpParam);
