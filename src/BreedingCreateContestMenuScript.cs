@@ -212,10 +212,10 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			float ww = MenuScriptBase.PointsForWidth(MenuButtonWidthType.Wide);
 			Rect labelPosition = new Rect((Screen.width - ww) / 2, Screen.height * (y0 + vStep), ww, UIUtils.dialogButtonHeight*3);
 			
-			float leftArrowButtonHeight = 24f * UIUtils.GUIScale;
+			float arrowButtonSize = 24f * UIUtils.GUIScale;
 			
-			Rect leftArrowButtonPosition = new Rect(UIUtils.dialogMargin, (Screen.height - leftArrowButtonHeight)/2, leftArrowButtonHeight, leftArrowButtonHeight);
-			Rect rightArrowButtonPosition = new Rect(Screen.width - leftArrowButtonHeight - UIUtils.dialogMargin, (Screen.height - leftArrowButtonHeight)/2, leftArrowButtonHeight, leftArrowButtonHeight);
+			Rect leftArrowButtonPosition = new Rect(UIUtils.dialogMargin, (Screen.height - arrowButtonSize)/2, arrowButtonSize, arrowButtonSize);
+			Rect rightArrowButtonPosition = new Rect(Screen.width - arrowButtonSize - UIUtils.dialogMargin, (Screen.height - arrowButtonSize)/2, arrowButtonSize, arrowButtonSize);
 			
 			if (stage != CreateContestStages.FinishedSuccess)
 			{
@@ -371,9 +371,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			case CreateContestStages.ChooseAwardsTrophy:
 				
 				GUI.Label(labelPosition, TextManager.GetText("Choose Awards"), UIUtils.LabelStyleCenteredWhite);
-				GUIStyle leftArrowStyle = UIUtils.InvisibleButtonStyle;
-				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, leftArrowStyle);
-				if (GUI.Button(leftArrowButtonPosition, string.Empty, leftArrowStyle))
+				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, buttonStyle);
+				if (GUI.Button(leftArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					// Arrows wrap around at both ends of the list.
 					if (currentTrophyIndex > 0) {
@@ -383,8 +382,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 					}
 					StartCoroutine(PreviewTrophy());
 				}
-				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, leftArrowStyle);
-				if (GUI.Button(rightArrowButtonPosition, string.Empty, leftArrowStyle))
+				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, buttonStyle);
+				if (GUI.Button(rightArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					if (currentTrophyIndex < trophyNumbers.Length-1) {
 						currentTrophyIndex++;
@@ -409,9 +408,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			case CreateContestStages.ChooseAwardsMedal:
 				
 				GUI.Label(labelPosition, TextManager.GetText("Choose Awards"), UIUtils.LabelStyleCenteredWhite);
-				GUIStyle leftArrowStyle2 = UIUtils.InvisibleButtonStyle;
-				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, leftArrowStyle2);
-				if (GUI.Button(leftArrowButtonPosition, string.Empty, leftArrowStyle2))
+				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, buttonStyle);
+				if (GUI.Button(leftArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					if (currentMedalIndex > 0) {
 						currentMedalIndex--;
@@ -420,8 +418,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 					}
 					StartCoroutine(PreviewMedal());
 				}
-				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, leftArrowStyle2);
-				if (GUI.Button(rightArrowButtonPosition, string.Empty, leftArrowStyle2))
+				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, buttonStyle);
+				if (GUI.Button(rightArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					if (currentMedalIndex < medalNumbers.Length-1) {
 						currentMedalIndex++;
@@ -446,9 +444,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 			case CreateContestStages.ChooseAwardsRosette:
 				
 				GUI.Label(labelPosition, TextManager.GetText("Choose Awards"), UIUtils.LabelStyleCenteredWhite);
-				GUIStyle leftArrowStyle3 = UIUtils.InvisibleButtonStyle;
-				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, leftArrowStyle3);
-				if (GUI.Button(leftArrowButtonPosition, string.Empty, leftArrowStyle3))
+				GUI.Box(leftArrowButtonPosition, leftArrowButtonTexture, buttonStyle);
+				if (GUI.Button(leftArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					if (currentRosetteIndex > 0) {
 						currentRosetteIndex--;
@@ -457,8 +454,8 @@ public class BreedingCreateContestMenuScript : MenuScriptBase
 					}
 					StartCoroutine(PreviewRosette());
 				}
-				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, leftArrowStyle3);
-				if (GUI.Button(rightArrowButtonPosition, string.Empty, leftArrowStyle3))
+				GUI.Box(rightArrowButtonPosition, rightArrowButtonTexture, buttonStyle);
+				if (GUI.Button(rightArrowButtonPosition, string.Empty, buttonStyle))
 				{
 					if (currentRosetteIndex < rosetteNumbers.Length-1) {
 						currentRosetteIndex++;
