@@ -142,17 +142,17 @@ public class CompetitionPreviewMenuScript : MenuScriptBase {
 				Rect ciRect = new Rect (Screen.width * hBase, (y0 - 0.16f) * Screen.height, 
 				                        Screen.width * 0.8f, 0.32f * Screen.height);
 
-				bool buttonClicked, chatButtonClicked;
+				bool chatButtonClicked, deleteButtonClicked;
 
 				if (ListItemView.DrawListItemButton (competitionInfoListItem, ciRect, ListItemViewTypes.Details,
-				                                     false, false, false, true, out buttonClicked, 
+				                                     false, false, false, true, out chatButtonClicked, 
 				                                     UIUtils.ListButtonStyle, UIUtils.ListButtonStyleSelected, false,
-				                                     out chatButtonClicked) &&
+				                                     out deleteButtonClicked) &&
 					    !competition.Finished) {
 					EnterCompetition ();
 				}
 
-				if (buttonClicked) {
+				if (chatButtonClicked) {
 					// Assumes a GameObject named "Chat" exists; Find returning null would throw
 					// here and only be logged.
 					ChatScript chatScript = GameObject.Find ("Chat").GetComponent<ChatScript> ();
