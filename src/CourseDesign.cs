@@ -128,11 +128,11 @@ public class CourseDesign {
 	}
 	
 	public void ApplySpeedToWaypoints() {
-		// Converts meters per minute by multiplying by 60 and dividing by 1000, e.g. 350 gives 21.
-		float speedMPerSec = speedMetersPerMinute * 60f / 1000f;
+		// Converts meters per minute to the waypoints' kilometres per hour, e.g. 350 gives 21.
+		float speedKmPerHour = speedMetersPerMinute * 60f / 1000f;
 		if (waypoints != null) {
 			foreach (Waypoint wpt in waypoints) {
-				wpt.speed = speedMPerSec;
+				wpt.speed = speedKmPerHour;
 			}
 		}
 	}
