@@ -137,12 +137,7 @@ using System;
 						GameObject.Destroy(pedigreeGUI);
 						pedigreeGUI = null;
 
-						if(!controlsWereMinimized && selectedAnimal.gameObject != null)
-						{
-							ControlsScript controlsScript = selectedAnimal.gameObject.GetComponent<ControlsScript>();
-							if(controlsScript != null)
-								controlsScript.minimized = false;
-						}
+						RestoreControlsMinimized(selectedAnimal);
 					}
 
 					pedigreeGUI = gameObject.AddComponent<PedigreeGUI>();
