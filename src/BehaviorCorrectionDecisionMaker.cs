@@ -84,7 +84,6 @@ public class BehaviorCorrectionDecisionMaker : DecisionMaker {
 		// queued.
 		if (pendingCircleMotionRecoveryGoal == null && animal.smoothedSpeed < 14 && totalRotation < 360)
 		{
-			pendingCircleMotionRecoveryGoal = null;
 			return null;
 		}
 
