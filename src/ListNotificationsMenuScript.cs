@@ -219,12 +219,8 @@ public class ListNotificationsMenuScript : ListItemsMenuScript
       }
       yield return null;
     }
-    // Messages are fetched in a single call with no page index. Only a full page size, with no
-    // reload pending, reports another page.
-    if (messages.Length < this.WEB_NUM_ROWS_PER_PAGE || this.LoadListItemsRequestPending)
-      this.AllListItemsLoadFinshed();
-    else
-      this.WebListItemsPageLoaded();
+    // Messages are fetched in a single call with no page index, so this answer is the whole list.
+    this.AllListItemsLoadFinshed();
     yield return null;
   }
   protected override void OnBackButtonPressed()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -150,6 +151,61 @@ public class CompetitionTests : IDisposable
 		ClickRow("Spring Cup");
 		Click("FlagAsInappropriate");
 		Assert.True(Online.Shown("Flagged as Inappropriate"));
+	}
+
+	[Fact]
+	public void NewsFetchesAFullPageOfMessagesOnce()
+	{
+		StartAs("Bert");
+		Click("CompetitionsButton");
+		Click("News");
+		Assert.True(Online.Shown("Bert"));
+
+		// Anna invites Bert to forty competitions, a full page of the news list, through the game's ApiClient.
+		online.Connect();
+		Online.SetAccount("Anna");
+		var api = new GameObject("Invites").AddComponent<ApiClient>();
+		object response = null;
+		ApiClient.ApiEventHandler answer = (resp, error, userObject) => response = resp ?? error;
+		api.LoginEvent += answer;
+		api.UploadCourseDesignEvent += answer;
+		api.CreateCompetitionEvent += answer;
+		api.GetPlayersToInviteToCompetitionEvent += answer;
+		api.InvitePlayersToCompetitionEvent += answer;
+		Func<Action, object> call = start => {
+			response = null;
+			start();
+			Assert.True(Online.Wait(() => response != null));
+			return response;
+		};
+		call(() => api.AuthenticateLocalUser("Invites"));
+		CourseDesign design = SpritePackages.LoadCourseDesign(Resources.Load<TextAsset>("Games/Jumping/CourseDesign/CourseDesigns/Course 1/CourseDesign"));
+		design.GUID = Guid.NewGuid();
+		design.name = "Anna's Course";
+		SpritePackages.SaveCourseDesign(design, design.name);
+		call(() => api.UploadCourseDesignAsync(design.name, true, true, new byte[] { 1 }));
+		long bert = 0;
+		for (int i = 1; i <= 40; i++) {
+			var info = new EvviTor.CompetitionInfo { CourseDesignId = design.GUID.ToString(), Title = "Cup " + i, CloseDateTime = DateTime.Now.AddDays(1) };
+			long id = ((EvviTor.CreateCompetitionResponse)call(() => api.CreateCompetitionAsync(info))).CompetitionId;
+			if (bert == 0)
+				bert = ((EvviTor.GetPlayersToInviteToCompetitionResponse)call(() => api.GetPlayersToInviteToCompetitionAsync(id, new EvviTor.ResultSetFilter { NumRowsPerPage = 20 }))).Players.Single(p => p.DisplayName == "Bert").Id;
+			call(() => api.InvitePlayersToCompetitionAsync(id, new List<long> { bert }));
+		}
+		UnityEngine.Object.DestroyImmediate(api.gameObject);
+
+		StartAs("Bert");
+		Click("CompetitionsButton");
+		Click("News");
+		Assert.True(Online.Shown("Anna invites you to the competition Cup 40."));
+		Assert.True(Online.Wait(() => !Engine.Shows("Loading...")));
+		// The messages come in one call, so scrolling to the last of them, Cup 1, asks for no more.
+		for (int drag = 0; drag < 9; drag++) {
+			Input.SimulateDrag(new Vector2(512, 200), new Vector2(512, 700), 5);
+			Run(7);
+			Assert.False(Engine.Shows("Loading..."));
+		}
+		Assert.True(Engine.Shows("Anna invites you to the competition Cup 1."));
 	}
 
 	[Fact]
