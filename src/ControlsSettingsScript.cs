@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Settings page for the on-screen control look and, on handheld devices only, the riding and
+/// Settings page for the on-screen control look and, on desktop devices only, the riding and
 /// action key bindings. Every change is written to Settings.ControlsSettings straight away, and
 /// saved to storage when the page is destroyed.
 /// </summary>
@@ -69,7 +69,7 @@ public class ControlsSettingsScript : MenuScriptBase {
 		float x = (Screen.width - section) / 2f;
 		float x2 = x + halfSection + buffer;
 
-		// Handheld screens start the layout higher, leaving room for the extra key rows.
+		// Handheld screens start the layout higher.
 		float origY = (SystemInfo.deviceType == DeviceType.Handheld) ? Screen.height * 0.25f : Screen.height * 0.30f;
 		float y = origY;
 
@@ -116,9 +116,9 @@ public class ControlsSettingsScript : MenuScriptBase {
 			Settings.ControlsSettings.SwitchActionAndDirectionControls = false;
 		}
 
-		// Key rebinding is only offered on handheld devices. Other devices see only the sliders
-		// and the side choice.
-		if (SystemInfo.deviceType == DeviceType.Handheld) {
+		// Key rebinding is only offered on desktop devices, where ControlsScript reads the keys.
+		// Other devices see only the sliders and the side choice.
+		if (SystemInfo.deviceType == DeviceType.Desktop) {
 
 			y += 2f * buffer;
 			x -= section/2f;

@@ -78,10 +78,15 @@ public class SettingsTests : IDisposable
 		OpenShowJumpingSettings("Controls Settings");
 		Type("Slider", -1, "0.5");
 		Click("Left");
+		// On a desktop computer the first key row, Forward, takes the next key pressed.
+		Click("Click to change");
+		GUIRecorder.KeyNext(KeyCode.W);
+		Engine.Run(1);
 		Click("Back");
 
 		Assert.Contains("<Opacity>0.5</Opacity>", Setting(typeof(ControlsSettings)));
 		Assert.Contains("<SwitchActionAndDirectionControls>true<", Setting(typeof(ControlsSettings)));
+		Assert.Contains("<SpeedForward>W</SpeedForward>", Setting(typeof(ControlsSettings)));
 	}
 
 	[Fact]
