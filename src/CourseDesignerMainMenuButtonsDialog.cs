@@ -362,9 +362,9 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
                     courseDesigner.CenterCamera();
                 }
 
-                // The button label names both modes and capitalises the one it switches to. It
-                // toggles between Tilt and Pan.
-                if (courseDesigner.CameraMode == CameraModes.Zoom)
+                // The button label names both modes and capitalises the current one. It toggles
+                // between Tilt and Pan.
+                if (courseDesigner.CameraMode == CameraModes.Pan)
                 {
                     if (GUI.Button(new Rect(controlBox.xMax - unitWidth / 2 - margin, dialogY + unitHeightPlus2Margins, unitWidth / 2, unitHeight), TextManager.GetText("Tilt/PAN"), UIUtils.ButtonStyle))
                     {

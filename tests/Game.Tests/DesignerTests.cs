@@ -30,6 +30,19 @@ public class DesignerTests
 	}
 
 	[Fact]
+	public void CameraButtonTogglesBetweenPanAndTilt()
+	{
+		ArtAndDesignTests.DesignAndOpenSaveDialog(50);
+		Engine.ClickButton("Cancel");
+		// The designer is in Pan, the mode the label shows in capitals.
+		Engine.ClickButton("Tilt/PAN");
+		Assert.Equal(CameraModes.Tilt, CourseDesignerScript.cameraMode);
+		Engine.ClickButton("TILT/Pan");
+
+		Assert.Equal(CameraModes.Pan, CourseDesignerScript.cameraMode);
+	}
+
+	[Fact]
 	public void CoursePlansKeepAPickedImageAndADesignOverItSaves()
 	{
 		Engine.StartApp("show-jumping");
