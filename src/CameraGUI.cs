@@ -77,8 +77,6 @@ public class CameraGUI
 		GUI.BeginGroup(r);
 		
 		GUIStyle buttonStyle = new GUIStyle(UIUtils.GameLabelStyle);
-		// This changes the shared GameLabelStyle in place, so its font shrinks by a quarter on
-		// every call.
 		buttonStyle.fontSize = (int)(buttonStyle.fontSize * 0.75f);
 		buttonStyle.alignment = TextAnchor.MiddleCenter;
 		buttonStyle.normal.textColor = new Color(1, 1, 1, 1);

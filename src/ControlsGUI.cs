@@ -87,10 +87,6 @@ public class ControlsGUI
 						style.normal.textColor = new Color (1, 1, 0);
 						style.alignment = TextAnchor.MiddleCenter;
 						style.normal.background = this.keysBackgroundTexture;
-						// The font size is scaled from the shared style's current value, and this
-						// runs on every draw while the Show Key Controls option is on, so the
-						// value compounds. The shared style's colour, alignment and background are
-						// also changed for all other users.
 						style.fontSize = Mathf.RoundToInt (style.fontSize * 0.6f * Settings.ControlsSettings.Scale);																																
 						GUI.Label (new Rect(((controlsBoxRectDirection.width - w)/2), 0, w, h), "" + Settings.ControlsSettings.SpeedForward, style);
 						GUI.Label (new Rect(0, 4*h, w, h), "" + Settings.ControlsSettings.SpeedLeft, style);
@@ -157,8 +153,7 @@ public class ControlsGUI
 						style.normal.textColor = new Color (1, 1, 0);
 						style.alignment = TextAnchor.MiddleCenter;
 						style.normal.background = this.keysBackgroundTexture;
-						// This is the same compounding scale as for the direction pad, applied a
-						// second time in the same frame when both pads show key hints.
+						// The same scale as for the direction pad, on a copy of its own.
 						style.fontSize = Mathf.RoundToInt (style.fontSize*0.6f  * Settings.ControlsSettings.Scale);
 
 						// The top-row labels are offset by 40% of the label height. Jump-only mode

@@ -56,8 +56,6 @@ public class CourseDesignerWidthHeightDialog : CourseDesignerDialog
 				left += 3 * margin;
 				top += 7 * 2 * margin;
 				GUIStyle courseTypeArrowStyle = new GUIStyle(UIUtils.GameLabelStyle);
-				// Sets the color on the shared GameLabelStyle itself, so other users of that style
-				// see the faint color too.
 				courseTypeArrowStyle.normal.textColor = new Color (1f, 1f, 1f, 0.2f);
 				         
 

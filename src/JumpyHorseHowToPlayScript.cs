@@ -69,8 +69,8 @@ public class JumpyHorseHowToPlayScript : MenuScriptBase {
 				GUIStyle helpTextStyle = new GUIStyle(UIUtils.LabelStyle);
 				int horzMargin = (int)(margin * 17);
 				int vertMargin = (int)(horzMargin / 1.7f);
-				// The margins are recomputed every frame on the style returned by
-				// UIUtils.LabelStyle. The vertical margin is the horizontal one divided by 1.7.
+				// The margins are recomputed every frame on a copy of UIUtils.LabelStyle. The
+				// vertical margin is the horizontal one divided by 1.7.
 				helpTextStyle.margin = new RectOffset (horzMargin, horzMargin, vertMargin, vertMargin);					
 				helpTextStyle.normal.textColor = new Color (0f, 0f, 0.2f, 1f);
 

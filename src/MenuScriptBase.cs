@@ -342,8 +342,6 @@ public abstract class MenuScriptBase : MonoBehaviour {
         float y = Screen.height * 0.2f;
         Rect r = new Rect(x, y, w, h);
         GUIStyle boxStyle = new GUIStyle(UIUtils.BoxStyle);
-        // Assigns the background onto the shared BoxStyle, which affects other users of that
-        // style.
         boxStyle.normal.background = scrollBackgroundTexture;
         GUI.Box(r, string.Empty, boxStyle);
     }

@@ -84,6 +84,10 @@ public class ShowJumpingTests : IDisposable
 		Assert.True(Engine.RunUntil(RoundReady, 1000));
 		Assert.True(Engine.RunUntilShown("GUI/Controls/HorseControlsSpeed", 20));
 		Assert.Equal(GameControlsType.SpeedAndJumpControls, Settings.ShowJumpingSettings.SelectedGameControlsType);
+		// On a desktop computer the pads show their keys, in a copy of the shared label style that keeps its size.
+		Assert.True(Engine.RunUntilShown("UpArrow", 20));
+		Engine.Run(5);
+		Assert.Equal(Mathf.RoundToInt(UIUtils.FontSize * 1.6f * UIUtils.GUIScale), UIUtils.GameLabelStyle.fontSize);
 	}
 
 	[Fact]
