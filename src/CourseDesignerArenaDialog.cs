@@ -93,6 +93,7 @@ public class CourseDesignerArenaDialog : CourseDesignerDialog {
 					// The auto-save is deleted before the scene reload so it is not restored with
 					// the old arena.
 					courseDesigner.DeleteAutoSave();
+					CourseDesignerScript.unsavedChangesReloaded = true;
 					UIUtils.ClearKeyboardFocus();
 					NavigationController.LoadCurrentScene(true);
 				}

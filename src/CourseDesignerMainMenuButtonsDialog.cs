@@ -312,12 +312,12 @@ public class CourseDesignerMainMenuButtonsDialog : CourseDesignerDialog
                 courseDesigner.ControlsBoxRects.Add(leftControlBox);
 
 
-                // With no undo history there is nothing to lose, so the editor exits at once and
-                // drops the auto-save. Otherwise the save dialog opens in Exit mode to offer Save
-                // or Discard.
+                // With no undo history and no unsaved changes carried over a scene reload there is
+                // nothing to lose, so the editor exits at once and drops the auto-save. Otherwise
+                // the save dialog opens in Exit mode to offer Save or Discard.
                 if (MenuScriptBase.ShowBackIconButton(0))
                 {
-                    if (courseDesigner.CanUndo)
+                    if (courseDesigner.CanUndo || CourseDesignerScript.unsavedChangesReloaded)
                     {
                         courseDesigner.CourseDesignMode = CourseDesignModes.Exit;
                     }

@@ -37,6 +37,7 @@ public class CourseDesignerRestoreAutoSaveDialog : CourseDesignerDialog
                 {
                     NavigationController.GameParams.SelectedCourseDesign = SpritePackages.LoadCourseDesign(this.CourseDesign.name, true);
                     SpritePackages.FileDelete(Paths.PathToCourseDesignAutoSaveXML(CourseDesign.name));
+                    CourseDesignerScript.unsavedChangesReloaded = true;
                     NavigationController.LoadCurrentScene(true);
                 }
 

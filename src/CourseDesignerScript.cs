@@ -24,6 +24,10 @@ public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {
 	// Camera mode before edit
 	public static CameraModes cameraModeBeforeEdit = CameraModes.Pan;
 
+	// Set when the scene reloads over changes that are not saved (a loaded auto-save, a new
+	// arena), whose undo history starts anew; cleared with the auto-save
+	public static bool unsavedChangesReloaded;
+
 	// Y position of the course design image
 	public float courseDesignImagePlaneY = 0.08f;
 
@@ -1665,6 +1669,7 @@ public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {
 	}
 
 	public void DeleteAutoSave() {
+		unsavedChangesReloaded = false;
 		try {
 			var autosaveFile = Paths.PathToCourseDesignAutoSaveXML(courseDesign.name);
 			if (SpritePackages.FileExists(autosaveFile)) {

@@ -43,6 +43,25 @@ public class DesignerTests
 	}
 
 	[Fact]
+	public void BackAfterLoadingAnAutoSaveOffersToSaveIt()
+	{
+		Engine.StartApp("show-jumping");
+		Engine.Run(1);
+		Engine.ClickButton("Course Design", 400);
+		Engine.ClickRow("Course 1");
+		// An auto-save left by an earlier visit that ended without Back.
+		File.Copy(Paths.PathToCourseDesignXML("Course 1"), Paths.PathToCourseDesignAutoSaveXML("Course 1"));
+		Engine.ClickButton("Edit Selected");
+		Engine.ClickButton("Load", 100);
+		Assert.True(Engine.RunUntilShown("Button", "Save", 100) >= 0);
+		Assert.True(GUIRecorder.ClickNext("BreedingGUISkin/Back"));
+		Engine.Run(5);
+
+		Assert.True(Engine.RunUntilShown("Discard", 20));
+		Engine.ClickButton("Discard");
+	}
+
+	[Fact]
 	public void CoursePlansKeepAPickedImageAndADesignOverItSaves()
 	{
 		Engine.StartApp("show-jumping");
