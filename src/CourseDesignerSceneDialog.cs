@@ -90,6 +90,7 @@ public class CourseDesignerSceneDialog : CourseDesignerDialog
 						// The autosave is dropped before the scene reloads, so the reload starts
 						// from the design with its new scene name.
 						courseDesigner.DeleteAutoSave ();
+						CourseDesignerScript.unsavedChangesReloaded = true;
 						UIUtils.ClearKeyboardFocus ();
 						NavigationController.LoadCurrentScene (true);
 					}

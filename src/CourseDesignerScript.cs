@@ -25,7 +25,7 @@ public class CourseDesignerScript : MonoBehaviour, CourseDesignerInterface {
 	public static CameraModes cameraModeBeforeEdit = CameraModes.Pan;
 
 	// Set when the scene reloads over changes that are not saved (a loaded auto-save, a new
-	// arena), whose undo history starts anew; cleared with the auto-save
+	// arena or scene), whose undo history starts anew; cleared with the auto-save
 	public static bool unsavedChangesReloaded;
 
 	// Y position of the course design image
