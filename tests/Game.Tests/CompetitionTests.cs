@@ -55,6 +55,16 @@ public class CompetitionTests : IDisposable
 		Run(5);
 	}
 
+	/// <summary>Saves a copy of the built-in Course 1 as a new local design, "Anna's Course".</summary>
+	static CourseDesign SaveAnnasCourse()
+	{
+		CourseDesign design = SpritePackages.LoadCourseDesign(Resources.Load<TextAsset>("Games/Jumping/CourseDesign/CourseDesigns/Course 1/CourseDesign"));
+		design.GUID = Guid.NewGuid();
+		design.name = "Anna's Course";
+		SpritePackages.SaveCourseDesign(design, design.name);
+		return design;
+	}
+
 	/// <summary>Types into the last empty text field, the one a dialog draws over the list's search field.</summary>
 	static void Type(string text)
 	{
@@ -74,10 +84,7 @@ public class CompetitionTests : IDisposable
 		// Anna publishes her design: the publish screen follows a clean test round (MotionTests rides one), so the
 		// test goes to its node.
 		StartAs("Anna");
-		CourseDesign design = SpritePackages.LoadCourseDesign(Resources.Load<TextAsset>("Games/Jumping/CourseDesign/CourseDesigns/Course 1/CourseDesign"));
-		design.GUID = Guid.NewGuid();
-		design.name = "Anna's Course";
-		SpritePackages.SaveCourseDesign(design, design.name);
+		CourseDesign design = SaveAnnasCourse();
 		NavigationController.GameParams.SelectedCourseDesign = design;
 		var root = MenuNavigationPath.NavigationPath.currentNode;
 		MenuNavigationPath.NavigationPath.currentNode = root.ChildNodes[1].ChildNodes[0].ChildNodes[0].ChildNodes[0].ChildNodes[0].ChildNodes[1];
@@ -179,10 +186,7 @@ public class CompetitionTests : IDisposable
 			return response;
 		};
 		call(() => api.AuthenticateLocalUser("Invites"));
-		CourseDesign design = SpritePackages.LoadCourseDesign(Resources.Load<TextAsset>("Games/Jumping/CourseDesign/CourseDesigns/Course 1/CourseDesign"));
-		design.GUID = Guid.NewGuid();
-		design.name = "Anna's Course";
-		SpritePackages.SaveCourseDesign(design, design.name);
+		CourseDesign design = SaveAnnasCourse();
 		call(() => api.UploadCourseDesignAsync(design.name, true, true, new byte[] { 1 }));
 		long bert = 0;
 		for (int i = 1; i <= 40; i++) {
